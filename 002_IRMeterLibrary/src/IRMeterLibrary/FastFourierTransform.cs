@@ -1,0 +1,9 @@
+namespace IRMeterLibrary
+{
+    /// <summary>
+    /// 快速傅里叶变换
+    /// </summary>
+    public class FastFourierTransform
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace IRMeterLibrary
+{
+    /// <summary>
+    /// 傅里叶变换
+    /// </summary>
+    public class FourierTransform
+    {
+    }
+}

@@ -1,0 +1,853 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.Versioning;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using IRImageView;
+using IRImageView.DrawIRObj;
+using IRMeterLibrary;
+using NPOI;
+using NPOI.HSSF.Util;
+using NPOI.SS.Util;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using HorizontalAlignment = NPOI.SS.UserModel.HorizontalAlignment;
+using VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment;
+using Image = System.Windows.Controls.Image;
+
+namespace TelmeRa
+{
+	public class ExcelWriter
+	{
+		public delegate void ProgressDelegate(int currentPage, int countPage);
+
+		private float RowHeight = 14.25f;
+
+		private float[] arrColWidth = new float[11]
+		{
+			8f, 7.125f, 7.125f, 14.25f, 7.125f, 7.125f, 10f, 7.125f, 7.125f, 10f,
+			10f
+		};
+
+		public IRPictureBoxLibrary irbox;
+
+		public string Path;
+
+		private IR160struct._IR_Para_Setup IRHeaderDistancePatch;
+
+		private IR160struct.IR_Header_t IRHeader;
+
+		private IR160struct.File_Para_t FilePara;
+
+		private IWorkbook workbook;
+
+		private ISheet sheet;
+
+		private int RowCount;
+
+		public static string strFileName = "";
+
+		public static string strSaveDate = "";
+
+		public static string strSaveHour = "";
+
+		public static string strMaxTemp = "";
+
+		public static string strMinTemp = "";
+
+		public static string strEmis = "";
+
+		public static string strAmbient = "";
+
+		public static string strRefTemp = "";
+
+		public static string strHum = "";
+
+		public static string strDistance = "";
+
+		public static string strNo = "";
+
+		public static string strAvgTemp = "";
+
+		public static string strComment = "";
+
+		public static string strCover = "";
+
+		private ICellStyle centerStyle;
+
+		private ICellStyle centerGrey;
+
+		private ICellStyle leftStyle;
+
+		public ProgressDelegate progressDelegate;
+
+		public ExcelWriter()
+		{
+		}
+
+		public void CreatExcel(MainWindow mainWindow, string SavePath)
+		{
+			try
+			{
+				FileStream fileStream = new FileStream(SavePath, FileMode.Create);
+				workbook = new XSSFWorkbook();
+				POIXMLProperties properties = (workbook as XSSFWorkbook).GetProperties();
+				CoreProperties coreProperties = properties.CoreProperties;
+				coreProperties.Creator = "";
+				properties.ExtendedProperties.props.AddNewProperties().Application = "";
+				leftStyle = workbook.CreateCellStyle();
+				leftStyle.Alignment = HorizontalAlignment.Left;
+				leftStyle.VerticalAlignment = VerticalAlignment.Center;
+				IFont font = workbook.CreateFont();
+				font.FontHeightInPoints = 10.0;
+				leftStyle.SetFont(font);
+				centerStyle = workbook.CreateCellStyle();
+				centerStyle.Alignment = HorizontalAlignment.Center;
+				centerStyle.VerticalAlignment = VerticalAlignment.Center;
+				centerStyle.BorderBottom = BorderStyle.Thin;
+				centerStyle.BorderLeft = BorderStyle.Thin;
+				centerStyle.BorderRight = BorderStyle.Thin;
+				centerStyle.BorderTop = BorderStyle.Thin;
+				IFont font2 = workbook.CreateFont();
+				font2.FontHeightInPoints = 10.0;
+				centerStyle.SetFont(font2);
+				centerGrey = workbook.CreateCellStyle();
+				centerGrey.Alignment = HorizontalAlignment.Center;
+				centerGrey.VerticalAlignment = VerticalAlignment.Center;
+				centerGrey.BorderBottom = BorderStyle.Thin;
+				centerGrey.BorderLeft = BorderStyle.Thin;
+				centerGrey.BorderRight = BorderStyle.Thin;
+				centerGrey.BorderTop = BorderStyle.Thin;
+				centerGrey.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+				centerGrey.FillPattern = FillPattern.SolidForeground;
+				IFont font3 = workbook.CreateFont();
+				font3.FontHeightInPoints = 10.0;
+				centerGrey.SetFont(font3);
+				mainWindow.Dispatcher.Invoke(delegate
+				{
+					PageCover pageCover = mainWindow.pagelist.PageContentList[mainWindow.pagelist.lstImgList[0]] as PageCover;
+					if (VisualTreeHelper.GetParent(pageCover) == null)
+					{
+						mainWindow.btnView.Content = pageCover;
+					}
+					PDFCover pDFCover = new PDFCover();
+					IEnumerator<WPFDesigner.DesignerComponent> enumerator = pageCover.designer.GetEnumerator();
+					while (enumerator.MoveNext())
+					{
+						WPFDesigner.DesignerComponent current = enumerator.Current;
+						object content = current.Content;
+						Type type = content.GetType();
+						if (type == typeof(Image))
+						{
+							ImageObj imageObj = new ImageObj();
+							Image image = content as Image;
+							imageObj.X = (double)image.GetValue(Canvas.LeftProperty);
+							imageObj.Y = (double)image.GetValue(Canvas.TopProperty);
+							imageObj.Height = image.ActualHeight;
+							imageObj.Width = image.ActualWidth;
+							imageObj.Image = Common.ImageSourceToImage(image.Source) as Bitmap;
+							pDFCover.ObjCollect.Add(imageObj);
+						}
+						if (type == typeof(global::System.Windows.Controls.TextBox))
+						{
+							ImageObj imageObj2 = new ImageObj();
+							global::System.Windows.Controls.TextBox textBox = content as global::System.Windows.Controls.TextBox;
+							imageObj2.X = (double)textBox.GetValue(Canvas.LeftProperty);
+							imageObj2.Y = (double)textBox.GetValue(Canvas.TopProperty);
+							imageObj2.Height = textBox.ActualHeight;
+							imageObj2.Width = textBox.ActualWidth;
+							imageObj2.Image = Common.ImageSourceToImage(Common.ConvertToBitmapSource(textBox)) as Bitmap;
+							pDFCover.ObjCollect.Add(imageObj2);
+						}
+					}
+					sheet = workbook.CreateSheet();
+					workbook.SetSheetName(0, strCover);
+					foreach (object item in pDFCover.ObjCollect)
+					{
+						if (item.GetType() == typeof(ImageObj))
+						{
+							ImageObj imageObj3 = item as ImageObj;
+							InsertImage(imageObj3.Image, (int)imageObj3.Width, (int)imageObj3.Height, (int)imageObj3.X, (int)imageObj3.Y);
+						}
+						if (item.GetType() == typeof(TextBoxObj))
+						{
+							TextBoxObj textBoxObj = item as TextBoxObj;
+							InsertText(textBoxObj, (int)textBoxObj.Width, (int)textBoxObj.Height, (int)textBoxObj.X, (int)textBoxObj.Y);
+						}
+					}
+					if (progressDelegate != null)
+					{
+						progressDelegate(1, mainWindow.pagelist.lstImgList.Count);
+					}
+				});
+				int pageNum = 1;
+				for (int i = 1; i < mainWindow.pagelist.lstImgList.Count; i++)
+				{
+					RowCount = 0;
+					mainWindow.Dispatcher.Invoke(delegate
+					{
+						PageRpt2 pageRpt = null;
+						string path = mainWindow.pagelist.lstImgList[i].Path;
+						irbox = new IRPictureBoxLibrary();
+						irbox.Width = 600;
+						irbox.Height = 600;
+						irbox.PenLineWidth = 2;
+						irbox.OpenImage(path);
+						irbox.ShowIrObjType = IRObjShowType.RealIR;
+						irbox.ImageShowType = 0;
+						if (mainWindow.pagelist.PageContentList.ContainsKey(mainWindow.pagelist.lstImgList[i]))
+						{
+							pageRpt = (mainWindow.pagelist.PageContentList[mainWindow.pagelist.lstImgList[i]] as PageRpt2);
+						}
+						else
+						{
+							pageRpt = new PageRpt2(mainWindow.pagelist.lstImgList[i].Path);
+						}
+						IRHeaderDistancePatch = irbox.IRImageLibrary.IrParaSetupAll();
+						IRHeader = irbox.IRImageLibrary.IRHeader;
+						FilePara = irbox.IRImageLibrary.FilePara;
+						sheet = workbook.CreateSheet();
+						for (int j = 0; j < arrColWidth.Length; j++)
+						{
+							sheet.SetColumnWidth(j, (int)((arrColWidth[j] + 0.63) * 256.0));
+						}
+						ISheet iSheet = sheet;
+						int rowCount = RowCount;
+						RowCount = rowCount + 1;
+						IRow iRow = iSheet.CreateRow(rowCount);
+						float rowHeight = RowHeight;
+						iRow.HeightInPoints = rowHeight;
+						ISheet iSheet2 = sheet;
+						int rowCount2 = RowCount;
+						RowCount = rowCount2 + 1;
+						IRow iRow2 = iSheet2.CreateRow(rowCount2);
+						float rowHeight2 = RowHeight;
+						iRow2.HeightInPoints = rowHeight2;
+						bool showIR = false;
+						bool showVis = false;
+						bool showFuse = false;
+						if (pageRpt.chk_IR.IsChecked ?? false)
+						{
+							showIR = true;
+						}
+						if (pageRpt.chk_VL.IsChecked ?? false)
+						{
+							showVis = true;
+						}
+						if (pageRpt.chk_Fuse.IsChecked ?? false)
+						{
+							showFuse = true;
+						}
+						InsertImage(showIR, showVis, showFuse);
+						if (pageRpt.chk_INF.IsChecked ?? false)
+						{
+							InsertTableInfo(path);
+						}
+						if (pageRpt.chk_Comment.IsChecked ?? false)
+						{
+							string text = "";
+							IEnumerator<WPFDesigner.DesignerComponent> enumerator = pageRpt.designer.GetEnumerator();
+							while (enumerator.MoveNext())
+							{
+								WPFDesigner.DesignerComponent current = enumerator.Current;
+								object content = current.Content;
+								if ((content as FrameworkElement).Name == "PART_COMMENT")
+								{
+									CommentControl commentControl = content as CommentControl;
+									text += commentControl.txtComment.Text.Trim();
+									InsertComment(text);
+								}
+							}
+						}
+						if (pageRpt.chk_Data.IsChecked ?? false)
+						{
+							InsertTableObject();
+						}
+						if (progressDelegate != null)
+						{
+							progressDelegate(pageNum, mainWindow.pagelist.lstImgList.Count);
+						}
+						irbox.CloseImage();
+					});
+					Thread.Sleep(10);
+					int previousPage = pageNum;
+					pageNum = previousPage + 1;
+				}
+				workbook.Write(fileStream);
+				if (progressDelegate != null)
+				{
+					progressDelegate(mainWindow.pagelist.lstImgList.Count, mainWindow.pagelist.lstImgList.Count);
+				}
+				fileStream.Close();
+			}
+			catch (Exception ex)
+			{
+				if (progressDelegate != null)
+				{
+					progressDelegate(mainWindow.pagelist.lstImgList.Count, mainWindow.pagelist.lstImgList.Count);
+				}
+				MessageBox.Show(ex.Message);
+			}
+		}
+
+		public void InsertImage(bool showIR, bool showVis, bool showFuse)
+		{
+			switch (Common.TempUnit)
+			{
+			case "°C":
+				irbox.IrTempType = TempType.TempC;
+				break;
+			case "K":
+				irbox.IrTempType = TempType.TempK;
+				break;
+			case "°F":
+				irbox.IrTempType = TempType.TempF;
+				break;
+			}
+			irbox.ShowTemp = Common.ShowTemp;
+			irbox.ShowDefaulGlobal = true;
+			irbox.ShowRectMaxTemp = Common.ShowMaxTemp;
+			irbox.ShowRectMinTemp = Common.ShowMinTemp;
+			int anchorOffset = 14300;
+			irbox.ImageShowType = 0;
+			irbox.ShowIrObjType = IRObjShowType.RealIR;
+			Bitmap irBitmap = Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height);
+			Bitmap visBitmap = null;
+			if (irbox.VisibleImage != null)
+			{
+				visBitmap = (Bitmap)irbox.VisibleImage.Clone();
+				irbox.ImageShowType = 1;
+				irbox.ShowIrObjType = IRObjShowType.RealNocolor;
+				visBitmap = Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height);
+			}
+			irbox.ImageShowType = 2;
+			irbox.ShowIrObjType = IRObjShowType.RealNocolor;
+			irbox.IrTransparency = 125;
+			irbox.BackColor = global::System.Drawing.Color.White;
+			Bitmap fuseBitmap = Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height);
+			IRow iRow = null;
+			int imageCount = 0;
+			imageCount += ((!showIR) ? 0 : 1);
+			imageCount += ((!showVis) ? 0 : 1);
+			imageCount += ((!showFuse) ? 0 : 1);
+			if (imageCount > 0)
+			{
+				iRow = sheet.CreateRow(RowCount);
+				iRow.HeightInPoints = 200f;
+				CellRangeAddress region = new CellRangeAddress(RowCount, RowCount, 0, 5);
+				sheet.AddMergedRegion(region);
+				CellRangeAddress region2 = new CellRangeAddress(RowCount, RowCount, 6, 11);
+				sheet.AddMergedRegion(region2);
+				if (imageCount == 3)
+				{
+					CellRangeAddress region3 = new CellRangeAddress(RowCount, RowCount, 12, 17);
+					sheet.AddMergedRegion(region3);
+				}
+			}
+			int column = 0;
+			if (showIR)
+			{
+				byte[] data = ImageToByte(irBitmap);
+				int irPictureIndex = workbook.AddPicture(data, PictureType.JPEG);
+				IDrawing iDrawing = sheet.CreateDrawingPatriarch();
+				IClientAnchor iClientAnchor = iDrawing.CreateAnchor(9 * anchorOffset, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
+				iClientAnchor.AnchorType = AnchorType.MoveDontResize;
+				IPicture iPicture = iDrawing.CreatePicture(iClientAnchor, irPictureIndex);
+				double irScale = (double)irBitmap.Width * 1.0 / irBitmap.Height / 1.3965087281795512;
+				iPicture.Resize(irScale, 1.0);
+				column += 6;
+			}
+			if (showVis)
+			{
+				byte[] visData = null;
+				if (irbox.VisibleImage != null)
+				{
+					visData = ImageToByte(visBitmap);
+				}
+				int visPictureIndex = 0;
+				if (visData != null)
+				{
+					visPictureIndex = workbook.AddPicture(visData, PictureType.JPEG);
+					IDrawing iDrawing2 = sheet.CreateDrawingPatriarch();
+					IClientAnchor iClientAnchor2 = iDrawing2.CreateAnchor(0, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
+					iClientAnchor2.AnchorType = AnchorType.MoveAndResize;
+					IPicture iPicture2 = iDrawing2.CreatePicture(iClientAnchor2, visPictureIndex);
+					double visScale = (double)visBitmap.Width * 1.0 / visBitmap.Height / 1.4638403990024937;
+					iPicture2.Resize(visScale, 1.0);
+				}
+				column += 6;
+			}
+			if (showFuse)
+			{
+				byte[] fuseData = null;
+				fuseData = ImageToByte(fuseBitmap);
+				int fusePictureIndex = 0;
+				if (fuseData != null)
+				{
+					fusePictureIndex = workbook.AddPicture(fuseData, PictureType.JPEG);
+					IDrawing iDrawing3 = sheet.CreateDrawingPatriarch();
+					IClientAnchor iClientAnchor3 = iDrawing3.CreateAnchor(0, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
+					iClientAnchor3.AnchorType = AnchorType.MoveAndResize;
+					IPicture iPicture3 = iDrawing3.CreatePicture(iClientAnchor3, fusePictureIndex);
+					double fuseScale = (double)fuseBitmap.Width * 1.0 / fuseBitmap.Height / 1.4638403990024937;
+					iPicture3.Resize(fuseScale, 1.0);
+				}
+			}
+			if (imageCount > 0)
+			{
+				RowCount++;
+				IRow iRow2 = sheet.CreateRow(RowCount++);
+				iRow2.HeightInPoints = RowHeight;
+			}
+		}
+
+		private void InsertImage(Bitmap bitmap, int w, int h, int x, int y)
+		{
+			int columnCount = 11;
+			int rowCountPerPage = 55;
+			double pageWidth = 595.0;
+			double pageHeight = 842.0;
+			int anchorOffset = 14300;
+			int col = (int)((double)x * (double)columnCount / pageWidth);
+			int row = (int)((double)y * (double)rowCountPerPage / pageHeight);
+			int dx = (int)(((double)x * (double)columnCount / pageWidth - (double)col) * 1.9 * 28.35);
+			int dy = (int)(((double)y * (double)rowCountPerPage / pageHeight - (double)row) * 0.48 * 28.35);
+			int colSpan = (int)Math.Ceiling((double)w * (double)columnCount / pageWidth);
+			int rowSpan = (int)Math.Ceiling((double)h * (double)rowCountPerPage / pageHeight);
+			byte[] data = ImageToByte(bitmap);
+			int pictureIndex = workbook.AddPicture(data, PictureType.PNG);
+			IDrawing iDrawing = sheet.CreateDrawingPatriarch();
+			IClientAnchor iClientAnchor = iDrawing.CreateAnchor(dx * anchorOffset, dy * anchorOffset, dx * anchorOffset, dy * anchorOffset, col, row, col + colSpan, row + rowSpan);
+			iClientAnchor.AnchorType = AnchorType.MoveAndResize;
+			IPicture iPicture = iDrawing.CreatePicture(iClientAnchor, pictureIndex);
+			iPicture.Resize(1.0);
+		}
+
+		private void InsertText(TextBoxObj TextObj, int w, int h, int x, int y)
+		{
+			int columnCount = 11;
+			int rowCountPerPage = 55;
+			double pageWidth = 595.0;
+			double pageHeight = 842.0;
+			int anchorOffset = 14300;
+			int col = (int)((double)x * (double)columnCount / pageWidth);
+			int row = (int)((double)y * (double)rowCountPerPage / pageHeight);
+			int dx = (int)(((double)x * (double)columnCount / pageWidth - (double)col) * 1.9 * 28.35);
+			int dy = (int)(((double)y * (double)rowCountPerPage / pageHeight - (double)row) * 0.48 * 28.35);
+			int colSpan = (int)Math.Ceiling((double)w * (double)columnCount / pageWidth);
+			int rowSpan = (int)Math.Ceiling((double)h * (double)rowCountPerPage / pageHeight);
+			IDrawing iDrawing = sheet.CreateDrawingPatriarch();
+			IClientAnchor iClientAnchor = iDrawing.CreateAnchor(dx * anchorOffset, dy * anchorOffset, dx * anchorOffset, dy * anchorOffset, col, row, col + colSpan, row + rowSpan);
+			XSSFTextBox xSSFTextBox = (iDrawing as XSSFDrawing).CreateTextbox(iClientAnchor);
+			XSSFRichTextString xSSFRichTextString = new XSSFRichTextString(TextObj.Text);
+			global::System.Drawing.Color white = global::System.Drawing.Color.White;
+			xSSFTextBox.SetFillColor(white.R, white.G, white.B);
+			IFont iFont = workbook.CreateFont();
+			iFont.FontHeightInPoints = (double)TextObj.FontSize;
+			iFont.FontName = TextObj.FontName;
+			if (TextObj.IsBold)
+			{
+				iFont.IsBold = true;
+			}
+			if (TextObj.IsItalic)
+			{
+				iFont.IsItalic = true;
+			}
+			if (TextObj.IsUnderLine)
+			{
+				iFont.Underline = FontUnderlineType.Single;
+			}
+			xSSFRichTextString.ApplyFont(iFont);
+			((XSSFSimpleShape)xSSFTextBox).SetText(xSSFRichTextString);
+			switch (TextObj.HorizontalAlignment)
+			{
+			case 0:
+				((XSSFSimpleShape)xSSFTextBox).TextParagraphs[0].TextAlign = TextAlign.LEFT;
+				break;
+			case 1:
+				((XSSFSimpleShape)xSSFTextBox).TextParagraphs[0].TextAlign = TextAlign.CENTER;
+				break;
+			case 2:
+				((XSSFSimpleShape)xSSFTextBox).TextParagraphs[0].TextAlign = TextAlign.RIGHT;
+				break;
+			}
+		}
+
+		public void InsertComment(string comment)
+		{
+			IRow iRow = sheet.CreateRow(RowCount);
+			iRow.HeightInPoints = RowHeight;
+			iRow.CreateCell(0).SetCellValue(strComment);
+			iRow.GetCell(0).CellStyle = centerGrey;
+			iRow.CreateCell(1).SetCellValue(comment);
+			iRow.GetCell(1).CellStyle = leftStyle;
+			RowCount++;
+			IRow iRow2 = sheet.CreateRow(RowCount++);
+			iRow2.HeightInPoints = RowHeight;
+		}
+
+		public void InsertTableInfo(string path)
+		{
+			IRow iRow = sheet.CreateRow(RowCount);
+			iRow.HeightInPoints = RowHeight;
+			for (int i = 0; i < 8; i++)
+			{
+				iRow.CreateCell(i);
+				iRow.Cells[i].CellStyle = centerStyle;
+			}
+			iRow.CreateCell(0).SetCellValue(strFileName);
+			iRow.GetCell(0).CellStyle = centerGrey;
+			string text = path.Split('\\')[path.Split('\\').Length - 1];
+			iRow.CreateCell(2).SetCellValue(text);
+			iRow.GetCell(2).CellStyle = centerStyle;
+			iRow.CreateCell(4).SetCellValue(strEmis);
+			iRow.GetCell(4).CellStyle = centerGrey;
+			iRow.CreateCell(6).SetCellValue($"{(float)IRHeader.Emiss / 100f}");
+			iRow.GetCell(6).CellStyle = centerStyle;
+			CellRangeAddress region = new CellRangeAddress(RowCount, RowCount, 0, 1);
+			CellRangeAddress region2 = new CellRangeAddress(RowCount, RowCount, 2, 3);
+			CellRangeAddress region3 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+			CellRangeAddress region4 = new CellRangeAddress(RowCount, RowCount, 6, 7);
+			sheet.AddMergedRegion(region);
+			sheet.AddMergedRegion(region2);
+			sheet.AddMergedRegion(region3);
+			sheet.AddMergedRegion(region4);
+			RowCount++;
+			iRow = sheet.CreateRow(RowCount);
+			iRow.HeightInPoints = RowHeight;
+			for (int j = 0; j < 8; j++)
+			{
+				iRow.CreateCell(j);
+				iRow.Cells[j].CellStyle = centerStyle;
+			}
+			iRow.CreateCell(0).SetCellValue(strSaveDate);
+			iRow.GetCell(0).CellStyle = centerGrey;
+			string time = Common.GetTime(FilePara.Save_Time);
+			try
+			{
+				iRow.CreateCell(2).SetCellValue($"{time.Split(' ')[0]}");
+			}
+			catch
+			{
+				iRow.CreateCell(2).SetCellValue($"{"---"}");
+			}
+			iRow.GetCell(2).CellStyle = centerStyle;
+			iRow.CreateCell(4).SetCellValue(strAmbient);
+			iRow.GetCell(4).CellStyle = centerGrey;
+			if (IRHeader.Env == 0)
+			{
+				iRow.CreateCell(6).SetCellValue("-");
+			}
+			else
+			{
+				iRow.CreateCell(6).SetCellValue($"{Common.GetTemp(IRHeader.Env).ToString("0.0")}{Common.TempUnit}");
+			}
+			iRow.GetCell(6).CellStyle = centerStyle;
+			CellRangeAddress region5 = new CellRangeAddress(RowCount, RowCount, 0, 1);
+			CellRangeAddress region6 = new CellRangeAddress(RowCount, RowCount, 2, 3);
+			CellRangeAddress region7 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+			CellRangeAddress region8 = new CellRangeAddress(RowCount, RowCount, 6, 7);
+			sheet.AddMergedRegion(region5);
+			sheet.AddMergedRegion(region6);
+			sheet.AddMergedRegion(region7);
+			sheet.AddMergedRegion(region8);
+			RowCount++;
+			iRow = sheet.CreateRow(RowCount);
+			iRow.HeightInPoints = RowHeight;
+			for (int k = 0; k < 8; k++)
+			{
+				iRow.CreateCell(k);
+				iRow.Cells[k].CellStyle = centerStyle;
+			}
+			iRow.CreateCell(0).SetCellValue(strSaveHour);
+			iRow.GetCell(0).CellStyle = centerGrey;
+			try
+			{
+				iRow.CreateCell(2).SetCellValue($"{time.Split(' ')[1]}");
+			}
+			catch
+			{
+				iRow.CreateCell(2).SetCellValue($"{"---"}");
+			}
+			iRow.GetCell(2).CellStyle = centerStyle;
+			iRow.CreateCell(4).SetCellValue(strRefTemp);
+			iRow.GetCell(4).CellStyle = centerGrey;
+			iRow.CreateCell(6).SetCellValue($"{Common.GetTemp(IRHeader.Ref_Temp).ToString("0.0")}{Common.TempUnit}");
+			iRow.GetCell(6).CellStyle = centerStyle;
+			CellRangeAddress region9 = new CellRangeAddress(RowCount, RowCount, 0, 1);
+			CellRangeAddress region10 = new CellRangeAddress(RowCount, RowCount, 2, 3);
+			CellRangeAddress region11 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+			CellRangeAddress region12 = new CellRangeAddress(RowCount, RowCount, 6, 7);
+			sheet.AddMergedRegion(region9);
+			sheet.AddMergedRegion(region10);
+			sheet.AddMergedRegion(region11);
+			sheet.AddMergedRegion(region12);
+			RowCount++;
+			iRow = sheet.CreateRow(RowCount);
+			iRow.HeightInPoints = RowHeight;
+			for (int l = 0; l < 8; l++)
+			{
+				iRow.CreateCell(l);
+				iRow.Cells[l].CellStyle = centerStyle;
+			}
+			iRow.CreateCell(0).SetCellValue(strMaxTemp);
+			iRow.GetCell(0).CellStyle = centerGrey;
+			iRow.CreateCell(2).SetCellValue($"{Common.GetTemp(irbox.IRImageLibrary.RectMaxTemp).ToString("0.0")}{Common.TempUnit}");
+			iRow.GetCell(2).CellStyle = centerStyle;
+			iRow.CreateCell(4).SetCellValue(strHum);
+			iRow.GetCell(4).CellStyle = centerGrey;
+			if (IRHeader.Humid == 0)
+			{
+				iRow.CreateCell(6).SetCellValue("-");
+			}
+			else
+			{
+				iRow.CreateCell(6).SetCellValue($"{IRHeader.Humid}%");
+			}
+			iRow.GetCell(6).CellStyle = centerStyle;
+			CellRangeAddress region13 = new CellRangeAddress(RowCount, RowCount, 0, 1);
+			CellRangeAddress region14 = new CellRangeAddress(RowCount, RowCount, 2, 3);
+			CellRangeAddress region15 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+			CellRangeAddress region16 = new CellRangeAddress(RowCount, RowCount, 6, 7);
+			sheet.AddMergedRegion(region13);
+			sheet.AddMergedRegion(region14);
+			sheet.AddMergedRegion(region15);
+			sheet.AddMergedRegion(region16);
+			RowCount++;
+			iRow = sheet.CreateRow(RowCount);
+			iRow.HeightInPoints = RowHeight;
+			for (int m = 0; m < 8; m++)
+			{
+				iRow.CreateCell(m);
+				iRow.Cells[m].CellStyle = centerStyle;
+			}
+			iRow.CreateCell(0).SetCellValue(strMinTemp);
+			iRow.GetCell(0).CellStyle = centerGrey;
+			iRow.CreateCell(2).SetCellValue($"{Common.GetTemp(irbox.IRImageLibrary.RectMinTemp).ToString("0.0")}{Common.TempUnit}");
+			iRow.GetCell(2).CellStyle = centerStyle;
+			iRow.CreateCell(4).SetCellValue(strDistance);
+			iRow.GetCell(4).CellStyle = centerGrey;
+			iRow.CreateCell(6).SetCellValue($"{Common.GetLength(IRHeaderDistancePatch.Dist).ToString("0.0")}{Common.LengthUnit}");
+			iRow.GetCell(6).CellStyle = centerStyle;
+			CellRangeAddress region17 = new CellRangeAddress(RowCount, RowCount, 0, 1);
+			CellRangeAddress region18 = new CellRangeAddress(RowCount, RowCount, 2, 3);
+			CellRangeAddress region19 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+			CellRangeAddress region20 = new CellRangeAddress(RowCount, RowCount, 6, 7);
+			sheet.AddMergedRegion(region17);
+			sheet.AddMergedRegion(region18);
+			sheet.AddMergedRegion(region19);
+			sheet.AddMergedRegion(region20);
+			RowCount++;
+			IRow iRow2 = sheet.CreateRow(RowCount++);
+			iRow2.HeightInPoints = RowHeight;
+		}
+
+		public void InsertTableObject()
+		{
+			List<IRPointObj> listPoint = irbox.ListPoint;
+			List<IRLineObj> listLine = irbox.ListLine;
+			List<IRRectObj> listRect = irbox.ListRect;
+			List<IRPointToPointObj> listPointToPoint = irbox.ListPointToPoint;
+			listPoint.Sort((IRPointObj a, IRPointObj b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+			listLine.Sort((IRLineObj a, IRLineObj b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+			listRect.Sort((IRRectObj a, IRRectObj b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+			listPointToPoint.Sort((IRPointToPointObj a, IRPointToPointObj b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+			if (listPoint.Count == 0 && listLine.Count == 0 && listRect.Count == 0 && listPointToPoint.Count == 0)
+			{
+				return;
+			}
+			IRow iRow = sheet.CreateRow(RowCount);
+			iRow.HeightInPoints = RowHeight;
+			for (int i = 0; i < arrColWidth.Length; i++)
+			{
+				iRow.CreateCell(i);
+				iRow.Cells[i].CellStyle = centerStyle;
+			}
+			iRow.Cells[0].SetCellValue(strNo);
+			iRow.GetCell(0).CellStyle = centerGrey;
+			iRow.Cells[1].SetCellValue(strMaxTemp);
+			iRow.GetCell(1).CellStyle = centerGrey;
+			iRow.Cells[3].SetCellValue(strMinTemp);
+			iRow.GetCell(3).CellStyle = centerGrey;
+			iRow.Cells[4].SetCellValue(strAvgTemp);
+			iRow.GetCell(4).CellStyle = centerGrey;
+			iRow.Cells[6].SetCellValue(strEmis);
+			iRow.GetCell(6).CellStyle = centerGrey;
+			iRow.Cells[7].SetCellValue(strRefTemp);
+			iRow.GetCell(7).CellStyle = centerGrey;
+			iRow.Cells[9].SetCellValue(strHum);
+			iRow.GetCell(9).CellStyle = centerGrey;
+			iRow.Cells[10].SetCellValue(strDistance);
+			iRow.GetCell(10).CellStyle = centerGrey;
+			CellRangeAddress region = new CellRangeAddress(RowCount, RowCount, 1, 2);
+			sheet.AddMergedRegion(region);
+			CellRangeAddress region2 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+			sheet.AddMergedRegion(region2);
+			CellRangeAddress region3 = new CellRangeAddress(RowCount, RowCount, 7, 8);
+			sheet.AddMergedRegion(region3);
+			RowCount++;
+			foreach (IRPointObj item in listPoint)
+			{
+				IRow iRow2 = sheet.CreateRow(RowCount);
+				iRow2.HeightInPoints = RowHeight;
+				CellRangeAddress region4 = new CellRangeAddress(RowCount, RowCount, 1, 2);
+				sheet.AddMergedRegion(region4);
+				CellRangeAddress region5 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+				sheet.AddMergedRegion(region5);
+				CellRangeAddress region6 = new CellRangeAddress(RowCount, RowCount, 7, 8);
+				sheet.AddMergedRegion(region6);
+				for (int j = 0; j < arrColWidth.Length; j++)
+				{
+					iRow2.CreateCell(j);
+				}
+				iRow2.Cells[0].SetCellValue($"{"P"} {item.Index}");
+				iRow2.Cells[1].SetCellValue($"{Common.GetTemp(item.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow2.Cells[3].SetCellValue($"{Common.GetTemp(item.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow2.Cells[4].SetCellValue($"{Common.GetTemp(item.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow2.Cells[6].SetCellValue(item.Tempobj.Eess.ToString("0.0#"));
+				iRow2.Cells[7].SetCellValue($"{Common.GetTemp(item.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
+				if (item.Tempobj.Humid == 0f)
+				{
+					iRow2.Cells[9].SetCellValue("-");
+				}
+				else
+				{
+					iRow2.Cells[9].SetCellValue($"{item.Tempobj.Humid.ToString("F0")}%");
+				}
+				iRow2.Cells[10].SetCellValue($"{Common.GetLength(item.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
+				for (int k = 0; k < arrColWidth.Length; k++)
+				{
+					iRow2.GetCell(k).CellStyle = centerStyle;
+				}
+				RowCount++;
+			}
+			foreach (IRLineObj item2 in listLine)
+			{
+				IRow iRow3 = sheet.CreateRow(RowCount);
+				iRow3.HeightInPoints = RowHeight;
+				CellRangeAddress region7 = new CellRangeAddress(RowCount, RowCount, 1, 2);
+				sheet.AddMergedRegion(region7);
+				CellRangeAddress region8 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+				sheet.AddMergedRegion(region8);
+				CellRangeAddress region9 = new CellRangeAddress(RowCount, RowCount, 7, 8);
+				sheet.AddMergedRegion(region9);
+				for (int l = 0; l < arrColWidth.Length; l++)
+				{
+					iRow3.CreateCell(l);
+				}
+				iRow3.Cells[0].SetCellValue($"{"L"} {item2.Index}");
+				iRow3.Cells[1].SetCellValue($"{Common.GetTemp(item2.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow3.Cells[3].SetCellValue($"{Common.GetTemp(item2.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow3.Cells[4].SetCellValue($"{Common.GetTemp(item2.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow3.Cells[6].SetCellValue(item2.Tempobj.Eess.ToString("0.0#"));
+				iRow3.Cells[7].SetCellValue($"{Common.GetTemp(item2.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
+				if (item2.Tempobj.Humid == 0f)
+				{
+					iRow3.Cells[9].SetCellValue("-");
+				}
+				else
+				{
+					iRow3.Cells[9].SetCellValue($"{item2.Tempobj.Humid.ToString("F0")}%");
+				}
+				iRow3.Cells[10].SetCellValue($"{Common.GetLength(item2.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
+				for (int m = 0; m < arrColWidth.Length; m++)
+				{
+					iRow3.GetCell(m).CellStyle = centerStyle;
+				}
+				RowCount++;
+			}
+			foreach (IRPointToPointObj item3 in listPointToPoint)
+			{
+				IRow iRow4 = sheet.CreateRow(RowCount);
+				iRow4.HeightInPoints = RowHeight;
+				CellRangeAddress region10 = new CellRangeAddress(RowCount, RowCount, 1, 2);
+				sheet.AddMergedRegion(region10);
+				CellRangeAddress region11 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+				sheet.AddMergedRegion(region11);
+				CellRangeAddress region12 = new CellRangeAddress(RowCount, RowCount, 7, 8);
+				sheet.AddMergedRegion(region12);
+				for (int n = 0; n < arrColWidth.Length; n++)
+				{
+					iRow4.CreateCell(n);
+				}
+				iRow4.Cells[0].SetCellValue($"{"D"} {item3.Index}");
+				iRow4.Cells[1].SetCellValue($"{Common.GetTemp(item3.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow4.Cells[3].SetCellValue($"{Common.GetTemp(item3.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow4.Cells[4].SetCellValue($"{Common.GetTemp(item3.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow4.Cells[6].SetCellValue(item3.Tempobj.Eess.ToString("0.0#"));
+				iRow4.Cells[7].SetCellValue($"{Common.GetTemp(item3.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
+				if (item3.Tempobj.Humid == 0f)
+				{
+					iRow4.Cells[9].SetCellValue("-");
+				}
+				else
+				{
+					iRow4.Cells[9].SetCellValue($"{item3.Tempobj.Humid.ToString("F0")}%");
+				}
+				iRow4.Cells[10].SetCellValue($"{Common.GetLength(item3.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
+				for (int styleCol = 0; styleCol < arrColWidth.Length; styleCol++)
+				{
+					iRow4.GetCell(styleCol).CellStyle = centerStyle;
+				}
+				RowCount++;
+			}
+			foreach (IRRectObj item4 in listRect)
+			{
+				IRow iRow5 = sheet.CreateRow(RowCount);
+				iRow5.HeightInPoints = RowHeight;
+				CellRangeAddress region13 = new CellRangeAddress(RowCount, RowCount, 1, 2);
+				sheet.AddMergedRegion(region13);
+				CellRangeAddress region14 = new CellRangeAddress(RowCount, RowCount, 4, 5);
+				sheet.AddMergedRegion(region14);
+				CellRangeAddress region15 = new CellRangeAddress(RowCount, RowCount, 7, 8);
+				sheet.AddMergedRegion(region15);
+				for (int createCol = 0; createCol < arrColWidth.Length; createCol++)
+				{
+					iRow5.CreateCell(createCol);
+				}
+				iRow5.Cells[0].SetCellValue($"{"R"} {item4.Index}");
+				iRow5.Cells[1].SetCellValue($"{Common.GetTemp(item4.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow5.Cells[3].SetCellValue($"{Common.GetTemp(item4.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow5.Cells[4].SetCellValue($"{Common.GetTemp(item4.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
+				iRow5.Cells[6].SetCellValue(item4.Tempobj.Eess.ToString("0.0#"));
+				iRow5.Cells[7].SetCellValue($"{Common.GetTemp(item4.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
+				if (item4.Tempobj.Humid == 0f)
+				{
+					iRow5.Cells[9].SetCellValue("-");
+				}
+				else
+				{
+					iRow5.Cells[9].SetCellValue($"{item4.Tempobj.Humid.ToString("F0")}%");
+				}
+				iRow5.Cells[10].SetCellValue($"{Common.GetLength(item4.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
+				for (int styleCol = 0; styleCol < arrColWidth.Length; styleCol++)
+				{
+					iRow5.GetCell(styleCol).CellStyle = centerStyle;
+				}
+				RowCount++;
+			}
+			IRow iRow6 = sheet.CreateRow(RowCount++);
+			iRow6.HeightInPoints = RowHeight;
+		}
+
+		private byte[] ImageToByte(Bitmap bitmap)
+		{
+			Bitmap source = bitmap;
+			int height = 0;
+			int width = 0;
+			height = source.Height;
+			width = source.Width;
+			Bitmap image = new Bitmap(source, width, height);
+			MemoryStream memoryStream = new MemoryStream();
+			image.Save(memoryStream, global::System.Drawing.Imaging.ImageFormat.Png);
+			return memoryStream.GetBuffer();
+		}
+	}
+}

@@ -1,0 +1,316 @@
+using System;
+using System.Windows.Controls;
+using System.IO;
+using IRMeterLibrary;
+using System.Collections;
+using System.Collections.Generic;
+using IRImageView;
+using System.Drawing.Drawing2D;
+using System.Drawing;
+using WPFDesigner;
+using NPOI.XWPF.UserModel;
+using NPOI.Util;
+using NPOI.OpenXmlFormats.Dml.WordProcessing;
+using NPOI.OpenXmlFormats.Dml;
+using NPOI.OpenXmlFormats.Dml.Diagram;
+using NPOI.OpenXmlFormats.Dml.Picture;
+using NPOI.OpenXmlFormats.Dml.Main;
+using NPOI.OpenXmlFormats;
+using NPOI.OpenXmlFormats.Wordprocessing;
+using NPOI.OpenXmlFormats.Vml;
+using NPOI.OpenXmlFormats.Dml.Spreadsheet;
+using System.Data;
+using System.Windows.Media;
+using WinImage = System.Drawing.Image;
+
+namespace TelmeRa
+{
+    public class WordsWriter
+    {
+        #region Definition section
+        public static string strFileName = "";
+        public static string strSaveDate = "";
+        public static string strSaveHour = "";
+        public static string strMaxTemp = "";
+        public static string strMinTemp = "";
+        public static string strEmis = "";
+        public static string strAmbient = "";
+        public static string strRefTemp = "";
+        public static string strHum = "";
+        public static string strDistance = "";
+        public static string strNo = "";
+        public static string strAvgTemp = "";
+        public static string strComment = "";
+        public static string strCover = "";
+
+        public IRPictureBoxLibrary irbox;
+        public string Path;
+        IR160struct._IR_Para_Setup IRHeaderDistancePatch;
+        IR160struct.IR_Header_t IRHeader;
+        IR160struct.File_Para_t FilePara;
+        XWPFDocument m_Docx;
+        int RowCount;
+        public ProgressDelegate progressDelegate = null;
+        /// <summary>
+        /// when progress is being computed,execute the delegate.
+        /// </summary>
+        /// <param name="currentPage">current page being processed.</param>
+        /// <param name="countPage">total page to be processed.</param>
+        public delegate void ProgressDelegate(int currentPage, int countPage);
+
+        float RowHeight = 14.25f;//行高
+        float[] arrColWidth = new[] { 8.0f, 7.125f, 7.125f, 14.25f, 7.125f, 7.125f, 10.0f, 7.125f, 7.125f, 10.0f, 10.0f };//列宽   //列宽
+        #endregion
+        #region Constructor
+        public WordsWriter()
+        {
+        }
+        #endregion
+
+        #region function
+        public void CreatWord(MainWindow mainWindow, string SavePath)
+        {
+            try
+            {
+                System.IO.FileStream fs = new System.IO.FileStream(SavePath, System.IO.FileMode.Create);
+                //创建新word
+                m_Docx = new XWPFDocument();
+                //创建新页面
+                CT_SectPr sectPr = new CT_SectPr();
+                sectPr.pgSz.w = 11906;//设置页面为A4 宽
+                sectPr.pgSz.h = 16838;//设置页面为A4 高
+                m_Docx.Document.body.sectPr = sectPr;
+                XWPFTable table = m_Docx.CreateTable(6, 5);
+                table.Width = 5000;
+                table.SetColumnWidth(0, 200);
+                table.SetColumnWidth(1, 300);
+                mainWindow.Dispatcher.Invoke(new Action(() =>
+                {
+
+                    #region 封面图
+                    PageCover _pageCover = mainWindow.pagelist.PageContentList[mainWindow.pagelist.lstImgList[0]] as PageCover;
+                    if (System.Windows.Media.VisualTreeHelper.GetParent(_pageCover) == null)
+                    {
+                        mainWindow.btnView.Content = _pageCover;
+                    }
+
+                    PDFCover _pdfCover = new PDFCover();
+                    IEnumerator<DesignerComponent> iEnumerator = _pageCover.designer.GetEnumerator();
+                    while (iEnumerator.MoveNext())
+                    {
+                        var element = iEnumerator.Current.Content;
+                        Type type = element.GetType();
+                        if (type == typeof(System.Windows.Controls.Image))
+                        {
+                            ImageObj _img = new ImageObj();
+                            System.Windows.Controls.Image _image = element as System.Windows.Controls.Image;
+                            _img.X = (double)_image.GetValue(System.Windows.Controls.Canvas.LeftProperty);
+                            _img.Y = (double)_image.GetValue(System.Windows.Controls.Canvas.TopProperty);
+                            _img.Height = _image.ActualHeight;
+                            _img.Width = _image.ActualWidth;
+                            _img.Image = (System.Drawing.Bitmap)Common.ImageSourceToImage(_image.Source);
+                            _pdfCover.ObjCollect.Add(_img);
+                        }
+                        if (type == typeof(System.Windows.Controls.TextBox))
+                        {
+                            ImageObj _img = new ImageObj();
+                            System.Windows.Controls.TextBox _textBox = element as System.Windows.Controls.TextBox;
+                            _img.X = (double)_textBox.GetValue(System.Windows.Controls.Canvas.LeftProperty);
+                            _img.Y = (double)_textBox.GetValue(System.Windows.Controls.Canvas.TopProperty);
+                            _img.Height = _textBox.ActualHeight;
+                            _img.Width = _textBox.ActualWidth;
+                            _img.Image = (System.Drawing.Bitmap)Common.ImageSourceToImage(Common.ConvertToBitmapSource(_textBox));
+                            _pdfCover.ObjCollect.Add(_img);
+                        }
+                    }
+                    foreach (var item in _pdfCover.ObjCollect)
+                    {
+                        if (item.GetType() == typeof(ImageObj))//图片object
+                        {
+                            ImageObj _img = item as ImageObj;
+                            this.InsertImage(_img.Image, (int)_img.Width, (int)_img.Height, (int)_img.X, (int)_img.Y);                           
+                        }
+                        if (item.GetType() == typeof(TextBoxObj))//文本控件object
+                        {
+                            TextBoxObj _textBox = item as TextBoxObj;
+                            this.InsertText(_textBox, (int)_textBox.Width, (int)_textBox.Height, (int)_textBox.X, (int)_textBox.Y);
+                        }                       
+                    }
+                    if (progressDelegate != null)
+                    {
+                        progressDelegate(1, mainWindow.pagelist.lstImgList.Count);
+                    }
+                    #endregion
+
+                }));
+                int pageNum = 1;
+                for (int i = 1; i < mainWindow.pagelist.lstImgList.Count; i++)
+                {
+                    RowCount = 0;//每一页的行数计数器
+                    mainWindow.Dispatcher.Invoke(new Action(() =>
+                    {
+                        PageRpt2 _pageRpt = null;
+                        //获得红外图的绝对路径
+                        string irAbsolutePath = mainWindow.pagelist.lstImgList[i].Path;
+                        this.irbox = new IRPictureBoxLibrary();
+                        this.irbox.Width = 600;
+                        this.irbox.Height = 600;
+                        this.irbox.PenLineWidth = 2;
+                        this.irbox.OpenImage(irAbsolutePath);
+                        this.irbox.ShowIrObjType = IRObjShowType.EditableObjs;
+                        this.irbox.ImageShowType = 0;
+
+                        if (mainWindow.pagelist.PageContentList.ContainsKey(mainWindow.pagelist.lstImgList[i]) == true)
+                        {
+                            _pageRpt = mainWindow.pagelist.PageContentList[mainWindow.pagelist.lstImgList[i]] as PageRpt2;
+                        }
+                        #region irPara
+                        this.IRHeaderDistancePatch = this.irbox.IRImageLibrary.IrParaSetupAll();
+                        this.IRHeader = this.irbox.IRImageLibrary.IRHeader;
+                        this.FilePara = this.irbox.IRImageLibrary.FilePara;
+                        #endregion
+
+                        XWPFTable tableImNameAndDate = m_Docx.CreateTable(6, 5);
+                        tableImNameAndDate.Width = 10000;//这个表格的总宽为10cm
+                        for (int ct = 0; ct < arrColWidth.Length; ct++)
+                        {
+                            tableImNameAndDate.SetColumnWidth(ct, (ulong)(arrColWidth[ct] * 50));//设置表格列宽
+                        }
+
+                        int iImageOrTable = 0;
+                        bool showIR = false;
+                        bool showVis = false;
+                        bool showFuse = false;
+                        if (_pageRpt.chk_IR.IsChecked == true)
+                        {
+                            iImageOrTable = 1;
+                            showIR = true;
+                        }
+                        if (_pageRpt.chk_VL.IsChecked == true)
+                        {
+                            iImageOrTable = 1;
+                            showVis = true;
+                        }
+                        if (_pageRpt.chk_Fuse.IsChecked == true)
+                        {
+                            iImageOrTable = 1;
+                            showFuse = true;
+                        }
+                        this.InsertImage(showIR, showVis, showFuse);
+                        if (_pageRpt.chk_INF.IsChecked == true)
+                        {
+                            iImageOrTable = 3;
+                            #region 图像参数
+                            this.InsertTableInfo(irAbsolutePath);
+                            #endregion
+                        }
+                        if (_pageRpt.chk_Comment.IsChecked == true)
+                        {
+                            iImageOrTable = 4;
+                            #region 备注
+                            string comment = "";
+                            var tmpComInEmpty = _pageRpt.designer.GetEnumerator();
+
+
+                            while (tmpComInEmpty.MoveNext())
+                            {
+                                var element = tmpComInEmpty.Current.Content;
+                                if ((element as System.Windows.FrameworkElement).Name == "PART_COMMENT")
+                                {
+                                    var _cc = element as CommentControl;
+                                    comment += _cc.txtComment.Text.Trim();
+                                    this.InsertComment(comment);
+                                }
+                            }
+                            #endregion
+                        }
+                        if (_pageRpt.chk_Data.IsChecked == true)
+                        {
+                            iImageOrTable = 5;
+                            this.InsertTableObject();
+                        }
+                        if (progressDelegate != null)
+                        {
+                            progressDelegate(pageNum, mainWindow.pagelist.lstImgList.Count);
+                        }
+                        this.irbox.CloseImage();
+                    }));
+                    System.Threading.Thread.Sleep(10);
+                    pageNum++;
+                }
+                m_Docx.Write(fs);
+                if (progressDelegate != null)
+                {
+                    progressDelegate(mainWindow.pagelist.lstImgList.Count, mainWindow.pagelist.lstImgList.Count);
+                }
+                fs.Close();
+
+            }
+            catch (Exception err)
+            {
+                if (progressDelegate != null)
+                {
+                    progressDelegate(mainWindow.pagelist.lstImgList.Count, mainWindow.pagelist.lstImgList.Count);
+                }
+                System.Windows.MessageBox.Show(err.Message);
+            }
+        }
+
+        //插入图片表格
+
+
+        public void InsertImage(bool showIR, bool showVis, bool showFuse)
+        {
+
+        }
+
+        private void InsertImage(System.Drawing.Bitmap bitmap, int w, int h, int x, int y)
+        {
+        }
+        /// <summary>
+        /// 文本框的信息写入到docx
+        /// </summary>
+        /// <param name="TextObj">写入的文本对象</param>
+        private void InsertText(TextBoxObj TextObj, int w, int h, int x, int y)
+        {
+        }
+
+        /// <summary>
+        /// 备注
+        /// </summary>
+        /// <param name="comment">comment</param>
+        public void InsertComment(string comment)
+        {
+        }
+
+        public void InsertTableInfo(string path)
+        {
+        }
+
+        public void InsertTableObject()
+        {
+        }
+
+        /// <summary>
+        /// 将图片转换成Byte类型
+        /// </summary>
+        /// <returns></returns>
+        private byte[] ImageToByte(Bitmap bitmap)
+        {
+            byte[] picbyte;
+            WinImage image = bitmap;
+            double num2 = ((double)image.Width) / ((double)image.Height);
+            int width = 0;
+            int height = 0;
+            height = image.Height;
+            width = image.Width;
+
+            Bitmap btp = new Bitmap(image, width, height);
+            MemoryStream ms = new MemoryStream();
+            btp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            picbyte = ms.GetBuffer();
+            return picbyte;
+        }
+        #endregion
+    }
+}
