@@ -120,8 +120,12 @@ namespace IRMeterLibrary
         /// <param name="bytes">字节数据</param>
         public void WriteFile(int index, byte[] bytes)
         {
-            files.Write(bytes, index, bytes.Length);
-            files.Flush();
+            using (FileStream writer = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
+            {
+                writer.Seek(index, SeekOrigin.Begin);
+                writer.Write(bytes, 0, bytes.Length);
+            }
+            length = files.Length;
         }
 
         public long FileLength

@@ -1840,12 +1840,12 @@ namespace IRMeterLibrary
 
         public int PointToAD(int x, int y)
         {
-            if (x > headdata.IR_Width)
-                x = headdata.IR_Width;
+            if (x >= headdata.IR_Width)
+                x = headdata.IR_Width - 1;
             else if (x < 0)
                 x = 0;
-            if (y > headdata.IR_Height)
-                y = headdata.IR_Height;
+            if (y >= headdata.IR_Height)
+                y = headdata.IR_Height - 1;
             else if (y < 0)
                 y = 0;
             return ADbytesToAD(x, y);

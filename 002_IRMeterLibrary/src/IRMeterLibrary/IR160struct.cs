@@ -7,6 +7,35 @@ namespace IRMeterLibrary
     /// </summary>
     public class IR160struct
     {
+        /// <summary>
+        /// Type_Data_t.type codes of the blocks of a .hir/.vir file; the _EX twins are the Tallafen codes.
+        /// </summary>
+        public enum DataType : uint
+        {
+            IR_DAT_NORMAL = 1,
+            IR_DAT_VOICE = 2,
+            IR_DAT_INFO = 3,
+            VL_DAT_NORMAL = 4,
+            TYPE_DEFINE = 5,
+            IR_DUMM_INFO = 6,
+            IR_IMAGE = 7,
+            IR_HEAD = 8,
+            IR_USERDAT = 9,
+            VIDEO_HEAD = 10,
+            IR_MAP_T = 11,
+            IR_DAT_NORMAL_EX = 0x101,
+            IR_DAT_VOICE_EX = 0x102,
+            IR_DAT_INFO_EX = 0x103,
+            VL_DAT_NORMAL_EX = 0x104,
+            TYPE_DEFINE_EX = 0x105,
+            IR_DUMM_INFO_EX = 0x106,
+            IR_IMAGE_EX = 0x107,
+            IR_HEAD_EX = 0x108,
+            IR_USERDAT_EX = 0x109,
+            VIDEO_HEAD_EX = 0x10A,
+            IR_MAP_T_EX = 0x10B
+        }
+
         public struct Area_Para
         {
             public char Opened_Flag;
