@@ -692,13 +692,13 @@ namespace IRImageView
                 float detaTemp = Temp2TempUnit(obj.Tempobj.MaxTemp) - Temp2TempUnit(obj.Tempobj.MinTemp);
                 switch (tempType)
                 {
-                    case Communication.TempType.C:
+                    case TempType.C:
                         drawText += "[△=" + detaTemp.ToString("F1") + "°C]";
                         break;
-                    case Communication.TempType.F:
+                    case TempType.F:
                         drawText += "[△=" + detaTemp.ToString("F1") + "°F]";
                         break;
-                    case Communication.TempType.K:
+                    case TempType.K:
                         drawText += "[△=" + detaTemp.ToString("F1") + "K]";
                         break;
                 }

@@ -428,7 +428,7 @@ namespace IRImageView
                 MousePoss(e, MouseType.Move);
             else
             {
-                if (imageShowType != (int)IRImageShowType.IR && showDrawObj)
+                if (imageShowType != (int)ImageType.IR && showDrawObj)
                 {
                     float cx = 0;
                     float cy = 0;
@@ -452,7 +452,7 @@ namespace IRImageView
             if (obj == null || obj.Islock)
             {
                 selectobj = null;
-                if (imageShowType != (int)IRImageShowType.IR && Image != null && iRImage != null)
+                if (imageShowType != (int)ImageType.IR && Image != null && iRImage != null)
                     Cursor = Cursors.Cross;
                 else
                     Cursor = Cursors.Default;
@@ -920,7 +920,7 @@ namespace IRImageView
                     case IRObjType.Rect:
                         IRRectObj ro = (IRRectObj)clickObj;
 
-                        if ((ro.Left + x > 0 && ro.Bottom + x > 0 && ro.Top + y > 0 && ro.Bottom + y > 0)
+                        if ((ro.Left + x > 0 && ro.Right + x > 0 && ro.Top + y > 0 && ro.Bottom + y > 0)
                             && (ro.Left + x <= iRImageWith && ro.Right + x < iRImageWith && ro.Top + y <= irImageHight && ro.Bottom + y <= irImageHight))
                         {
 
@@ -971,6 +971,8 @@ namespace IRImageView
                 if (line.Opened_Flag == 1)
                 {
                     IRLineObj irline = new IRLineObj();
+                    irline.setLine(line.Column, line.Column == 0 ? line.Row : 0, line.Column == 0 ? iRImageWith - 1 : line.Column, line.Column == 0 ? line.Row : irImageHight - 1);
+                    AddDrawObj(irline);
                 }
             }
 

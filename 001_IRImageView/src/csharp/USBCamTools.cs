@@ -176,12 +176,12 @@ namespace IRImageView
             }
             finally
             {
-                if (sourceFilter != null)
+                if (sourceFilter != null && Marshal.IsComObject(sourceFilter))
                 {
                     Marshal.ReleaseComObject(sourceFilter);
                     sourceFilter = null;
                 }
-                if (sampleGrabber != null)
+                if (sampleGrabber != null && Marshal.IsComObject(sampleGrabber))
                 {
                     Marshal.ReleaseComObject(sampleGrabber);
                     sampleGrabber = null;
@@ -383,16 +383,16 @@ namespace IRImageView
                 this.rot = null;
             }
 
-            if (this.mediaControl != null)
+            if (this.mediaControl != null && Marshal.IsComObject(this.mediaControl))
                 Marshal.ReleaseComObject(this.mediaControl);
             this.mediaControl = null;
-            if (this.videoWindow != null)
+            if (this.videoWindow != null && Marshal.IsComObject(this.videoWindow))
                 Marshal.ReleaseComObject(this.videoWindow);
             this.videoWindow = null;
-            if (this.graphBuilder != null)
+            if (this.graphBuilder != null && Marshal.IsComObject(this.graphBuilder))
                 Marshal.ReleaseComObject(this.graphBuilder);
             this.graphBuilder = null;
-            if (this.captureGraphBuilder != null)
+            if (this.captureGraphBuilder != null && Marshal.IsComObject(this.captureGraphBuilder))
                 Marshal.ReleaseComObject(this.captureGraphBuilder);
             this.captureGraphBuilder = null;
         }

@@ -6,7 +6,7 @@ using DirectShowLib;
 using System.Drawing;
 using IRMeterLibrary.IRObject;
 using UVCService;
-using IRMeterLibrary.IR160struct;
+using static IRMeterLibrary.IR160struct;
 using System.Threading;
 using System.IO;
 using System.Drawing.Imaging;
@@ -83,7 +83,7 @@ namespace IRImageView
             {
                 case VideoTypeEnum.Camera:
                     IsMJPG = false;
-                    uSBCamTools = new USBCamTools(VideoMode.YUV422);
+                    uSBCamTools = new USBCamTools(VideoMode.YUY2);
                     uSBCamTools.IrRawEvent += uSBCamTools_IrRawEvent;
                     RevValue = iniDev();
                     break;
