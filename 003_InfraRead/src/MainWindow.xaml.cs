@@ -913,7 +913,7 @@ namespace TelmeRa
                     CboIndex.Items.Add(System.IO.Path.GetFileName(image.Path));
                     CboIndex.SelectedIndex = 0;
 
-                    var pageVideo = new PageVideo(VideoTypeEnum.HirFile, image.Path);
+                    var pageVideo = new PageVideo(VideoTypeEnum.File, image.Path);
                     TestPanel.Content = pageVideo;
                     try
                     {
@@ -1107,19 +1107,19 @@ namespace TelmeRa
             ExcelWriter.strComment = this.FindResource("rpt_Comment").ToString();
             ExcelWriter.strCover = this.FindResource("lblCover").ToString();
 
-            WordWriter.strFileName = this.FindResource("rpt_FileName").ToString();
-            WordWriter.strSaveDate = this.FindResource("rpt_SaveDate").ToString();
-            WordWriter.strSaveHour = this.FindResource("rpt_SaveHour").ToString();
-            WordWriter.strMaxTemp = this.FindResource("rpt_MaxTemp").ToString();
-            WordWriter.strMinTemp = this.FindResource("rpt_MinTemp").ToString();
-            WordWriter.strEmis = this.FindResource("rpt_Emiss").ToString();
-            WordWriter.strAmbient = this.FindResource("rpt_Ambient").ToString();
-            WordWriter.strRefTemp = this.FindResource("rpt_RefTemp").ToString();
-            WordWriter.strHum = this.FindResource("rpt_Hum").ToString();
-            WordWriter.strDistance = this.FindResource("rpt_Distance").ToString();
-            WordWriter.strNo = this.FindResource("rpt_No").ToString();
-            WordWriter.strAvgTemp = this.FindResource("rpt_AvgTemp").ToString();
-            WordWriter.strComment = this.FindResource("rpt_Comment").ToString();
+            WordsWriter.strFileName = this.FindResource("rpt_FileName").ToString();
+            WordsWriter.strSaveDate = this.FindResource("rpt_SaveDate").ToString();
+            WordsWriter.strSaveHour = this.FindResource("rpt_SaveHour").ToString();
+            WordsWriter.strMaxTemp = this.FindResource("rpt_MaxTemp").ToString();
+            WordsWriter.strMinTemp = this.FindResource("rpt_MinTemp").ToString();
+            WordsWriter.strEmis = this.FindResource("rpt_Emiss").ToString();
+            WordsWriter.strAmbient = this.FindResource("rpt_Ambient").ToString();
+            WordsWriter.strRefTemp = this.FindResource("rpt_RefTemp").ToString();
+            WordsWriter.strHum = this.FindResource("rpt_Hum").ToString();
+            WordsWriter.strDistance = this.FindResource("rpt_Distance").ToString();
+            WordsWriter.strNo = this.FindResource("rpt_No").ToString();
+            WordsWriter.strAvgTemp = this.FindResource("rpt_AvgTemp").ToString();
+            WordsWriter.strComment = this.FindResource("rpt_Comment").ToString();
         }
         #endregion
         
@@ -1325,7 +1325,7 @@ namespace TelmeRa
                     ImageManage.SelectIndex = 1;
                     CboIndex.Items.Add("UVC Camera");
                     CboIndex.SelectedIndex = 0;
-                    var content = new PageVideo(VideoTypeEnum.Realtime, null);
+                    var content = new PageVideo(VideoTypeEnum.Camera, null);
                     TestPanel.Content = content;
 
                     try
