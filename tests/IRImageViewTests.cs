@@ -234,6 +234,42 @@ namespace InfraRead.Tests
         }
 
         [Fact]
+        public void SpotsAreasAndLinesStoredByTheCameraAreImported()
+        {
+            IRPictureBoxLibrary box = new IRPictureBoxLibrary();
+            using (Form form = Host(box))
+            {
+                Open(box, TestFiles.WriteHir(Path.Combine(dir, "a.hir")));
+                IR160struct.IR_Para_t para = box.IRImageLibrary.IR_Para;
+                para.Spot[0].Opened_Flag = 1;
+                para.Spot[0].Posx = 10;
+                para.Spot[0].Posy = 5;
+                para.Area[0].Opened_Flag = 1;
+                para.Area[0].Posx1 = 3;
+                para.Area[0].Posy1 = 4;
+                para.Area[0].Posx2 = 12;
+                para.Area[0].Posy2 = 9;
+                para.Line[0].Opened_Flag = 1;
+                para.Line[0].Row = 7;                             // a row: horizontal line
+                para.Line[1].Opened_Flag = 1;
+                para.Line[1].Column = 20;                         // a column: vertical line
+                box.AddDeviceData(para);
+
+                IRPointObj p = Assert.Single(box.ListPoint);
+                Assert.Equal(Temp(10, 5), p.Tempobj.AvgTemp, 2);
+                IRRectObj r = Assert.Single(box.ListRect);
+                Assert.Equal(new[] { 3f, 4f, 12f, 9f }, new[] { r.Left, r.Top, r.Right, r.Bottom });
+                Assert.Equal(Temp(12, 9), r.Tempobj.MaxTemp, 2);
+                Assert.Equal(2, box.ListLine.Count);
+                Assert.Equal(new[] { 0f, 7f, 31f, 7f }, new[] { box.ListLine[0].StartX, box.ListLine[0].StartY, box.ListLine[0].EndX, box.ListLine[0].EndY });
+                Assert.Equal(Temp(31, 7), box.ListLine[0].Tempobj.MaxTemp, 2);
+                Assert.Equal(new[] { 20f, 0f, 20f, 23f }, new[] { box.ListLine[1].StartX, box.ListLine[1].StartY, box.ListLine[1].EndX, box.ListLine[1].EndY });
+                Assert.Equal(Temp(20, 23), box.ListLine[1].Tempobj.MaxTemp, 2);
+                box.CloseImage();
+            }
+        }
+
+        [Fact]
         public void PaletteAndLevelSpanChangeTheDrawnImage()
         {
             IRPictureBoxLibrary box = new IRPictureBoxLibrary();
