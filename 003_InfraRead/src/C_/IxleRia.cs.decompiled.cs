@@ -547,7 +547,7 @@ namespace TelmeRa
 			}
 			else
 			{
-				iRow.CreateCell(6).SetCellValue($"{Common.GetTemp(IRHeader.Env).ToString("0.0")}{Common.TempUnit}");
+				iRow.CreateCell(6).SetCellValue($"{Common.GetTemp((float)IRHeader.Env / 10 - 100).ToString("0.0")}{Common.TempUnit}");
 			}
 			iRow.GetCell(6).CellStyle = centerStyle;
 			CellRangeAddress region5 = new CellRangeAddress(RowCount, RowCount, 0, 1);
@@ -579,7 +579,7 @@ namespace TelmeRa
 			iRow.GetCell(2).CellStyle = centerStyle;
 			iRow.CreateCell(4).SetCellValue(strRefTemp);
 			iRow.GetCell(4).CellStyle = centerGrey;
-			iRow.CreateCell(6).SetCellValue($"{Common.GetTemp(IRHeader.Ref_Temp).ToString("0.0")}{Common.TempUnit}");
+			iRow.CreateCell(6).SetCellValue($"{Common.GetTemp((float)IRHeader.Ref_Temp / 10 - 100).ToString("0.0")}{Common.TempUnit}");
 			iRow.GetCell(6).CellStyle = centerStyle;
 			CellRangeAddress region9 = new CellRangeAddress(RowCount, RowCount, 0, 1);
 			CellRangeAddress region10 = new CellRangeAddress(RowCount, RowCount, 2, 3);

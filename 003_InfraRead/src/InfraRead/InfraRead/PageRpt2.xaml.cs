@@ -374,9 +374,9 @@ namespace TelmeRa
             IRInfo.lblMaxTemp.Content = Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp).ToString("F1") + Common.TempUnit;
             IRInfo.lblMinTemp.Content = Common.GetTemp(irPic.IRImageLibrary.RectMinTemp).ToString("F1") + Common.TempUnit;
             IRInfo.lblEmiss.Content = ((float)irHeader.Emiss / 100);
-            IRInfo.lblAmbient.Content = Common.GetTemp((int)irHeader.Env).ToString("0.0") + Common.TempUnit;
+            IRInfo.lblAmbient.Content = Common.GetTemp((float)irHeader.Env / 10 - 100).ToString("0.0") + Common.TempUnit;
             IRInfo.lblHum.Content = irHeader.Humid.ToString() + "%";
-            IRInfo.lblReflect.Content = Common.GetTemp((int)irHeader.Ref_Temp).ToString("0.0") + Common.TempUnit;
+            IRInfo.lblReflect.Content = Common.GetTemp((float)irHeader.Ref_Temp / 10 - 100).ToString("0.0") + Common.TempUnit;
             IRInfo.lblDistance.Content = Common.GetLength(irPara.Dist).ToString("F1") + Common.LengthUnit;
 
         }

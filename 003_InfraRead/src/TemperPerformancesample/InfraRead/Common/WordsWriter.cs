@@ -14,7 +14,6 @@ using NPOI.OpenXmlFormats.Dml.WordProcessing;
 using NPOI.OpenXmlFormats.Dml;
 using NPOI.OpenXmlFormats.Dml.Diagram;
 using NPOI.OpenXmlFormats.Dml.Picture;
-using NPOI.OpenXmlFormats.Dml.Main;
 using NPOI.OpenXmlFormats;
 using NPOI.OpenXmlFormats.Wordprocessing;
 using NPOI.OpenXmlFormats.Vml;
@@ -172,7 +171,7 @@ namespace TelmeRa
 
                         XWPFTable tableImNameAndDate = m_Docx.CreateTable(6, 5);
                         tableImNameAndDate.Width = 10000;//这个表格的总宽为10cm
-                        for (int ct = 0; ct < arrColWidth.Length; ct++)
+                        for (int ct = 0; ct < 5; ct++)
                         {
                             tableImNameAndDate.SetColumnWidth(ct, (ulong)(arrColWidth[ct] * 50));//设置表格列宽
                         }
@@ -261,11 +260,56 @@ namespace TelmeRa
 
         public void InsertImage(bool showIR, bool showVis, bool showFuse)
         {
-
+            //每张图像从新的一页开始 (页首是 CreatWord 刚建的表格)
+            m_Docx.Tables[m_Docx.Tables.Count - 1].GetRow(0).GetCell(0).Paragraphs[0].IsPageBreak = true;
+            switch (Common.TempUnit)
+            {
+                case "°C": irbox.IrTempType = TempType.TempC; break;
+                case "K": irbox.IrTempType = TempType.TempK; break;
+                case "°F": irbox.IrTempType = TempType.TempF; break;
+            }
+            irbox.ShowTemp = Common.ShowTemp;
+            irbox.ShowDefaulGlobal = true;
+            irbox.ShowRectMaxTemp = Common.ShowMaxTemp;
+            irbox.ShowRectMinTemp = Common.ShowMinTemp;
+            irbox.ImageShowType = 0;
+            List<Bitmap> bitmaps = new List<Bitmap>();
+            if (showIR)
+                bitmaps.Add(Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height));
+            irbox.ShowIrObjType = IRObjShowType.RealNocolor;
+            if (showVis && irbox.VisibleImage != null)
+            {
+                irbox.ImageShowType = 1;
+                bitmaps.Add(Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height));
+            }
+            if (showFuse)
+            {
+                irbox.ImageShowType = 2;
+                irbox.IrTransparency = 125;
+                irbox.BackColor = System.Drawing.Color.White;
+                bitmaps.Add(Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height));
+            }
+            if (bitmaps.Count == 0)
+                return;
+            //图片并排, 共用 A4 版心宽 (约 450pt)
+            XWPFParagraph paragraph = m_Docx.CreateParagraph();
+            paragraph.Alignment = ParagraphAlignment.CENTER;
+            double width = Math.Min(200, 440.0 / bitmaps.Count);
+            foreach (Bitmap bitmap in bitmaps)
+            {
+                XWPFRun run = paragraph.CreateRun();
+                run.AddPicture(new MemoryStream(ImageToByte(bitmap)), (int)PictureType.PNG, "image.png",
+                    (int)(width * 12700), (int)(width * bitmap.Height / bitmap.Width * 12700));
+                paragraph.CreateRun().SetText(" ");
+            }
         }
 
         private void InsertImage(System.Drawing.Bitmap bitmap, int w, int h, int x, int y)
         {
+            //封面对象: 页面坐标 (pt), 按左边距缩进
+            XWPFParagraph paragraph = m_Docx.CreateParagraph();
+            paragraph.IndentationLeft = Math.Max(0, x - 72) * 20;
+            paragraph.CreateRun().AddPicture(new MemoryStream(ImageToByte(bitmap)), (int)PictureType.PNG, "cover.png", w * 12700, h * 12700);
         }
         /// <summary>
         /// 文本框的信息写入到docx
@@ -273,6 +317,17 @@ namespace TelmeRa
         /// <param name="TextObj">写入的文本对象</param>
         private void InsertText(TextBoxObj TextObj, int w, int h, int x, int y)
         {
+            XWPFParagraph paragraph = m_Docx.CreateParagraph();
+            paragraph.IndentationLeft = Math.Max(0, x - 72) * 20;
+            paragraph.Alignment = TextObj.HorizontalAlignment == 1 ? ParagraphAlignment.CENTER : TextObj.HorizontalAlignment == 2 ? ParagraphAlignment.RIGHT : ParagraphAlignment.LEFT;
+            XWPFRun run = paragraph.CreateRun();
+            run.SetText(TextObj.Text);
+            run.FontFamily = TextObj.FontName;
+            run.FontSize = TextObj.FontSize;
+            run.IsBold = TextObj.IsBold;
+            run.IsItalic = TextObj.IsItalic;
+            if (TextObj.IsUnderLine)
+                run.Underline = UnderlinePatterns.Single;
         }
 
         /// <summary>
@@ -281,14 +336,67 @@ namespace TelmeRa
         /// <param name="comment">comment</param>
         public void InsertComment(string comment)
         {
+            XWPFTable table = m_Docx.CreateTable(1, 2);
+            SetCell(table, 0, 0, strComment, true);
+            SetCell(table, 0, 1, comment, false);
+            m_Docx.CreateParagraph();
         }
 
         public void InsertTableInfo(string path)
         {
+            string time = Common.GetTime(FilePara.Save_Time);
+            string[] times = time.Split(' ');
+            string[] cells = new string[]
+            {
+                strFileName, path.Split('\\')[path.Split('\\').Length - 1], strEmis, $"{(float)IRHeader.Emiss / 100f}",
+                strSaveDate, times.Length > 0 ? times[0] : "---", strAmbient, IRHeader.Env == 0 ? "-" : $"{Common.GetTemp((float)IRHeader.Env / 10 - 100).ToString("0.0")}{Common.TempUnit}",
+                strSaveHour, times.Length > 1 ? times[1] : "---", strRefTemp, $"{Common.GetTemp((float)IRHeader.Ref_Temp / 10 - 100).ToString("0.0")}{Common.TempUnit}",
+                strMaxTemp, $"{Common.GetTemp(irbox.IRImageLibrary.RectMaxTemp).ToString("0.0")}{Common.TempUnit}", strHum, IRHeader.Humid == 0 ? "-" : $"{IRHeader.Humid}%",
+                strMinTemp, $"{Common.GetTemp(irbox.IRImageLibrary.RectMinTemp).ToString("0.0")}{Common.TempUnit}", strDistance, $"{Common.GetLength(IRHeaderDistancePatch.Dist).ToString("0.0")}{Common.LengthUnit}",
+            };
+            XWPFTable table = m_Docx.CreateTable(5, 4);
+            for (int i = 0; i < cells.Length; i++)
+                SetCell(table, i / 4, i % 4, cells[i], i % 2 == 0);
+            m_Docx.CreateParagraph();
         }
 
         public void InsertTableObject()
         {
+            var rows = new List<(string, IRImageView.DrawIRObj.Ir_Temp_obj)>();
+            irbox.ListPoint.Sort((a, b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+            irbox.ListLine.Sort((a, b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+            irbox.ListPointToPoint.Sort((a, b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+            irbox.ListRect.Sort((a, b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+            foreach (var item in irbox.ListPoint) rows.Add(($"P {item.Index}", item.Tempobj));
+            foreach (var item in irbox.ListLine) rows.Add(($"L {item.Index}", item.Tempobj));
+            foreach (var item in irbox.ListPointToPoint) rows.Add(($"D {item.Index}", item.Tempobj));
+            foreach (var item in irbox.ListRect) rows.Add(($"R {item.Index}", item.Tempobj));
+            if (rows.Count == 0)
+                return;
+            XWPFTable table = m_Docx.CreateTable(rows.Count + 1, 8);
+            string[] header = { strNo, strMaxTemp, strMinTemp, strAvgTemp, strEmis, strRefTemp, strHum, strDistance };
+            for (int j = 0; j < header.Length; j++)
+                SetCell(table, 0, j, header[j], true);
+            for (int i = 0; i < rows.Count; i++)
+            {
+                var t = rows[i].Item2;
+                string[] cells = { rows[i].Item1, $"{Common.GetTemp(t.MaxTemp).ToString("0.0")}{Common.TempUnit}",
+                    $"{Common.GetTemp(t.MinTemp).ToString("0.0")}{Common.TempUnit}", $"{Common.GetTemp(t.AvgTemp).ToString("0.0")}{Common.TempUnit}",
+                    t.Eess.ToString("0.0#"), $"{Common.GetTemp(t.Reflec).ToString("0.0")}{Common.TempUnit}",
+                    t.Humid == 0f ? "-" : $"{t.Humid.ToString("F0")}%", $"{Common.GetLength(t.Dist).ToString("0.0")}{Common.LengthUnit}" };
+                for (int j = 0; j < cells.Length; j++)
+                    SetCell(table, i + 1, j, cells[j], false);
+            }
+            m_Docx.CreateParagraph();
+        }
+
+        private void SetCell(XWPFTable table, int row, int col, string text, bool grey)
+        {
+            XWPFTableCell cell = table.GetRow(row).GetCell(col);
+            cell.SetText(text);
+            cell.Paragraphs[0].Alignment = ParagraphAlignment.CENTER;
+            if (grey)
+                cell.SetColor("C0C0C0");
         }
 
         /// <summary>
