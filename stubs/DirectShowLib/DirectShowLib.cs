@@ -1,6 +1,8 @@
 // Stands in for DirectShowLib (the .NET interop library over Windows DirectShow): only the members USBCamTools calls,
 // as plain C# types. The one capture device is the Camera stand-in; running its graph starts a thread that hands
 // each frame to the sample grabber's ISampleGrabberCB.BufferCB at the camera's frame rate. No video window is shown.
+// If the thread that runs the graph has a SynchronizationContext (a WinForms UI thread), BufferCB is called through it
+// (Send), so the callback's drawing stays on the UI thread: libgdiplus text drawing under Mono is not thread-safe.
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -319,14 +321,15 @@ namespace DirectShowLib
             return pFilter == null ? -1 : 0;
         }
 
-        /// <summary>starts the thread that hands the camera's frames to the grabber's BufferCB</summary>
+        /// <summary>starts the thread that hands the camera's frames to the grabber's BufferCB (through the caller's context, if any)</summary>
         public int Run()
         {
             if (Source == null || Grabber == null)
                 return -1;
             if (stream == null)
             {
-                stream = new Thread(Stream);
+                SynchronizationContext context = SynchronizationContext.Current;
+                stream = new Thread(() => Stream(context));
                 stream.IsBackground = true;
                 stream.Start();
             }
@@ -345,7 +348,7 @@ namespace DirectShowLib
             return 0;
         }
 
-        private void Stream()
+        private void Stream(SynchronizationContext context)
         {
             long frameTime = Source.Output.Format.AvgTimePerFrame;
             int length = Source.Output.Format.BmiHeader.Width * Source.Output.Format.BmiHeader.Height * 2;
@@ -357,7 +360,13 @@ namespace DirectShowLib
                     byte[] frame = Source.Camera.ReadFrame(i);
                     Marshal.Copy(frame, 0, buffer, Math.Min(frame.Length, length));
                     if (Grabber.Callback != null)
-                        Grabber.Callback.BufferCB(i * frameTime / 1e7, buffer, length);
+                    {
+                        double time = i * frameTime / 1e7;
+                        if (context == null)
+                            Grabber.Callback.BufferCB(time, buffer, length);
+                        else
+                            context.Send(state => Grabber.Callback.BufferCB(time, buffer, length), null);
+                    }
                     Thread.Sleep((int)(frameTime / 10000));
                 }
             }
