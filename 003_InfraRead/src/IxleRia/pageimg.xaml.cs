@@ -19,7 +19,7 @@ using System.Media;
 
 using ZedGraph;
 using IRMeterLibrary;
-using IRMeterLibrary.IR160struct;
+using static IRMeterLibrary.IR160struct;
 using IRImageView;
 using IRImageView.DrawIRObj;
 using WpfRectTestApp.Time;
@@ -1886,18 +1886,19 @@ namespace TelmeRa
         {
             EqualTempObj.EqualMode mode1 = EqualTempObj.EqualMode.Between;
             Color color1 = Colors.Transparent;
+            cboColor_Analysis1.Background = new SolidColorBrush(ColorPicker1.SelectedColor);
             var cl1 = ((SolidColorBrush)cboColor_Analysis1.Background).Color;
             color1 = Color.FromArgb(cl1.A, cl1.R, cl1.G, cl1.B);
             switch (cbo_Analysis1.SelectedIndex)
             {
                 case 0:
-                    mode1 = EqualTempObj.EqualMode.lessThan;
+                    mode1 = EqualTempObj.EqualMode.Above;
                     break;
                 case 1:
                     mode1 = EqualTempObj.EqualMode.Between;
                     break;
                 case 2:
-                    mode1 = EqualTempObj.EqualMode.MoreThan;
+                    mode1 = EqualTempObj.EqualMode.Less;
                     break;
             }
             colorView1.UpataEqualTemp(0, true, Common.SetTemp(minAnalysis1.Num), Common.SetTemp(maxAnalysis1.Num), color1, mode1);

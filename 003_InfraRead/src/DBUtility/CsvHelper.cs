@@ -1,0 +1,56 @@
+using System.Data;
+using System.IO;
+using System.Text;
+
+namespace DBUtility
+{
+    /// <summary>
+    /// DataTable -> .csv (UTF-8)
+    /// </summary>
+    public class CsvHelper
+    {
+        /// <summary>
+        /// 导出 DataTable 到 csv 文件
+        /// </summary>
+        /// <param name="dt">数据</param>
+        /// <param name="strFilePath">保存路径</param>
+        /// <param name="isShowColumnName">是否写列名行</param>
+        public static void dt2csv(DataTable dt, string strFilePath, bool isShowColumnName)
+        {
+            using (StreamWriter sw = new StreamWriter(strFilePath, false, Encoding.UTF8))
+            {
+                if (isShowColumnName)
+                {
+                    string[] names = new string[dt.Columns.Count];
+                    for (int i = 0; i < dt.Columns.Count; i++)
+                    {
+                        names[i] = CsvField(dt.Columns[i].ColumnName);
+                    }
+                    sw.WriteLine(string.Join(",", names));
+                }
+
+                string[] fields = new string[dt.Columns.Count];
+                foreach (DataRow row in dt.Rows)
+                {
+                    for (int i = 0; i < dt.Columns.Count; i++)
+                    {
+                        fields[i] = CsvField(row[i].ToString());
+                    }
+                    sw.WriteLine(string.Join(",", fields));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 含逗号、引号或换行的字段加引号
+        /// </summary>
+        private static string CsvField(string value)
+        {
+            if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+            {
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
+            }
+            return value;
+        }
+    }
+}
