@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.IO;
 using System.Text;
@@ -17,26 +18,33 @@ namespace DBUtility
         /// <param name="isShowColumnName">是否写列名行</param>
         public static void dt2csv(DataTable dt, string strFilePath, bool isShowColumnName)
         {
+            WriteTable(dt, strFilePath, isShowColumnName, ",", CsvField);
+        }
+
+        /// <summary>
+        /// 每行一条记录写出 DataTable, 字段以 separator 分隔（TxtHelper 共用）
+        /// </summary>
+        internal static void WriteTable(DataTable dt, string strFilePath, bool isShowColumnName, string separator, Func<string, string> field)
+        {
             using (StreamWriter sw = new StreamWriter(strFilePath, false, Encoding.UTF8))
             {
+                string[] fields = new string[dt.Columns.Count];
                 if (isShowColumnName)
                 {
-                    string[] names = new string[dt.Columns.Count];
                     for (int i = 0; i < dt.Columns.Count; i++)
                     {
-                        names[i] = CsvField(dt.Columns[i].ColumnName);
+                        fields[i] = field(dt.Columns[i].ColumnName);
                     }
-                    sw.WriteLine(string.Join(",", names));
+                    sw.WriteLine(string.Join(separator, fields));
                 }
 
-                string[] fields = new string[dt.Columns.Count];
                 foreach (DataRow row in dt.Rows)
                 {
                     for (int i = 0; i < dt.Columns.Count; i++)
                     {
-                        fields[i] = CsvField(row[i].ToString());
+                        fields[i] = field(row[i].ToString());
                     }
-                    sw.WriteLine(string.Join(",", fields));
+                    sw.WriteLine(string.Join(separator, fields));
                 }
             }
         }

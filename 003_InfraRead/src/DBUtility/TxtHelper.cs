@@ -1,6 +1,4 @@
 using System.Data;
-using System.IO;
-using System.Text;
 
 namespace DBUtility
 {
@@ -17,28 +15,7 @@ namespace DBUtility
         /// <param name="isShowColumnName">是否写列名行</param>
         public static void dt2txt(DataTable dt, string strFilePath, bool isShowColumnName)
         {
-            using (StreamWriter sw = new StreamWriter(strFilePath, false, Encoding.UTF8))
-            {
-                if (isShowColumnName)
-                {
-                    string[] names = new string[dt.Columns.Count];
-                    for (int i = 0; i < dt.Columns.Count; i++)
-                    {
-                        names[i] = dt.Columns[i].ColumnName;
-                    }
-                    sw.WriteLine(string.Join("\t", names));
-                }
-
-                string[] fields = new string[dt.Columns.Count];
-                foreach (DataRow row in dt.Rows)
-                {
-                    for (int i = 0; i < dt.Columns.Count; i++)
-                    {
-                        fields[i] = row[i].ToString();
-                    }
-                    sw.WriteLine(string.Join("\t", fields));
-                }
-            }
+            CsvHelper.WriteTable(dt, strFilePath, isShowColumnName, "\t", f => f);
         }
     }
 }

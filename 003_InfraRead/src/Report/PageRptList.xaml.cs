@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -345,18 +344,7 @@ namespace TelmeRa
             rp.Length = data.Length;
             rp.Comment = rp.Comment ?? "";
             rp.Controls = rp.Controls ?? new RPControlXY[6];
-            int size = Marshal.SizeOf(typeof(RPControl));
-            byte[] head = new byte[size];
-            IntPtr ptr = Marshal.AllocHGlobal(size);
-            try
-            {
-                Marshal.StructureToPtr(rp, ptr, false);
-                Marshal.Copy(ptr, head, 0, size);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(ptr);
-            }
+            byte[] head = new IRMeterLibrary.Base_Irimage_data().StructToBytes(rp);
             fs.Write(head, 0, head.Length);
             fs.Write(data, 0, data.Length);
         }
