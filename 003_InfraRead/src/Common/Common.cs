@@ -324,12 +324,11 @@ namespace TelmeRa
             {
                 byte[] info = br.ReadBytes(Marshal.SizeOf(typeof(RPControl)));
                 maxlen -= info.Length;
-                object obj = ByteToStruct(info, typeof(RPControl));
-                if (obj == null)
+                if (info.Length < Marshal.SizeOf(typeof(RPControl)))
                 {
                     break;
                 }
-                RPControl val = (RPControl)obj;
+                RPControl val = (RPControl)IRImageView.Tools.BytesToStruct(info, typeof(RPControl));
                 RPPageControls page = new RPPageControls();
                 if (val.ControlCount > 0 && val.Controls != null)
                 {
@@ -358,24 +357,6 @@ namespace TelmeRa
                 && fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
         }
 
-        private static object ByteToStruct(byte[] bytes, Type type)
-        {
-            int size = Marshal.SizeOf(type);
-            if (size > bytes.Length)
-            {
-                return null;
-            }
-            IntPtr structPtr = Marshal.AllocHGlobal(size);
-            try
-            {
-                Marshal.Copy(bytes, 0, structPtr, size);
-                return Marshal.PtrToStructure(structPtr, type);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(structPtr);
-            }
-        }
         #endregion
     }
 }

@@ -344,7 +344,7 @@ namespace TelmeRa
             rp.Length = data.Length;
             rp.Comment = rp.Comment ?? "";
             rp.Controls = rp.Controls ?? new RPControlXY[6];
-            byte[] head = new IRMeterLibrary.Base_Irimage_data().StructToBytes(rp);
+            byte[] head = IRImageView.Tools.StructToBytes(rp);
             fs.Write(head, 0, head.Length);
             fs.Write(data, 0, data.Length);
         }
