@@ -170,19 +170,7 @@ namespace InfraRead.Tests
 
         public static byte[] Bytes(object obj)
         {
-            int size = Marshal.SizeOf(obj);
-            byte[] bytes = new byte[size];
-            IntPtr ptr = Marshal.AllocHGlobal(size);
-            try
-            {
-                Marshal.StructureToPtr(obj, ptr, false);
-                Marshal.Copy(ptr, bytes, 0, size);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(ptr);
-            }
-            return bytes;
+            return IRImageView.Tools.StructToBytes(obj);
         }
 
         private static IR160struct.IR_Para_t IrPara()
