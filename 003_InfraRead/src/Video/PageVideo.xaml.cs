@@ -47,7 +47,7 @@ namespace TelmeRa
             }
             if (!opened)
             {
-                lblStatus.Text = "Cannot open " + (path ?? "the camera");
+                lblStatus.Text = FindResource("vid_CannotOpen") + " " + (path ?? FindResource("vid_Camera"));
                 btnSampling.IsEnabled = false;
                 btnSnapshot.IsEnabled = false;
             }
@@ -167,24 +167,31 @@ namespace TelmeRa
         #region 录像与截图
         private void btnSampling_Checked(object sender, RoutedEventArgs e)
         {
+            Directory.CreateDirectory(Common.VideoSavePath);
             recordPath = Path.Combine(Common.VideoSavePath, DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".vir");
             irPic.StartRecording(recordPath);
-            lblStatus.Text = "Recording " + recordPath;
+            lblStatus.Text = FindResource("vid_Recording") + " " + recordPath;
         }
 
         private void btnSampling_Unchecked(object sender, RoutedEventArgs e)
         {
             irPic.StopRecording();
-            lblStatus.Text = "Saved " + recordPath;
+            lblStatus.Text = FindResource("vid_Saved") + " " + recordPath;
         }
 
         private void btnSnapshot_Click(object sender, RoutedEventArgs e)
         {
+            Directory.CreateDirectory(Common.VideoSavePath);
             string path = Path.Combine(Common.VideoSavePath, DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".hir");
             irPic.SaveVideoBmp(path, IRCustomerType.Default);
-            lblStatus.Text = "Saved " + path;
+            lblStatus.Text = FindResource("vid_Saved") + " " + path;
         }
         #endregion
+
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            (Window.GetWindow(this) as MainWindow).PageImageClose();
+        }
 
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
