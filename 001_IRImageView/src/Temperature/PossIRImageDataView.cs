@@ -138,6 +138,8 @@ namespace IRImageView
                 updataObj = true;
                 baseAllDrawList.Clear();
             }
+            selectobj = null;
+            clickObj = null;
         }
 
         /// <summary>

@@ -68,6 +68,9 @@ namespace TelmeRa
         public PageImg(string Path)
         {
             InitializeComponent();
+            //WindowsFormsHost 总画在 WPF 内容之上: 直方图和可见光移动按钮放在 wifIR 右下角 / 右上角的弹出框里
+            PopupColorView.CustomPopupPlacementCallback = (popup, target, offset) => new[] { new CustomPopupPlacement(new Point(target.Width - popup.Width, target.Height - popup.Height), PopupPrimaryAxis.None) };
+            PopupMove.CustomPopupPlacementCallback = (popup, target, offset) => new[] { new CustomPopupPlacement(new Point(target.Width - popup.Width, 0), PopupPrimaryAxis.None) };
 
             lblPixel.Text = "Pixel";
 
@@ -669,6 +672,12 @@ namespace TelmeRa
             encoder.Frames.Add(BitmapFrame.Create(targetBitmap));
             System.Windows.Clipboard.SetImage(targetBitmap);
             
+        }
+
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+            PopupColorView.IsOpen = false;//弹出框是单独的窗口, 不随页面关闭
+            PopupMove.IsOpen = false;
         }
 
         #region 温度分析重置 
@@ -1460,6 +1469,7 @@ namespace TelmeRa
         private void btnColorStats_Checked(object sender, RoutedEventArgs e)
         {
             gridColorView.Visibility = Visibility.Visible;
+            PopupColorView.IsOpen = true;
         }
 
         /// <summary>
@@ -1470,6 +1480,7 @@ namespace TelmeRa
         private void btnColorStats_Unchecked(object sender, RoutedEventArgs e)
         {
             gridColorView.Visibility = Visibility.Collapsed;
+            PopupColorView.IsOpen = false;
         }
 
         /// <summary>
@@ -1496,6 +1507,7 @@ namespace TelmeRa
             }
             slider.IsEnabled = false;
             StackMove.Visibility = Visibility.Collapsed;
+            PopupMove.IsOpen = false;
         }
 
         /// <summary>
@@ -1512,6 +1524,7 @@ namespace TelmeRa
             }
             slider.IsEnabled = false;
             StackMove.Visibility = Visibility.Collapsed;
+            PopupMove.IsOpen = false;
         }
 
         /// <summary>
@@ -1529,6 +1542,7 @@ namespace TelmeRa
             slider.Value = irPic.IrTransparency;
             slider.IsEnabled = true;
             StackMove.Visibility = Visibility.Visible;
+            PopupMove.IsOpen = true;
         }
 
         private void btnPIP_Checked(object sender, RoutedEventArgs e)
@@ -1541,6 +1555,7 @@ namespace TelmeRa
             slider.Value = irPic.IrTransparency;
             slider.IsEnabled = true;
             StackMove.Visibility = Visibility.Visible;
+            PopupMove.IsOpen = true;
         }
 
         public void UpdataZedGraph()
@@ -2263,9 +2278,12 @@ namespace TelmeRa
         private void rangeSlider_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             RangeMode = (RangeMode == 0) ? 1 : 0;
-            IRMeterLibrary.IRObject.IR_UserBasic_Struct userBasic = irPic.userData.IRBaseData;
-            userBasic.Reserved = (byte)RangeMode;
-            irPic.userData.IRBaseData = userBasic;
+            if (irPic.userData != null)
+            {
+                IRMeterLibrary.IRObject.IR_UserBasic_Struct userBasic = irPic.userData.IRBaseData;
+                userBasic.Reserved = (byte)RangeMode;
+                irPic.userData.IRBaseData = userBasic;
+            }
             rangeSlider_UpdateUI();
             Console.WriteLine("rangeSlider_MouseDoubleClick");
         }
