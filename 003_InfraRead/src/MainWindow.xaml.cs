@@ -1422,7 +1422,7 @@ namespace TelmeRa
             setDialog.Owner = this;
             setDialog.ShowInTaskbar = false;
             setDialog.ShowDialog();
-            if (IndexPage == PageTypeEnum.Edit)
+            if (TestPanel.Content is PageImg)
             {
                 var content = TestPanel.Content as PageImg;
                 content.SyncSetting();

@@ -257,11 +257,7 @@ namespace TelmeRa
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = "Report (*.rephir)|*.rephir";
             dialog.DefaultExt = ".rephir";
-            if (Directory.Exists(Common.CurrentFilePath))
-            {
-                dialog.InitialDirectory = Common.CurrentFilePath;
-            }
-            if (dialog.ShowDialog() != true)
+            if (!ShowSaveDialog(dialog))
             {
                 return;
             }
@@ -411,6 +407,27 @@ namespace TelmeRa
 
         #endregion
 
+        /// <summary>
+        /// 保存对话框从上次保存的文件夹 (Common.SavePath, 退出时写入 Config.xml) 开始, 否则从当前浏览的文件夹; 记下所选文件的文件夹
+        /// </summary>
+        private bool ShowSaveDialog(SaveFileDialog dialog)
+        {
+            if (Directory.Exists(Common.SavePath))
+            {
+                dialog.InitialDirectory = Common.SavePath;
+            }
+            else if (Directory.Exists(Common.CurrentFilePath))
+            {
+                dialog.InitialDirectory = Common.CurrentFilePath;
+            }
+            if (dialog.ShowDialog() != true)
+            {
+                return false;
+            }
+            Common.SavePath = Path.GetDirectoryName(dialog.FileName);
+            return true;
+        }
+
         #region 导出 Excel / Word
 
         private void btnExport_Click(object sender, RoutedEventArgs e)
@@ -419,7 +436,7 @@ namespace TelmeRa
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = word ? "Word (*.docx)|*.docx" : "Excel (*.xlsx)|*.xlsx";
             dialog.DefaultExt = word ? ".docx" : ".xlsx";
-            if (dialog.ShowDialog() != true)
+            if (!ShowSaveDialog(dialog))
             {
                 return;
             }
