@@ -4,6 +4,7 @@ using System.IO;
 using IRMeterLibrary;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using IRImageView;
 using System.Drawing.Drawing2D;
 using System.Drawing;
@@ -94,7 +95,7 @@ namespace TelmeRa
                     }
 
                     PDFCover _pdfCover = new PDFCover();
-                    IEnumerator<DesignerComponent> iEnumerator = _pageCover.designer.GetEnumerator();
+                    IEnumerator<DesignerComponent> iEnumerator = _pageCover.designer.OrderBy(c => Canvas.GetTop((System.Windows.UIElement)c.Content)).ThenBy(c => Canvas.GetLeft((System.Windows.UIElement)c.Content)).GetEnumerator();//自上而下
                     while (iEnumerator.MoveNext())
                     {
                         var element = iEnumerator.Current.Content;
@@ -135,6 +136,7 @@ namespace TelmeRa
                             this.InsertText(_textBox, (int)_textBox.Width, (int)_textBox.Height, (int)_textBox.X, (int)_textBox.Y);
                         }                       
                     }
+                    this.RemoveTable(table);//封面对象写成段落, 表格不留空
                     if (progressDelegate != null)
                     {
                         progressDelegate(1, mainWindow.pagelist.lstImgList.Count);
@@ -227,6 +229,10 @@ namespace TelmeRa
                         {
                             iImageOrTable = 5;
                             this.InsertTableObject();
+                        }
+                        if (_pageRpt.chk_INF.IsChecked != true)
+                        {
+                            this.RemoveTable(tableImNameAndDate);
                         }
                         if (progressDelegate != null)
                         {
@@ -354,10 +360,30 @@ namespace TelmeRa
                 strMaxTemp, $"{Common.GetTemp(irbox.IRImageLibrary.RectMaxTemp).ToString("0.0")}{Common.TempUnit}", strHum, IRHeader.Humid == 0 ? "-" : $"{IRHeader.Humid}%",
                 strMinTemp, $"{Common.GetTemp(irbox.IRImageLibrary.RectMinTemp).ToString("0.0")}{Common.TempUnit}", strDistance, $"{Common.GetLength(IRHeaderDistancePatch.Dist).ToString("0.0")}{Common.LengthUnit}",
             };
-            XWPFTable table = m_Docx.CreateTable(5, 4);
+            //写入 CreatWord 为这一页建的 tableImNameAndDate (6x5), 用 5 行 4 列
+            XWPFTable table = m_Docx.Tables[m_Docx.Tables.Count - 1];
+            table.RemoveRow(5);
+            foreach (XWPFTableRow row in table.Rows)
+                row.RemoveCell(4);
+            table.GetCTTbl().tblGrid.gridCol.RemoveAt(4);
             for (int i = 0; i < cells.Length; i++)
                 SetCell(table, i / 4, i % 4, cells[i], i % 2 == 0);
-            m_Docx.CreateParagraph();
+        }
+
+        /// <summary>
+        /// 删除没有内容的表格; 它若开始新的一页, 由其后的对象开始
+        /// </summary>
+        private void RemoveTable(XWPFTable table)
+        {
+            int pos = m_Docx.GetPosOfTable(table);
+            bool pageBreak = table.GetRow(0).GetCell(0).Paragraphs[0].IsPageBreak;
+            m_Docx.RemoveBodyElement(pos);
+            if (pageBreak && pos < m_Docx.BodyElements.Count)
+            {
+                IBodyElement next = m_Docx.BodyElements[pos];
+                XWPFParagraph first = next is XWPFTable nextTable ? nextTable.GetRow(0).GetCell(0).Paragraphs[0] : (XWPFParagraph)next;
+                first.IsPageBreak = true;
+            }
         }
 
         public void InsertTableObject()
