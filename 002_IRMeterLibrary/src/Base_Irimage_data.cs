@@ -19,10 +19,6 @@ namespace IRMeterLibrary
         protected string filename;
         private bool ismerge;
 
-        public Base_Irimage_data()
-        {
-        }
-
         public IR160struct.File_Para_t FilePara
         {
             get

@@ -8,7 +8,7 @@ using DirectShowLib;
 
 namespace UVCService
 {
-    public enum VideoMode { YUY2, MJPG, RGB565 }
+    public enum VideoMode { YUY2, MJPG, RGB565, YUV422 = YUY2 }
     public enum ImageMode { IR }
     /// <summary>camera palettes; the program passes its palette numbers (IR_Header_t.Color)</summary>
     public enum IRPalette { Normal }

@@ -9,7 +9,7 @@ namespace IRMeterLibrary
     /// </summary>
     public static class Colordata
     {
-        public const int ColorCount = 8;
+        private const int ColorCount = 8;
 
         //每个调色板的关键色：位置(0..255), R, G, B；其间线性插值
         private static readonly int[][,] keyColors = new int[][,]

@@ -83,7 +83,7 @@ namespace IRImageView
             {
                 case VideoTypeEnum.Camera:
                     IsMJPG = false;
-                    uSBCamTools = new USBCamTools(VideoMode.YUY2);
+                    uSBCamTools = new USBCamTools(VideoMode.YUV422);
                     uSBCamTools.IrRawEvent += uSBCamTools_IrRawEvent;
                     RevValue = iniDev();
                     break;

@@ -14,7 +14,7 @@ namespace IRMeterLibrary.IRObject
     {
         private static readonly byte[] magic = { (byte)'I', (byte)'R', (byte)'U', (byte)'D' };
         /// <summary>当前格式版本（大于 2：带有 R,G,B）</summary>
-        public const int FormatVersion = 3;
+        private const int FormatVersion = 3;
 
         public static byte[] UserObjToBytes(ReadUserIRObject obj)
         {
