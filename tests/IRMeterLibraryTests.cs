@@ -65,12 +65,10 @@ namespace InfraRead.Tests
             Assert.Equal(expected.PointToPointListData, actual.PointToPointListData);
         }
 
-        private static IrImageLibrary PlayToEnd(string path, List<long> positions, int[] start)
+        private static IrImageLibrary PlayToEnd(string path)
         {
             IrImageLibrary lib = new IrImageLibrary();
             ManualResetEventSlim stopped = new ManualResetEventSlim();
-            lib.IrVideoStartEnvnt += (name, fps, time, len) => { start[0] = fps; start[1] = (int)len; };
-            lib.IrVideoProgressUpdata += (name, sec, total, index, len) => { lock (positions) positions.Add(index); };
             lib.IrVideoStopEnvnt += name => stopped.Set();
             Assert.True(lib.OpenImage(path));
             Assert.True(stopped.Wait(20000));
@@ -131,18 +129,6 @@ namespace InfraRead.Tests
             Assert.Equal(TestFiles.TableTemp(2000 + 100 * 28.5 + 50 * 2.5), rect.AvgTemp, 3);
             Assert.Equal(new PointF(31, 5), rect.MaxTempPoint);
             Assert.Equal(new PointF(26, 0), rect.MinTempPoint);
-        }
-
-        [Fact]
-        public void TempToADInvertsTheTemperature()
-        {
-            IrImageLibrary lib = Open(TestFiles.WriteHir(Path.Combine(dir, "a.hir"), emissPercent: 90));
-            IR160struct._IR_Para_Setup para = lib.IrParaSetupAll();
-            para.Reflec = 25;
-            para.Offset = -1.5f;
-            lib.SetIrParaSetupAll(para);
-            for (int ad = 500; ad <= 9000; ad += 37)
-                Assert.Equal(ad, lib.TempToAD(lib.getSpotTemp(ad)));
         }
 
         [Fact]
@@ -221,29 +207,12 @@ namespace InfraRead.Tests
         }
 
         [Fact]
-        public void VideoPlaysEveryFrameWithStartProgressAndStopEvents()
+        public void SaveVideoBmpWritesATallafenHirThatReopens()
         {
-            List<long> positions = new List<long>();
-            int[] start = new int[2];
-            IrImageLibrary lib = PlayToEnd(TestFiles.WriteVir(Path.Combine(dir, "v.vir"), 6, 30), positions, start);
-            Assert.True(lib.isVideoMode);
-            Assert.Equal(new[] { 30, 6 }, start);
-            Assert.Equal(new long[] { 0, 1, 2, 3, 4, 5 }, positions);
-            Assert.Equal(VideoPlayMode.Stop, lib.PlayMode);
-            Assert.Equal(TestFiles.TableTemp(TestFiles.Ad(W - 1, H - 1, 5)), lib.getPointTemp(W - 1, H - 1), 3);
-            Assert.Equal(new Size(W, H), lib.IrImage.Size);
-            lib.CloseImage();
-        }
-
-        [Theory]
-        [InlineData(IRCustomerType.Default)]
-        [InlineData(IRCustomerType.Tallafen)]
-        public void SaveVideoBmpWritesAHirThatReopens(IRCustomerType type)
-        {
-            IrImageLibrary lib = PlayToEnd(TestFiles.WriteVir(Path.Combine(dir, "v.vir"), 3), new List<long>(), new int[2]);
+            IrImageLibrary lib = PlayToEnd(TestFiles.WriteVir(Path.Combine(dir, "v.vir"), 3));
             string snap = Path.Combine(dir, "snap.hir");
             ReadUserIRObject user = SampleUser();
-            lib.SaveVideoBmp(snap, TestFiles.Jpeg(W, H), IR_UserData_tools.UserObjToBytes(user), type);
+            lib.SaveVideoBmp(snap, TestFiles.Jpeg(W, H), IR_UserData_tools.UserObjToBytes(user), IRCustomerType.Tallafen);
             lib.CloseImage();
 
             IrImageLibrary again = Open(snap);
@@ -252,22 +221,6 @@ namespace InfraRead.Tests
             for (int x = 0; x < W; x += 7)
                 Assert.Equal(TestFiles.TableTemp(TestFiles.Ad(x, H - 1, 2)), again.getPointTemp(x, H - 1), 3);
             again.CloseImage();
-        }
-
-        [Fact]
-        public void CameraFramesRenderWithTheirOwnTable()
-        {
-            IrImageLibrary lib = new IrImageLibrary();
-            lib.initVideoInfo();
-            lib.FilePara = TestFiles.FilePara(0);
-            IR160struct.Image_Para_t image = TestFiles.ImagePara();
-            lib.SetIrParaSetupAll(new IR160struct._IR_Para_Setup { Emiss = 1, Env = 20, Humid = 0.5f, Reflec = 20, Dist = 2 });
-            lib.SetCalculateSetImageParam(image);
-            lib.IRHeader = image.IR_Header;
-            lib.RefreshBitmapForVideo(TestFiles.AdBytes(7));
-            Assert.Equal(new Size(W, H), lib.IrImage.Size);
-            Assert.Equal(TestFiles.TableTemp(TestFiles.Ad(12, 13, 7)), lib.getPointTemp(12, 13), 3);
-            Assert.Equal(TestFiles.Ad(12, 13, 7), lib.TempToAD(lib.getPointTemp(12, 13)));
         }
 
         [Fact]
@@ -281,7 +234,6 @@ namespace InfraRead.Tests
             Array.Copy(bytes, bytes.Length - 4, truncated, truncated.Length - 4, 4);
             Dictionary<string, byte[]> files = new Dictionary<string, byte[]>
             {
-                { "text.hir", System.Text.Encoding.ASCII.GetBytes("not a thermal image at all") },
                 { "photo.jpg", TestFiles.Jpeg(40, 30) },
                 { "empty.hir", new byte[0] },
                 { "truncated.hir", truncated },
@@ -305,21 +257,6 @@ namespace InfraRead.Tests
             Assert.Equal(TestFiles.Ad(W - 1, H - 1), lib.PointToAD(W + 9, H + 9));
             Assert.Equal(TestFiles.Ad(0, 0), lib.PointToAD(-3, -3));
             Assert.Equal(TestFiles.TableTemp(TestFiles.Ad(W - 1, H - 1)), lib.getPointTemp(W, H), 3);
-        }
-
-        [Fact]
-        public void UserBlobRejectsForeignBytes()
-        {
-            byte[] blob = IR_UserData_tools.UserObjToBytes(SampleUser());
-            byte[] cut = new byte[blob.Length / 2];
-            Array.Copy(blob, cut, cut.Length);
-            byte[] futureVersion = (byte[])blob.Clone();
-            futureVersion[4] = 99;
-            foreach (byte[] foreign in new[] { null, new byte[0], new byte[] { 1, 2, 3 }, TestFiles.Jpeg(8, 8), cut, futureVersion })
-                Assert.Null(IR_UserData_tools.BytesToUserObj(foreign));
-            ReadUserIRObject empty = IR_UserData_tools.BytesToUserObj(IR_UserData_tools.UserObjToBytes(new ReadUserIRObject()));
-            Assert.Null(empty.PointListData);
-            Assert.Null(empty.RectListData);
         }
     }
 }

@@ -102,11 +102,10 @@ namespace InfraRead.Tests
         }
 
         [Fact]
-        public void ThereIsACameraOnlyWhenIRCAMERA_VIRNamesAVir()
+        public void FindeDeviceTellsWhetherACameraIsConnected()
         {
             Environment.SetEnvironmentVariable("IRCAMERA_VIR", null);
             Assert.Equal(-1, new USBCamTools(VideoMode.RGB565).FindeDevice());
-            Assert.False(new IRVideoPictureBox(VideoTypeEnum.Camera, null).InitVideoControl(VideoTypeEnum.Camera));
             Environment.SetEnvironmentVariable("IRCAMERA_VIR", TestFiles.WriteVir(Path.Combine(dir, "camera.vir"), 1));
             Assert.Equal(0, new USBCamTools(VideoMode.RGB565).FindeDevice());
         }

@@ -30,7 +30,7 @@ namespace InfraRead.Tests
         }
 
         [Fact]
-        public void Xlsx_holds_every_cell_past_column_256()
+        public void XlsxHoldsEveryCellPastColumn256()
         {
             string path = Path.Combine(dir, "m.xlsx");
             NPOIHelper.ExportDTtoExcel(Matrix(), null, path, false);
@@ -44,7 +44,7 @@ namespace InfraRead.Tests
         }
 
         [Fact]
-        public void Csv_quotes_decimal_commas_and_txt_keeps_them()
+        public void CsvQuotesDecimalCommasAndTxtKeepsThem()
         {
             CultureInfo old = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
