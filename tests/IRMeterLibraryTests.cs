@@ -76,6 +76,19 @@ namespace InfraRead.Tests
         }
 
         [Fact]
+        public void OpenGivesTheVisibleImageVoiceAndTextAsWritten()
+        {
+            byte[] voice = { 82, 73, 70, 70, 0, 1, 2, 250 };
+            IrImageLibrary lib = Open(TestFiles.WriteHir(Path.Combine(dir, "v.hir"), visible: Color.Blue, voice: voice, info: "north wall, pump 3"));
+            Assert.True(lib.isMerge);
+            Assert.Equal(new Size(2 * W, 2 * H), lib.VisibleImage.Size);
+            Assert.True(SameRgb(Color.Blue, lib.VisibleImage.GetPixel(W, H), 8));
+            Assert.Equal(voice, lib.AudioFile);
+            Assert.Equal("north wall, pump 3", lib.getUserStr);
+            Assert.False(Open(TestFiles.WriteHir(Path.Combine(dir, "a.hir"))).isMerge);
+        }
+
+        [Fact]
         public void OpenRendersEveryPixelInThePaletteColour()
         {
             IrImageLibrary lib = new IrImageLibrary();
@@ -92,6 +105,18 @@ namespace InfraRead.Tests
                 for (int x = 0; x < W; x++)
                     Assert.True(SameRgb(Palette(grey, TestFiles.Ad(x, y), level, span), lib.IrImage.GetPixel(x, y)), $"pixel {x},{y}");
             Assert.Equal(Color.FromArgb(255, 255, 255).ToArgb(), lib.IrImage.GetPixel(W - 1, H - 1).ToArgb());
+        }
+
+        [Fact]
+        public void ColourBarRunsThroughThePaletteFromHottestAtTheTopToColdestAtTheBottom()
+        {
+            int[,] iron = Colordata.getColorData(0);
+            Bitmap bar = Colordata.getColorImage(0, "80.0", "-20.0", Color.White);
+            for (int y = 0; y < 200; y++)//the bar: rows 20 to 219 between the two texts, column 30 in its middle
+            {
+                int i = 255 - y * 255 / 199;
+                Assert.True(SameRgb(Color.FromArgb(iron[i, 0], iron[i, 1], iron[i, 2]), bar.GetPixel(30, 20 + y)), $"row {20 + y}");
+            }
         }
 
         [Fact]

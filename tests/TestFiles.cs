@@ -10,8 +10,8 @@ namespace InfraRead.Tests
 {
     /// <summary>
     /// Writes synthetic thermal files with the library's own structs.
-    /// .hir/.jpg: [JPEG][File_Para_t][16 x Type_Data_t][IR block: IR_Header_t, IR_Para_t, Temp_Tab_t, AD][TYPE_DEFINE][int32 JPEG length].
-    /// .vir: [File_Para_t][16 x Type_Data_t][VIDEO_HEAD: IR_Video_Header, frames of AD + IR_Header_t + Temp_Tab_t][int32 0].
+    /// .hir/.jpg: [JPEG][File_Para_t][16 x Type_Data_t][IR block: IR_Header_t, IR_Para_t, Temp_Tab_t, AD][visible, voice, info, TYPE_DEFINE if given][int32 JPEG length].
+    /// .vir: [File_Para_t][16 x Type_Data_t][VIDEO_HEAD: IR_Video_Header, frames of AD + IR_Header_t + Temp_Tab_t][TYPE_DEFINE if given][int32 0].
     /// Pixel (x, y) of frame f has AD <see cref="Ad"/>; <see cref="TableTemp"/> is the file's table temperature of an AD.
     /// The header parameters are emissivity <c>emissPercent</c>, reflected/ambient 20 C, humidity 50 %, distance 2 m, offset 0.
     /// </summary>
@@ -47,26 +47,24 @@ namespace InfraRead.Tests
             return dir;
         }
 
-        /// <summary>Writes a still image (.hir, or .jpg with the same layout); <paramref name="user"/> goes in a TYPE_DEFINE block.</summary>
-        public static string WriteHir(string path, byte[] user = null, int emissPercent = 100, int frame = 0)
+        /// <summary>
+        /// Writes a still image (.hir, or .jpg with the same layout); optional blocks: a visible JPEG of 2W x 2H in one
+        /// <paramref name="visible"/> colour, a <paramref name="voice"/> block, an <paramref name="info"/> text and <paramref name="user"/> in TYPE_DEFINE.
+        /// </summary>
+        public static string WriteHir(string path, byte[] user = null, int emissPercent = 100, int frame = 0, Color? visible = null, byte[] voice = null, string info = null)
         {
-            byte[] jpeg = Jpeg(Width, Height);
             byte[] block = Concat(Bytes(Header(emissPercent, frame)), Bytes(IrPara()), Bytes(Table()), AdBytes(frame));
-            var types = new List<IR160struct.Type_Data_t>();
-            var blocks = new List<byte[]>();
-            types.Add(Type(IR160struct.DataType.IR_DAT_NORMAL));
-            blocks.Add(block);
-            if (user != null)
-            {
-                types.Add(Type(IR160struct.DataType.TYPE_DEFINE));
-                blocks.Add(user);
-            }
-            File.WriteAllBytes(path, Layout(jpeg, types, blocks));
+            File.WriteAllBytes(path, Layout(Jpeg(Width, Height),
+                (IR160struct.DataType.IR_DAT_NORMAL, block),
+                (IR160struct.DataType.VL_DAT_NORMAL, visible == null ? null : Jpeg(2 * Width, 2 * Height, visible)),
+                (IR160struct.DataType.IR_DAT_VOICE, voice),
+                (IR160struct.DataType.IR_DAT_INFO, info == null ? null : System.Text.Encoding.ASCII.GetBytes(info)),
+                (IR160struct.DataType.TYPE_DEFINE, user)));
             return path;
         }
 
-        /// <summary>Writes a video of <paramref name="frames"/> frames; frame f has ADs <c>Ad(x, y, f)</c>.</summary>
-        public static string WriteVir(string path, int frames, int fps = 25, int emissPercent = 100)
+        /// <summary>Writes a video of <paramref name="frames"/> frames; frame f has ADs <c>Ad(x, y, f)</c>; <paramref name="user"/> goes in a TYPE_DEFINE block.</summary>
+        public static string WriteVir(string path, int frames, int fps = 25, int emissPercent = 100, byte[] user = null)
         {
             IR160struct.IR_Video_Header video = new IR160struct.IR_Video_Header();
             video.Ver = 1;
@@ -80,12 +78,12 @@ namespace InfraRead.Tests
                 parts.Add(Bytes(Header(emissPercent, f)));
                 parts.Add(Bytes(Table()));
             }
-            File.WriteAllBytes(path, Layout(new byte[0], new List<IR160struct.Type_Data_t> { Type(IR160struct.DataType.VIDEO_HEAD) }, new List<byte[]> { Concat(parts.ToArray()) }));
+            File.WriteAllBytes(path, Layout(new byte[0], (IR160struct.DataType.VIDEO_HEAD, Concat(parts.ToArray())), (IR160struct.DataType.TYPE_DEFINE, user)));
             return path;
         }
 
-        /// <summary>Image_Para_t (header, IR_Para_t, table) as a camera frame would carry it.</summary>
-        public static IR160struct.Image_Para_t ImagePara(int emissPercent = 100, int frame = 0)
+        /// <summary>Image_Para_t (header, IR_Para_t, table) as the video header carries it.</summary>
+        private static IR160struct.Image_Para_t ImagePara(int emissPercent = 100, int frame = 0)
         {
             IR160struct.Image_Para_t para = new IR160struct.Image_Para_t();
             para.IR_Header = Header(emissPercent, frame);
@@ -94,7 +92,7 @@ namespace InfraRead.Tests
             return para;
         }
 
-        public static IR160struct.File_Para_t FilePara(ushort typeNum)
+        private static IR160struct.File_Para_t FilePara(ushort typeNum)
         {
             IR160struct.File_Para_t para = new IR160struct.File_Para_t();
             para.Flag = new byte[8];
@@ -109,6 +107,8 @@ namespace InfraRead.Tests
             para.IR_Width = Width;
             para.IR_Height = Height;
             para.TypeNum = typeNum;
+            para.Mix_IR_Zoom = 100;
+            para.Mix_Visible_Zoom = 100;
             para.File_version = 1;
             para.reserved = new byte[30];
             return para;
@@ -156,13 +156,13 @@ namespace InfraRead.Tests
             return bytes;
         }
 
-        public static byte[] Jpeg(int width, int height)
+        public static byte[] Jpeg(int width, int height, Color? colour = null)
         {
             using (Bitmap bmp = new Bitmap(width, height))
             using (MemoryStream ms = new MemoryStream())
             {
                 using (Graphics g = Graphics.FromImage(bmp))
-                    g.Clear(Color.Gray);
+                    g.Clear(colour ?? Color.Gray);
                 bmp.Save(ms, ImageFormat.Jpeg);
                 return ms.ToArray();
             }
@@ -200,30 +200,25 @@ namespace InfraRead.Tests
             return para;
         }
 
-        private static IR160struct.Type_Data_t Type(IR160struct.DataType type)
+        /// <summary>The file: JPEG, File_Para_t, the directory of the blocks given (null ones left out), the blocks, the JPEG length.</summary>
+        private static byte[] Layout(byte[] jpeg, params (IR160struct.DataType type, byte[] data)[] blocks)
         {
-            IR160struct.Type_Data_t t = new IR160struct.Type_Data_t();
-            t.type = (uint)type;
-            return t;
-        }
-
-        private static byte[] Layout(byte[] jpeg, List<IR160struct.Type_Data_t> types, List<byte[]> blocks)
-        {
+            blocks = Array.FindAll(blocks, b => b.data != null);
             int typeLen = Marshal.SizeOf(typeof(IR160struct.Type_Data_t));
-            byte[] head = Bytes(FilePara((ushort)types.Count));
             IR160struct.Type_Data_t[] dir = new IR160struct.Type_Data_t[16];
-            int pointer = jpeg.Length + head.Length + dir.Length * typeLen;
-            for (int i = 0; i < types.Count; i++)
+            int pointer = jpeg.Length + Marshal.SizeOf(typeof(IR160struct.File_Para_t)) + dir.Length * typeLen;
+            for (int i = 0; i < blocks.Length; i++)
             {
-                dir[i] = types[i];
+                dir[i].type = (uint)blocks[i].type;
                 dir[i].pointer = pointer;
-                dir[i].length = blocks[i].Length;
-                pointer += blocks[i].Length;
+                dir[i].length = blocks[i].data.Length;
+                pointer += blocks[i].data.Length;
             }
-            var parts = new List<byte[]> { jpeg, head };
+            var parts = new List<byte[]> { jpeg, Bytes(FilePara((ushort)blocks.Length)) };
             foreach (IR160struct.Type_Data_t t in dir)
                 parts.Add(Bytes(t));
-            parts.AddRange(blocks);
+            foreach (var block in blocks)
+                parts.Add(block.data);
             parts.Add(BitConverter.GetBytes(jpeg.Length));
             return Concat(parts.ToArray());
         }

@@ -87,7 +87,7 @@ namespace IRMeterLibrary
                 int barHeight = height - textHeight * 2;
                 for (int y = 0; y < barHeight; y++)
                 {
-                    int index = 255 - y * 256 / barHeight;
+                    int index = 255 - y * 255 / (barHeight - 1);
                     using (Pen pen = new Pen(Color.FromArgb(colors[index, 0], colors[index, 1], colors[index, 2])))
                     {
                         g.DrawLine(pen, barLeft, textHeight + y, barLeft + barWidth - 1, textHeight + y);
