@@ -77,6 +77,26 @@ namespace InfraRead.Tests
             return false;
         }
 
+        /// <summary>Calls a protected member of the control: the unit conversions it labels with.</summary>
+        private static object Call(Control c, string method, params object[] args)
+        {
+            return c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, args);
+        }
+
+        private static bool Near(Color a, Color b, int tolerance = 6)
+        {
+            return Math.Abs(a.R - b.R) <= tolerance && Math.Abs(a.G - b.G) <= tolerance && Math.Abs(a.B - b.B) <= tolerance;
+        }
+
+        /// <summary>A video control of a .vir: frames gets the index of each frame shown and times its time; stopped[0] turns true when playing ends.</summary>
+        private static IRVideoPictureBox Video(string path, List<long> frames, List<DateTime> times, bool[] stopped)
+        {
+            IRVideoPictureBox box = new IRVideoPictureBox(IRVideoPictureBox.VideoTypeEnum.File, path);
+            box.IrVideoProgressUpdata += (f, time, count, index, length) => { lock (frames) { frames.Add(index); times.Add(DateTime.Now); } };
+            box.IrVideoStopEnvnt += f => stopped[0] = true;
+            return box;
+        }
+
         private static void Pump(Func<bool> done)
         {
             DateTime end = DateTime.Now.AddSeconds(20);
@@ -234,6 +254,151 @@ namespace InfraRead.Tests
         }
 
         [Fact]
+        public void ShiftLeftMovesARectangleAtTheTopTenPixelsLeft()
+        {
+            IRPictureBoxLibrary box = new IRPictureBoxLibrary();
+            using (Form form = Host(box))
+            {
+                Open(box, TestFiles.WriteHir(Path.Combine(dir, "a.hir")));
+                box.DrawMode = IRObjType.Rect;
+                Drag(box, 155, 15, 255, 45);
+                IRRectObj r = Assert.Single(box.ListRect);
+                Drag(box, 205, 35, 205, 35);                      // select it
+                Key(box, Keys.Left | Keys.Shift);                 // its bottom (4.5) is nearer the top than 10 px
+                Assert.Equal(new[] { 5.5f, 1.5f, 15.5f, 4.5f }, new[] { r.Left, r.Top, r.Right, r.Bottom });
+                Assert.Equal(Temp(15, 4), r.Tempobj.MaxTemp, 2);
+            }
+        }
+
+        [Fact]
+        public void UnitsChangeTheLabelsAndAnObjectsOwnEmissivityChangesItAlone()
+        {
+            IRPictureBoxLibrary box = new IRPictureBoxLibrary();
+            using (Form form = Host(box))
+            {
+                Open(box, TestFiles.WriteHir(Path.Combine(dir, "a.hir")));
+                box.DrawMode = IRObjType.Point;
+                Drag(box, 105, 55, 105, 55);
+                box.DrawMode = IRObjType.Point;
+                Drag(box, 255, 185, 255, 185);
+                IRPointObj cold = box.ListPoint[0], hot = box.ListPoint[1];
+                float t = hot.Tempobj.AvgTemp;
+                Assert.Equal(Temp(25, 18), t, 2);
+                foreach (var unit in new (TempType type, double value, string suffix)[] { (TempType.F, t * 1.8 + 32, "°F"), (TempType.K, t + 273.15, "K"), (TempType.C, t, "°C") })
+                {
+                    box.IrTempType = unit.type;
+                    float value = (float)Call(box, "Temp2TempUnit", t);
+                    Assert.Equal(unit.value, value, 2);
+                    Assert.Equal(value.ToString("F1") + unit.suffix, (string)Call(box, "tempToString", t));
+                }
+
+                box.setObjParameter(hot, 0.5f, hot.Tempobj.Dist, hot.Tempobj.Offset, hot.Tempobj.Env, hot.Tempobj.Humid, hot.Tempobj.Reflec);
+                Assert.Equal(box.IRImageLibrary.getSpotTemp_para(new Point(25, 18), 0.5f, 2, 0, 20, 0.5f, 20), hot.Tempobj.AvgTemp, 2);
+                Assert.True(hot.Tempobj.AvgTemp > t + 5);
+                Assert.Equal(Temp(10, 5), cold.Tempobj.AvgTemp, 2);
+            }
+        }
+
+        [Fact]
+        public void MaxMinMarkersSitOnTheHottestAndColdestPixelsAndTheMouseReadsItsPixel()
+        {
+            IRPictureBoxLibrary box = new IRPictureBoxLibrary();
+            using (Form form = Host(box))
+            {
+                Open(box, TestFiles.WriteHir(Path.Combine(dir, "a.hir")));
+                RectMaxMinObj m = box.ImageRectMaxMinObj;
+                Assert.Equal(new Point(31, 23), m.MaxTempPoint);
+                Assert.Equal(Temp(31, 23), m.MaxTemp, 2);
+                Assert.Equal(new Point(0, 0), m.MinTempPoint);
+                Assert.Equal(Temp(0, 0), m.MinTemp, 2);
+                Bitmap plain = box.GetIRDrawImage();
+                box.ShowRectMaxTemp = true;
+                box.ShowRectMinTemp = true;
+                Bitmap marked = box.GetIRDrawImage();
+                Assert.True(Differs(plain, marked, 310, 230));
+                Assert.True(Differs(plain, marked, 6, 6));
+                Assert.False(Differs(plain, marked, 160, 120));
+
+                Raise(box, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 255, 185, 0));
+                ShowTempObj mouse = (ShowTempObj)typeof(BaseEditView).GetField("mouseTemp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+                Assert.Equal(Temp(25, 18).ToString("F1") + "°C", mouse.MouseTemp);
+            }
+        }
+
+        [Fact]
+        public void ImageParametersComeBackAndRuleTheImageReadingsAndNewObjects()
+        {
+            IRPictureBoxLibrary box = new IRPictureBoxLibrary();
+            using (Form form = Host(box))
+            {
+                Open(box, TestFiles.WriteHir(Path.Combine(dir, "a.hir")));
+                IR160struct._IR_Para_Setup para = box.getIrImageParameter();
+                Assert.Equal(1f, para.Emiss, 3);
+                para.Emiss = 0.5f;
+                box.setIrImageParameter(para);
+                Assert.Equal(para, box.getIrImageParameter());
+                Func<int, int, float> at = (x, y) => box.IRImageLibrary.getSpotTemp_para(new Point(x, y), 0.5f, 2, 0, 20, 0.5f, 20);
+                Assert.Equal(at(31, 23), box.ImageRectMaxMinObj.MaxTemp, 2);
+                Assert.Equal(at(0, 0), box.ImageRectMaxMinObj.MinTemp, 2);
+                Assert.True(at(31, 23) > Temp(31, 23) + 5);
+                box.DrawMode = IRObjType.Point;
+                Drag(box, 255, 185, 255, 185);
+                Assert.Equal(at(25, 18), Assert.Single(box.ListPoint).Tempobj.AvgTemp, 2);
+            }
+        }
+
+        [Fact]
+        public void VisibleFusionAndPipShowTheVisibleImage()
+        {
+            IRPictureBoxLibrary box = new IRPictureBoxLibrary();
+            using (Form form = Host(box))
+            {
+                Open(box, TestFiles.WriteHir(Path.Combine(dir, "v.hir"), visible: Color.Blue));
+                Func<int, int, int, Color> shown = (type, x, y) => { box.ImageShowType = type; return box.GetIRDrawImage().GetPixel(x, y); };
+                Color ir = shown((int)ImageType.IR, 105, 55);
+                Assert.True(Near(Color.Blue, shown((int)ImageType.VISIBLE, 105, 55)));
+                box.IrTransparency = 100;                          // IR over the visible image at 100 / 255
+                Color fused = shown((int)ImageType.SYNTHESIS, 105, 55);
+                Assert.True(Near(Color.FromArgb(ir.R * 100 / 255, ir.G * 100 / 255, (ir.B * 100 + 255 * 155) / 255), fused), fused.ToString());
+                Assert.True(Near(Color.Blue, shown((int)ImageType.PIP, 20, 20)));    // outside the middle 60 %: visible
+                Assert.False(Near(Color.Blue, shown((int)ImageType.PIP, 160, 120)));
+            }
+        }
+
+        [Fact]
+        public void RotatingTurnsTheImageAndKeepsEachObjectOnItsPixel()
+        {
+            IRPictureBoxLibrary box = new IRPictureBoxLibrary();
+            using (Form form = Host(box))
+            {
+                Open(box, TestFiles.WriteHir(Path.Combine(dir, "a.hir")));
+                box.IRImageLibrary.SetLevel_Span((float)Temp(12, 0), (float)Temp(20, 0));   // (3, 2) and around it at palette 0, (25, 12) at 255
+                Application.DoEvents();
+                box.DrawMode = IRObjType.Point;
+                Drag(box, 105, 55, 105, 55);
+                IRPointObj p = Assert.Single(box.ListPoint);
+                int[,] iron = Colordata.getColorData(0);
+                Color cold = Color.FromArgb(iron[0, 0], iron[0, 1], iron[0, 2]), hot = Color.FromArgb(iron[255, 0], iron[255, 1], iron[255, 2]);
+
+                box.ImageRotateRight();                           // 90 degrees clockwise: 24 x 32 pixels of 7.5, from x = 70
+                Bitmap right = box.GetIRDrawImage();
+                Assert.True(Near(cold, right.GetPixel(70 + (int)((24 - 2.5) * 7.5), (int)(3.5 * 7.5))));
+                Assert.True(Near(hot, right.GetPixel(70 + (int)((24 - 12.5) * 7.5), (int)(25.5 * 7.5))));
+                box.ImageRotateLeft();
+                box.ImageRotateLeft();                            // 270: (x, y) lands at (70 + 7.5 y, 7.5 (32 - x))
+                Bitmap left = box.GetIRDrawImage();
+                Assert.True(Near(cold, left.GetPixel(70 + (int)(2.5 * 7.5), (int)((32 - 3.5) * 7.5))));
+                Assert.True(Near(hot, left.GetPixel(70 + (int)(12.5 * 7.5), (int)((32 - 25.5) * 7.5))));
+
+                Assert.Equal(new[] { 10.5f, 5.5f }, new[] { p.PointX, p.PointY });
+                Assert.Equal(Temp(10, 5), p.Tempobj.AvgTemp, 2);
+                Point spot = new Point(70 + (int)(5.5 * 7.5), (int)((32 - 10.5) * 7.5));
+                Drag(box, spot.X, spot.Y, spot.X, spot.Y);        // a click where the spot now lies picks it
+                Assert.Same(p, box.ClickObj);
+            }
+        }
+
+        [Fact]
         public void SpotsAreasAndLinesStoredByTheCameraAreImported()
         {
             IRPictureBoxLibrary box = new IRPictureBoxLibrary();
@@ -297,51 +462,93 @@ namespace InfraRead.Tests
         }
 
         [Fact]
-        public void VirPlaysThroughTheVideoControlFrameByFrame()
+        public void VirPlaysEveryFrameAndDeliversTwelveThumbnails()
         {
-            string path = TestFiles.WriteVir(Path.Combine(dir, "a.vir"), 5, 10);
-            IRVideoPictureBox box = new IRVideoPictureBox(IRVideoPictureBox.VideoTypeEnum.File, path);
+            var frames = new List<long>();
+            var thumbnails = new List<int>();
+            long[] start = new long[2];
+            bool[] stopped = new bool[1];
+            IRVideoPictureBox box = Video(TestFiles.WriteVir(Path.Combine(dir, "a.vir"), 13, 50), frames, new List<DateTime>(), stopped);
             using (Form form = Host(box))
             {
-                var frames = new List<long>();
-                bool stopped = false;
-                box.IrVideoProgressUpdata += (f, time, count, index, length) => { lock (frames) frames.Add(index); };
-                box.IrVideoStopEnvnt += f => stopped = true;
+                box.IrVideoStartEnvnt += (f, fps, time, length) => { start[0] = fps; start[1] = length; };
+                box.IrVideoThumbnailEnvnt += (f, index, length, bmp) => { lock (thumbnails) if (bmp.Size == new Size(32, 24)) thumbnails.Add(index); };
                 Assert.True(box.InitVideoControl(IRVideoPictureBox.VideoTypeEnum.File));   // opening a .vir starts playing
-                Pump(() => { lock (frames) return frames.Count > 0; });
-                box.Pause();
-                Assert.False(box.isPlay());
-                int seen;
-                lock (frames) seen = frames.Count;
-                Thread.Sleep(300);
-                lock (frames) Assert.InRange(frames.Count, seen, seen + 1);
-                box.Play();
-                Assert.True(box.isPlay());
-                Pump(() => stopped);
-                Assert.Equal(new long[] { 0, 1, 2, 3, 4 }, frames);
-                Assert.Equal(5, box.VideoFrameCount);
-                Assert.Equal(Temp(31, 23, 4), box.ImageRectMaxMinObj.MaxTemp, 2);
-                Assert.Equal(Temp(0, 0, 4), box.ImageRectMaxMinObj.MinTemp, 2);
+                Pump(() => stopped[0] && thumbnails.Count == 12);
+                Assert.Equal(new long[] { 50, 13 }, start);
+                Assert.Equal(new long[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 }, frames);
+                Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 }, thumbnails);
+                Assert.Equal(13, box.VideoFrameCount);
+                Assert.Equal(Temp(31, 23, 12), box.ImageRectMaxMinObj.MaxTemp, 2);
+                Assert.Equal(Temp(0, 0, 12), box.ImageRectMaxMinObj.MinTemp, 2);
                 box.CloseImage();
             }
         }
 
         [Fact]
-        public void SaveVideoBmpWritesTheShownFrameWithItsObjectsAsHir()
+        public void PauseStepSeekSpeedAndStopLandOnTheExpectedFrames()
         {
-            string path = TestFiles.WriteVir(Path.Combine(dir, "a.vir"), 3);
-            string hir = Path.Combine(dir, "frame.hir");
-            IRVideoPictureBox box = new IRVideoPictureBox(IRVideoPictureBox.VideoTypeEnum.File, path);
+            var frames = new List<long>();
+            var times = new List<DateTime>();
+            bool[] stopped = new bool[1];
+            IRVideoPictureBox box = Video(TestFiles.WriteVir(Path.Combine(dir, "a.vir"), 24, 20), frames, times, stopped);
             using (Form form = Host(box))
             {
-                bool stopped = false;
-                box.IrVideoStopEnvnt += f => stopped = true;
+                Func<Action, long> step = act =>                  // the next frame shown after an action (its hottest pixel checked)
+                {
+                    int seen;
+                    lock (frames) seen = frames.Count;
+                    act();
+                    Pump(() => { lock (frames) return frames.Count > seen; });
+                    long shown;
+                    lock (frames) shown = frames[seen];
+                    Assert.Equal(Temp(31, 23, (int)shown), box.IRImageLibrary.getPointTemp(31, 23), 2);
+                    return shown;
+                };
                 Assert.True(box.InitVideoControl(IRVideoPictureBox.VideoTypeEnum.File));
-                Pump(() => stopped);
+                Pump(() => { lock (frames) return frames.Count > 0; });
+                box.Pause();
+                Assert.False(box.isPlay());
+                Thread.Sleep(300);
+                long k;
+                lock (frames) k = frames[frames.Count - 1];
+                Thread.Sleep(200);
+                lock (frames) Assert.Equal(k, frames[frames.Count - 1]);
+                Assert.Equal(k + 1, step(box.NextFrame));
+                Assert.False(box.isPlay());                       // a step leaves it paused
+                Assert.Equal(k, step(box.PreviousFrame));
+                Assert.Equal(20, step(() => box.VideoFrameSeek(20)));
+                Assert.Equal(0, step(() => box.setPlayPosition(0)));
+
+                box.IRImageLibrary.VideoSpeed = 4;                 // four times the 50 ms frame interval
+                Assert.Equal(1, step(box.Play));
+                Assert.True(box.isPlay());
+                Assert.Equal(2, step(() => { }));
+                lock (frames) Assert.InRange((times[times.Count - 1] - times[times.Count - 2]).TotalMilliseconds, 150, 1000);
+                box.Stop();
+                Pump(() => stopped[0]);
+                Assert.False(box.isPlay());
+                Assert.Equal(0, step(box.Play));                   // after Stop, Play starts again at the first frame
+                box.CloseImage();
+            }
+        }
+
+        [Fact]
+        public void ObjectsDrawnOnAVideoComeBackFromItsSnapshotAndFromTheSavedVir()
+        {
+            string path = TestFiles.WriteVir(Path.Combine(dir, "a.vir"), 3, user: new byte[8]);
+            string hir = Path.Combine(dir, "frame.hir");
+            bool[] stopped = new bool[1];
+            IRVideoPictureBox box = Video(path, new List<long>(), new List<DateTime>(), stopped);
+            using (Form form = Host(box))
+            {
+                Assert.True(box.InitVideoControl(IRVideoPictureBox.VideoTypeEnum.File));
+                Pump(() => stopped[0]);
                 Application.DoEvents();
                 box.DrawMode = IRObjType.Point;
                 Drag(box, 105, 55, 105, 55);
                 Assert.Equal(Temp(10, 5, 2), Assert.Single(box.ListPoint).Tempobj.AvgTemp, 2);
+                Assert.True(box.SaveImage());                     // into the .vir's own user block
                 box.SaveVideoBmp(hir, IRCustomerType.Default);
                 box.CloseImage();
             }
@@ -355,6 +562,14 @@ namespace InfraRead.Tests
                 Assert.Equal(Temp(10, 5, 2), p.Tempobj.AvgTemp, 2);
                 Assert.Equal(Temp(31, 23, 2), still.IRImageLibrary.RectMaxTemp, 2);
                 still.CloseImage();
+            }
+            IRVideoPictureBox video = new IRVideoPictureBox(IRVideoPictureBox.VideoTypeEnum.File, path);
+            using (Form form = Host(video))
+            {
+                Assert.True(video.InitVideoControl(IRVideoPictureBox.VideoTypeEnum.File));
+                IRPointObj p = Assert.Single(video.ListPoint);
+                Assert.Equal(new[] { 10.5f, 5.5f }, new[] { p.PointX, p.PointY });
+                video.CloseImage();
             }
         }
     }

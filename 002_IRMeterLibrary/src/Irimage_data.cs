@@ -532,7 +532,7 @@ namespace IRMeterLibrary
 
         public void setPlayPosition(int videoSeek)
         {
-            this.videoSeek = videoSeek;
+            this.videoSeek = videoSeek == 0 ? -1 : videoSeek;//0 means no seek: frame 0 is asked for as -1 (clamped to 0)
             if (playMode == VideoPlayMode.Pause)
                 playMode = VideoPlayMode.NextFrame;
         }
@@ -623,6 +623,7 @@ namespace IRMeterLibrary
                                 else if (position >= iVideoHeader.VideoLength)
                                     position = iVideoHeader.VideoLength - 1;
                                 videoSeek = 0;
+                                position--;//position++ below moves onto the frame sought
                             }
                         }
                         position++;
