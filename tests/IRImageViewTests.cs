@@ -204,6 +204,16 @@ namespace InfraRead.Tests
                 Key(box, Keys.Delete);
                 Assert.Empty(box.ListRect);
                 Assert.Equal(1, deleted);
+
+                box.DrawMode = IRObjType.Rect;                    // Clear (ClearAllObj) drops the selection with the objects
+                Drag(box, 45, 45, 125, 105);
+                Drag(box, 85, 75, 85, 75);
+                Assert.NotNull(box.ClickObj);
+                box.ClearAllObj();
+                moved = deleted = 0;
+                Key(box, Keys.Left);
+                Key(box, Keys.Delete);
+                Assert.Equal(new[] { 0, 0 }, new[] { moved, deleted });
             }
         }
 
