@@ -559,6 +559,7 @@ namespace InfraRead.Tests
                 Drag(box, 105, 55, 105, 55);
                 Assert.Equal(Temp(10, 5, 2), Assert.Single(box.ListPoint).Tempobj.AvgTemp, 2);
                 Assert.True(box.SaveImage());                     // into the .vir's own user block
+                Assert.Equal(new[] { path }, Directory.GetFiles(dir));   // a .vir gets no .hir/.jpg twin
                 box.SaveVideoBmp(hir, IRCustomerType.Default);
                 box.CloseImage();
             }

@@ -2022,6 +2022,10 @@ namespace IRMeterLibrary
                         {
                             name += ".hir";
                         }
+                        else
+                        {
+                            name = diskFileName.Substring(nameStart);//.vir: no copy
+                        }
                         string copyFileName = directory + name;
                         if (copyFileName != diskFileName)
                         {
