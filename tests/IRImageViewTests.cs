@@ -156,6 +156,10 @@ namespace InfraRead.Tests
                 foreach (Point at in new[] { new Point(105, 55), new Point(205, 25), new Point(155, 205), new Point(55, 165), new Point(255, 215) })
                     Assert.True(Differs(before, after, at.X, at.Y), "nothing drawn at " + at);
                 Assert.False(Differs(before, after, 290, 90));
+
+                box.DrawMode = IRObjType.PointToPoint;            // a level pair is labelled below its line too
+                Drag(box, 55, 135, 255, 135);
+                Assert.True(Differs(after, box.GetIRDrawImage(), 130, 150), "no label under a level pair");
             }
         }
 
@@ -204,6 +208,9 @@ namespace InfraRead.Tests
                 Key(box, Keys.Delete);
                 Assert.Empty(box.ListRect);
                 Assert.Equal(1, deleted);
+                Key(box, Keys.Delete);                            // the deleted object is no longer selected
+                Key(box, Keys.Left);
+                Assert.Equal(new[] { 5, 1 }, new[] { moved, deleted });
 
                 box.DrawMode = IRObjType.Rect;                    // Clear (ClearAllObj) drops the selection with the objects
                 Drag(box, 45, 45, 125, 105);
@@ -260,6 +267,11 @@ namespace InfraRead.Tests
                 Assert.Equal(new[] { 5.5f, 16.5f, 25.5f, 21.5f }, new[] { d.StartX, d.StartY, d.EndX, d.EndY });
                 Assert.Equal(1, d.Index);
                 again.CloseImage();
+
+                var noHumidity = new IRMeterLibrary.IRObject.ReadUserIRObject { PointListData = new List<IRMeterLibrary.IRObject.IR_Point_Struct> { new IRMeterLibrary.IRObject.IR_Point_Struct { PointX = 10.5f, PointY = 5.5f, Eess = 100 } } };
+                Open(again, TestFiles.WriteHir(Path.Combine(dir, "b.hir"), IRMeterLibrary.IRObject.IR_UserData_tools.UserObjToBytes(noHumidity)));
+                Assert.Equal(50, Assert.Single(again.ListPoint).Tempobj.Humid, 2);   // the image's humidity, in %
+                again.CloseImage();
             }
         }
 
@@ -287,6 +299,7 @@ namespace InfraRead.Tests
             using (Form form = Host(box))
             {
                 Open(box, TestFiles.WriteHir(Path.Combine(dir, "a.hir")));
+                box.setClickObjParameter(0.5f);                   // nothing clicked: nothing to change
                 box.DrawMode = IRObjType.Point;
                 Drag(box, 105, 55, 105, 55);
                 box.DrawMode = IRObjType.Point;

@@ -68,6 +68,17 @@ namespace InfraRead.Tests
             Assert.InRange(box.ImageRectMaxMinObj.MinTemp, Temp(0, 0, 0) - 0.01, Temp(0, 0, 2) + 0.01);
             box.CloseVideo();
             form.Dispose();
+
+            USBCamTools camera = new USBCamTools(VideoMode.YUY2);   // closed and opened again, the camera sends again
+            int sent = 0;
+            camera.IrRawEvent += (s, bytes) => Interlocked.Increment(ref sent);
+            camera.openDevice(0, out bool open);
+            Pump(() => open && sent > 0);
+            camera.CloseInterfaces();
+            int closed = sent;
+            camera.openDevice(0, out open);
+            Pump(() => open && sent > closed + 1);
+            camera.CloseInterfaces();
         }
 
         [Fact]

@@ -57,8 +57,8 @@ namespace IRImageView
                 case 0:
                     if (IRtransparencyImage != null)
                     {
-                        Bitmap bitmap2 = SetBitmapAlpha(IRtransparencyImage, 255);
-                        canvas.DrawImage(bitmap2, imagerect.X, imagerect.Y, imagerect.Width, imagerect.Height);
+                        using (Bitmap bitmap2 = SetBitmapAlpha(IRtransparencyImage, 255))
+                            canvas.DrawImage(bitmap2, imagerect.X, imagerect.Y, imagerect.Width, imagerect.Height);
 
                     }
                     if (showDrawObj)
@@ -86,8 +86,8 @@ namespace IRImageView
                         if (IRtransparencyImage != null)
                         {
 
-                            Bitmap model = CutImageTransparent(IRtransparencyImage, (int)(IRtransparencyImage.Width * 0.2), (int)(IRtransparencyImage.Height * 0.2), (int)(IRtransparencyImage.Width * 0.6), (int)(IRtransparencyImage.Height * 0.6));
-                            canvas.DrawImage(model, (int)((imagerect.Width * 0.2) + imagerect.X), (int)((imagerect.Height * 0.2) + imagerect.Y), (int)(imagerect.Width * 0.6), (int)(imagerect.Height * 0.6));
+                            using (Bitmap model = CutImageTransparent(IRtransparencyImage, (int)(IRtransparencyImage.Width * 0.2), (int)(IRtransparencyImage.Height * 0.2), (int)(IRtransparencyImage.Width * 0.6), (int)(IRtransparencyImage.Height * 0.6)))
+                                canvas.DrawImage(model, (int)((imagerect.Width * 0.2) + imagerect.X), (int)((imagerect.Height * 0.2) + imagerect.Y), (int)(imagerect.Width * 0.6), (int)(imagerect.Height * 0.6));
                         }
                     }
                     if (showDrawObj)
@@ -714,7 +714,7 @@ namespace IRImageView
         }
         private void DrawAngleText(Graphics canvas, string str, PointF point1, PointF point2)
         {
-            if (point2.Y - point1.Y == 0)
+            if (point2.Y - point1.Y == 0 && point2.X - point1.X == 0)//a horizontal pair is drawn at angle 0
             {
                 return;
             }

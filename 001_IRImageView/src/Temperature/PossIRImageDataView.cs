@@ -103,6 +103,8 @@ namespace IRImageView
             {
                 updataObj = true;
                 baseAllDrawList.Remove(obj);
+                if (clickObj == obj) clickObj = null;
+                if (selectobj == obj) selectobj = null;
                 onDeleteObj(obj);
                 Invalidate();
             }
@@ -735,7 +737,8 @@ namespace IRImageView
 
         public void setClickObjParameter(float ess)
         {
-            setObjParameter(clickObj, ess, clickObj.Tempobj.Dist, clickObj.Tempobj.Offset, clickObj.Tempobj.Env, clickObj.Tempobj.Humid, clickObj.Tempobj.Reflec);
+            if (clickObj != null)
+                setObjParameter(clickObj, ess, clickObj.Tempobj.Dist, clickObj.Tempobj.Offset, clickObj.Tempobj.Env, clickObj.Tempobj.Humid, clickObj.Tempobj.Reflec);
         }
 
         public virtual void setObjParameter(IRDrawBaseObj obj, float ess, float dist, float offset, float env, float humid, float reflec)

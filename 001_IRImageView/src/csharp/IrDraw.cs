@@ -123,6 +123,7 @@ namespace IRImageView.DrawIRObj
         {
             if (allpoint == null)
                 allpoint = new List<Point>();
+            allpoint.Clear();
             graphics.Reset();
             graphics.AddLines(this.userPoint2Point());
             graphics.CloseFigure();
@@ -185,7 +186,7 @@ namespace IRImageView.DrawIRObj
                 MyPoint point = this.userAddPoint[i];
                 tempPath.AddEllipse(point.X, point.Y, recsize, recsize);
 
-                bool isSel = graphics.IsVisible(x, y) || tempPath.IsOutlineVisible(x, y, pen);
+                bool isSel = tempPath.IsVisible(x, y) || tempPath.IsOutlineVisible(x, y, pen);
 
                 if (isSel)
                 {

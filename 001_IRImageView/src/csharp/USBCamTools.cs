@@ -102,6 +102,7 @@ namespace IRImageView
                             break;
                         }
                 }
+                openState = this.mediaControl != null;//false when no capture graph runs
             }
             return version;
         }
@@ -134,6 +135,7 @@ namespace IRImageView
             ISampleGrabber sampleGrabber = null;
             try
             {
+                StopFlag = false;
                 GetInterfaces();
                 hr = this.captureGraphBuilder.SetFiltergraph(this.graphBuilder);
                 DsError.ThrowExceptionForHR(hr);
@@ -173,6 +175,7 @@ namespace IRImageView
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                CloseInterfaces();
             }
             finally
             {

@@ -215,7 +215,7 @@ namespace IRImageView
                                     p.Tempobj.Env = ipara.Env;
                                 p.Tempobj.Humid = m.humd;
                                 if (p.Tempobj.Humid == 0)
-                                    p.Tempobj.Humid = ipara.Humid;
+                                    p.Tempobj.Humid = ipara.Humid * 100f;
                                 p.Tempobj.Reflec = m.Reflec;
                                 if (p.Tempobj.Reflec == 0)
                                     p.Tempobj.Reflec = ipara.Reflec;
@@ -274,7 +274,7 @@ namespace IRImageView
                                     p.Tempobj.Env = ipara.Env;
                                 p.Tempobj.Humid = m.humd;
                                 if (p.Tempobj.Humid == 0)
-                                    p.Tempobj.Humid = ipara.Humid;
+                                    p.Tempobj.Humid = ipara.Humid * 100f;
                                 p.Tempobj.Reflec = m.Reflec;
                                 if (p.Tempobj.Reflec == 0)
                                     p.Tempobj.Reflec = ipara.Reflec;
@@ -334,7 +334,7 @@ namespace IRImageView
                                     p.Tempobj.Env = ipara.Env;
                                 p.Tempobj.Humid = m.humd;
                                 if (p.Tempobj.Humid == 0)
-                                    p.Tempobj.Humid = ipara.Humid;
+                                    p.Tempobj.Humid = ipara.Humid * 100f;
                                 p.Tempobj.Reflec = m.Reflec;
                                 if (p.Tempobj.Reflec == 0)
                                     p.Tempobj.Reflec = ipara.Reflec;
@@ -396,7 +396,7 @@ namespace IRImageView
                                     p.Tempobj.Env = ipara.Env;
                                 p.Tempobj.Humid = m.humd;
                                 if (p.Tempobj.Humid == 0)
-                                    p.Tempobj.Humid = ipara.Humid;
+                                    p.Tempobj.Humid = ipara.Humid * 100f;
                                 p.Tempobj.Reflec = m.Reflec;
                                 if (p.Tempobj.Reflec == 0)
                                     p.Tempobj.Reflec = ipara.Reflec;
@@ -894,8 +894,8 @@ namespace IRImageView
                 {
                     IRImageView.DrawIRObj.IRPointToPointObj pp = obj as IRImageView.DrawIRObj.IRPointToPointObj;
 
-                    Single temp1 = irdata.getSpotTemp_para(new Point((int)pp.StartX, (int)pp.StartY), obj.Tempobj.Eess, obj.Tempobj.Dist, obj.Tempobj.Offset, obj.Tempobj.Env, obj.Tempobj.Humid, obj.Tempobj.Reflec);
-                    Single temp2 = irdata.getSpotTemp_para(new Point((int)pp.EndX, (int)pp.EndY), obj.Tempobj.Eess, obj.Tempobj.Dist, obj.Tempobj.Offset, obj.Tempobj.Env, obj.Tempobj.Humid, obj.Tempobj.Reflec);
+                    Single temp1 = irdata.getSpotTemp_para(new Point((int)pp.StartX, (int)pp.StartY), obj.Tempobj.Eess, obj.Tempobj.Dist, obj.Tempobj.Offset, obj.Tempobj.Env, obj.Tempobj.Humid / 100f, obj.Tempobj.Reflec);
+                    Single temp2 = irdata.getSpotTemp_para(new Point((int)pp.EndX, (int)pp.EndY), obj.Tempobj.Eess, obj.Tempobj.Dist, obj.Tempobj.Offset, obj.Tempobj.Env, obj.Tempobj.Humid / 100f, obj.Tempobj.Reflec);
 
                     pp.Tempobj.MaxTemp = Math.Max(temp1, temp2);
                     pp.Tempobj.MinTemp = Math.Min(temp1, temp2);

@@ -204,7 +204,9 @@ namespace IRImageView
                 if (bytes.Length > 0)
                 {
                     MemoryStream ms = new MemoryStream(bytes);
-                    Bitmap bitmap = new Bitmap(ms);
+                    Bitmap bitmap;
+                    using (Bitmap decoded = new Bitmap(ms))
+                        bitmap = new Bitmap(decoded);//a copy that outlives the stream
                     ms.Close();
                     this.iRImage = bitmap;
                     this.PossMergeMJPG();
