@@ -240,6 +240,9 @@ namespace InfraRead.Tests
                 Drag(box, 45, 105, 155, 205);
                 box.DrawMode = IRObjType.PointToPoint;
                 Drag(box, 55, 165, 255, 215);
+                string nowhere = Path.Combine(dir, "none", "a.hir");      // a failed save is not taken for done
+                Assert.False(box.SaveImage(nowhere));
+                Assert.False(box.SaveImage(nowhere));
                 Raise(box, "OnMouseDown", Left(105, 25));        // lock the line
                 Raise(box, "OnMouseDoubleClick", Left(105, 25));
                 Raise(box, "OnMouseUp", Left(105, 25));

@@ -778,7 +778,7 @@ namespace IRImageView
                     userData.IRBaseData = userBasic;
                     System.Drawing.Bitmap bmp = GetIRDrawImage();
                     int i = irdata.SaveAs(path, bmp, userData, imageShowType);
-                    updataObj = false;
+                    updataObj = i != 0;//what failed to save is still to be saved
                     return i == 0 ? true : false;
                 }
                 else
