@@ -1785,7 +1785,7 @@ namespace IRMeterLibrary
                         break;
                     default:
                         if (enableIrMapTemp)
-                            temp = FPGAFuntionClass.getIrMapTemp(fileHandle, temp);
+                            temp = FPGAFuntionClass.getIrMapTemp(fileHandle, ad);
                         else
                         {
                             if (fileHandle != 0)

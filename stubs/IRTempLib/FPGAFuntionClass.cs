@@ -22,9 +22,10 @@ namespace IRMeterLibrary
             return false;
         }
 
-        public static float getIrMapTemp(uint handle, float temp)
+        public static float getIrMapTemp(uint handle, float ad)
         {
-            return temp;
+            IR160struct._IR_Para_Setup p = FPGAFuntionClass966.getIRParaSetup(handle);//no map: the plain temperature of the AD
+            return FPGAFuntionClass966.CalculateGetSpotTemp(handle, (int)ad, p.Emiss, p.Dist, p.Offset, p.Env, p.Humid, p.Reflec);
         }
 
         public static void CloseIrMap(uint handle)
