@@ -456,12 +456,12 @@ namespace TelmeRa
                             break;
                     }
 
-                    this.Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        pro.Close();
-                    }));
-
-                });
+                }).ContinueWith(t => this.Dispatcher.BeginInvoke(new Action(() =>//also when the export failed
+                {
+                    pro.Close();
+                    if (t.IsFaulted)
+                        System.Windows.MessageBox.Show(t.Exception.InnerException.Message);
+                })));
                 pro.ShowDialog();
             }
 
@@ -1811,14 +1811,14 @@ namespace TelmeRa
         {
             try
             {
-                irPic.SaveImage();
+                if (irPic.SaveImage())
+                    IsSaved = true;//a failed save leaves the page unsaved
             }
             catch (Exception ex)
             {
                 logging mlog = new logging();
                 mlog.WriterLine(ex.Message, true);
             }
-            IsSaved = true;
         }
 
         #region new cbo_Analysis1_SelectionChanged
@@ -2140,11 +2140,14 @@ namespace TelmeRa
             {
                 if (listdata != null)
                 {
-                    irPic.setClickObjParameter(Back_IRPara.Emiss);
+                    irPic.setClickObjParameter(Back_IRPara.Emiss, Back_IRPara.Dist, Back_IRPara.Offset, Back_IRPara.Env, Back_IRPara.Humid * 100, Back_IRPara.Reflec);
                     listdata.Emis = Back_IRPara.Emiss;
-                    listdata.RefTemp = Back_IRPara.Reflec;
+                    listdata.RefTemp = Common.GetTemp(Back_IRPara.Reflec);
                     listdata.HumNum = Convert.ToInt32(Back_IRPara.Humid * 100);
-                    listdata.DistNum = Back_IRPara.Dist;
+                    listdata.DistNum = Common.GetLength(Back_IRPara.Dist);
+                    listdata.AvgTemp = Common.GetTemp(BaseObj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                    listdata.MaxTemp = Common.GetTemp(BaseObj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                    listdata.MinTemp = Common.GetTemp(BaseObj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
                 }
             }
 

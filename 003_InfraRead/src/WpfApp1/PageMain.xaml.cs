@@ -165,6 +165,7 @@ namespace TelmeRa
                             switch (type)
                             {
                                 case ".vir":
+                                case ".rephir":
                                     {
                                         var editPath = e.FullPath;
                                         var old = ImgList.FirstOrDefault(o => o.Path == editPath);
@@ -260,6 +261,7 @@ namespace TelmeRa
 
         public void LoadImg(string path)
         {
+            CancellationToken token = this.token;//the token of this load: a later load replaces the field
             try
             {
                 PhotoList list = new PhotoList(path);
@@ -560,19 +562,14 @@ namespace TelmeRa
                 tokenSource.Cancel();
 
                 DateTime nowTime = DateTime.Now;
-                int i = 200;
-                while (LoadImgTask.IsCompleted == false && i > 0)
-                {
-                    i--;
-                    Thread.Sleep(10);
-                }
 
 
 
                 tokenSource = new CancellationTokenSource();
                 token = tokenSource.Token;
 
-                LoadImgTask = Task.Factory.StartNew(() =>
+                //the new load starts when the cancelled one has returned, without holding up this thread
+                LoadImgTask = LoadImgTask.ContinueWith(t =>
                 {
                     //更改标记 可以异步加载了
                     lock (lockobje)
@@ -596,7 +593,7 @@ namespace TelmeRa
                     }
 
 
-                }, token);
+                }, token, TaskContinuationOptions.LazyCancellation, TaskScheduler.Default);
 
             }
         }
@@ -1330,16 +1327,15 @@ namespace TelmeRa
                 {
                     tokenSource.Cancel();
                     DateTime nowTime = DateTime.Now;
-                    Thread.Sleep(100);
                     tokenSource = new CancellationTokenSource();
                     token = tokenSource.Token;
 
                     var IRFold = lstFilePath.SelectedItem as IRFold;
-                    LoadImgTask = Task.Factory.StartNew(() =>
+                    LoadImgTask = LoadImgTask.ContinueWith(t =>//after the cancelled load has returned
                     {
                         Common.CurrentFilePath = IRFold.Path;
                         LoadImg(IRFold.Path);
-                    }, token);
+                    }, token, TaskContinuationOptions.LazyCancellation, TaskScheduler.Default);
 
                 }
             }
