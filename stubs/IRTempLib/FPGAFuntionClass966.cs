@@ -1,5 +1,5 @@
 // Stand-in for the camera maker's native temperature library (the "966" entry points behind FPGAFuntionClass966).
-// Written from the calls in 002_IRMeterLibrary/src/Irimage_data.cs; it does the work from the file's own data:
+// Written from the calls in IRMeterLibrary/Irimage_data.cs; it does the work from the file's own data:
 // - FPGA_open parses a .hir/.jpg ([JPEG][File_Para_t][16 x Type_Data_t][blocks][int32 JPEG length], pointers absolute;
 //   IR block IR_DAT_NORMAL(_EX): IR_Header_t at p, Temp_Tab_t at p+1536, AD at p+1792) and keeps the bytes in memory.
 // - Parameters from IR_Header_t: Emiss in %, Humid in %, Env/Ref_Temp/Offset_Temp as (degC + 100) * 10,

@@ -7,7 +7,7 @@ using System.Windows;
 namespace TelmeRa
 {
     /// <summary>
-    /// The language of the strings: one ResourceDictionary per language in src/Lang (en-US only).
+    /// The language of the strings: one ResourceDictionary per language in Lang (en-US only).
     /// </summary>
     public static class Languages
     {
@@ -28,7 +28,7 @@ namespace TelmeRa
             Type = lang;
             Thread.CurrentThread.CurrentUICulture = new CultureInfo(lang);
             ResourceDictionary dict = new ResourceDictionary();
-            dict.Source = new Uri(string.Format("pack://application:,,,/src/Lang/{0}.xaml", lang));
+            dict.Source = new Uri(string.Format("pack://application:,,,/Lang/{0}.xaml", lang));
             var merged = Application.Current.Resources.MergedDictionaries;
             var old = merged.FirstOrDefault(d => d.Source != null && d.Source.OriginalString.Contains("/Lang/"));
             if (old != null)
