@@ -1,4 +1,3 @@
-using IRImageView.ConfigData.DrawObjModel;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
