@@ -85,12 +85,12 @@ namespace IRMeterLibrary
             bool visible = false;
             for (int i = 0; i < headdata.TypeNum; i++)
             {
-                IR160struct.Type_Data_t temp = (IR160struct.Type_Data_t)BytesToStruct(typeof(IR160struct.Type_Data_t), nowdatanum + i * typeLen);
-                if (temp.length == 0)
+                IR160struct.Type_Data_t typeData = (IR160struct.Type_Data_t)BytesToStruct(typeof(IR160struct.Type_Data_t), nowdatanum + i * typeLen);
+                if (typeData.length == 0)
                     continue;
-                if (temp.pointer < 0 || temp.length < 0 || (long)temp.pointer + temp.length > fileLength)
+                if (typeData.pointer < 0 || typeData.length < 0 || (long)typeData.pointer + typeData.length > fileLength)
                     return false;
-                if (temp.type == (uint)IR160struct.DataType.VL_DAT_NORMAL || temp.type == (uint)IR160struct.DataType.VL_DAT_NORMAL_EX)
+                if (typeData.type == (uint)IR160struct.DataType.VL_DAT_NORMAL || typeData.type == (uint)IR160struct.DataType.VL_DAT_NORMAL_EX)
                     visible = true;
             }
             ismerge = visible && headdata.Mix_IR_Zoom != 0 && headdata.Mix_Visible_Zoom != 0;

@@ -11,14 +11,12 @@ namespace IRMeterLibrary
         public static ReadUserIRObject IRDataToUserObj(IR160struct.IR_Header_t IR_head, IR160struct.IR_Para_ext_t IR_Para_ext)
         {
 
-            ReadUserIRObject data = null;
-
             IR_UserBasic_Struct userBasic = new IR_UserBasic_Struct();
 
-            List<IR_Line_Struct> l = new List<IR_Line_Struct>();
-            List<IR_Point_Struct> p = new List<IR_Point_Struct>();
-            List<IR_Rect_Struct> r = new List<IR_Rect_Struct>();
-            List<IR_PointToPoint_Struct> pp = new List<IR_PointToPoint_Struct>();
+            List<IR_Line_Struct> lines = new List<IR_Line_Struct>();
+            List<IR_Point_Struct> points = new List<IR_Point_Struct>();
+            List<IR_Rect_Struct> rects = new List<IR_Rect_Struct>();
+            List<IR_PointToPoint_Struct> pointToPoints = new List<IR_PointToPoint_Struct>();
 
             userBasic.Reserved = 255;
 
@@ -32,8 +30,7 @@ namespace IRMeterLibrary
                     {
                         case 0:
                         case 1:
-                            IR_Point_Struct Max_point;
-                            Max_point = new IR_Point_Struct();
+                            IR_Point_Struct Max_point = new IR_Point_Struct();
                             Max_point.Eess = tmpData.Emiss;
                             Max_point.PointX = tmpData.Posx;
                             Max_point.PointY = tmpData.Posy;
@@ -44,8 +41,8 @@ namespace IRMeterLibrary
                             Max_point.Reflec = tmpData.Ref_Temp / 10f - 100f;
                             Max_point.Offset = tmpData.Offset_Temp;
                             Max_point.Lock = tmpData.Lock;
-                            Max_point.ID = (ushort)(p.Count + 1);
-                            p.Add(Max_point);
+                            Max_point.ID = (ushort)(points.Count + 1);
+                            points.Add(Max_point);
                             break;
                     }
                 }
@@ -57,8 +54,7 @@ namespace IRMeterLibrary
                 IR160struct.Line_Para_ext_t tmpData = IR_Para_ext.Line[i];
                 if (tmpData.Opened_Flag == 1)
                 {
-                    IR_Line_Struct LineInfo;
-                    LineInfo = new IR_Line_Struct();
+                    IR_Line_Struct LineInfo = new IR_Line_Struct();
                     LineInfo.Eess = tmpData.Emiss;
                     LineInfo.StartPointX = tmpData.Posx1;
                     LineInfo.StartPointY = tmpData.Posy1;
@@ -70,13 +66,13 @@ namespace IRMeterLibrary
                     LineInfo.Reflec = tmpData.Ref_Temp / 10f - 100f;
                     LineInfo.Offset = tmpData.Offset_Temp;
                     LineInfo.Lock = tmpData.Lock;
-                    LineInfo.ID = (ushort)(l.Count + 1);
+                    LineInfo.ID = (ushort)(lines.Count + 1);
 
                     LineInfo.ShowMark = 1;
                     LineInfo.ShowMin = 1;
                     LineInfo.ShowMax = 1;
                     LineInfo.ShowAvg = 0;
-                    l.Add(LineInfo);
+                    lines.Add(LineInfo);
                 }
             }
 
@@ -86,8 +82,7 @@ namespace IRMeterLibrary
                 IR160struct.Area_Para_ext_t tmpData = IR_Para_ext.Area[i];
                 if (tmpData.Opened_Flag == 1)
                 {
-                    IR_Rect_Struct RectInfo;
-                    RectInfo = new IR_Rect_Struct();
+                    IR_Rect_Struct RectInfo = new IR_Rect_Struct();
                     RectInfo.Eess = tmpData.Emiss;
                     RectInfo.Left = tmpData.Posx1;
                     RectInfo.Top = tmpData.Posy1;
@@ -99,22 +94,22 @@ namespace IRMeterLibrary
                     RectInfo.Reflec = tmpData.Ref_Temp / 10f - 100f;
                     RectInfo.Offset = tmpData.Offset_Temp;
                     RectInfo.Lock = tmpData.Lock;
-                    RectInfo.ID = (ushort)(r.Count + 1);
+                    RectInfo.ID = (ushort)(rects.Count + 1);
 
                     RectInfo.ShowMark = 1;
                     RectInfo.ShowMin = 1;
                     RectInfo.ShowMax = 1;
                     RectInfo.ShowAvg = 0;
-                    r.Add(RectInfo);
+                    rects.Add(RectInfo);
                 }
             }
 
-            data = new ReadUserIRObject();
+            ReadUserIRObject data = new ReadUserIRObject();
             data.IRBaseData = userBasic;
-            data.PointListData = p;
-            data.PointToPointListData = pp;
-            data.LineListData = l;
-            data.RectListData = r;
+            data.PointListData = points;
+            data.PointToPointListData = pointToPoints;
+            data.LineListData = lines;
+            data.RectListData = rects;
             return data;
         }
     }

@@ -43,8 +43,8 @@ namespace IRMeterLibrary
                 for (int x = 0; x < newImage.Width; x++)
                 {
                     Color color = image.GetPixel(x, y);
-                    int green = (int)Math.Round(color.GetBrightness() * 255.0);//获取图像的某一个像素的atrgb的值，转换为0-255的值
-                    int newValue = gray[green];
+                    int brightness = (int)Math.Round(color.GetBrightness() * 255.0);//获取图像的某一个像素的atrgb的值，转换为0-255的值
+                    int newValue = gray[brightness];
                     Color nc = Color.FromArgb(newValue, newValue, newValue);
                     newImage.SetPixel(x, y, nc);
                 }

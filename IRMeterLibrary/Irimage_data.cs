@@ -55,7 +55,7 @@ namespace IRMeterLibrary
         private int userSpan;
         private int maxRange;
         private int minRange;
-        private int[,] selectcolortpye;
+        private int[,] colorArray;
         private IRMeterLibrary.IRObject.IrRectDataObj tempobj;
 
         private float rectMaxtemp;
@@ -99,8 +99,7 @@ namespace IRMeterLibrary
                             }
                             foreach (KeyValuePair<float, int> item in tempDics)
                             {
-                                float ftemp = item.Key;
-                                string temp = ftemp.ToString("F1");
+                                string temp = item.Key.ToString("F1");
                                 if (!adTempList.ContainsKey(temp))
                                 {
                                     adTempList.Add(temp, item.Value);
@@ -340,16 +339,16 @@ namespace IRMeterLibrary
                 iVideoHeader = new IR160struct.IR_Video_Header();
                 for (int i = 0; i < headdata.TypeNum; i++)
                 {
-                    IR160struct.Type_Data_t temp = (IR160struct.Type_Data_t)BytesToStruct(typeof(IR160struct.Type_Data_t), nowdatanum);
-                    nowdatanum += Marshal.SizeOf(temp);
-                    showLog("数据类型：" + temp.type + "地址：" + temp.pointer + " 长度：" + temp.length);
-                    if (temp.length == 0)
+                    IR160struct.Type_Data_t typeData = (IR160struct.Type_Data_t)BytesToStruct(typeof(IR160struct.Type_Data_t), nowdatanum);
+                    nowdatanum += Marshal.SizeOf(typeData);
+                    showLog("数据类型：" + typeData.type + "地址：" + typeData.pointer + " 长度：" + typeData.length);
+                    if (typeData.length == 0)
                         continue;
-                    switch ((IR160struct.DataType)temp.type)
+                    switch ((IR160struct.DataType)typeData.type)
                     {
                         case IR160struct.DataType.IR_DAT_NORMAL:
                         case IR160struct.DataType.IR_DAT_NORMAL_EX:
-                            IR_head = (IR160struct.IR_Header_t)BytesToStruct(typeof(IR160struct.IR_Header_t), temp.pointer);
+                            IR_head = (IR160struct.IR_Header_t)BytesToStruct(typeof(IR160struct.IR_Header_t), typeData.pointer);
                             if (OldLibType)
                                 IR_head.templibtype = 0;
                             else
@@ -370,15 +369,13 @@ namespace IRMeterLibrary
 
                             IrParaSetupAll();
 
-                            int emiss = IR_head.Emiss;
                             levelSpanMaxTemp = MaxTempHead();
                             levelSpanMinTemp = MinTempHead();
-                            irStartIndex = temp.pointer + 1792;
-                            Int16 temprange = IR_head.Temp_Range;
+                            irStartIndex = typeData.pointer + 1792;
                             Int32 adlen = headdata.IR_Width * headdata.IR_Height * 2;
                             if (irStartIndex + adlen < irFileInfo.FileLength)
                                 irAdBytes = irFileInfo.file2byte(irStartIndex, adlen);
-                            switch (temprange)
+                            switch (IR_head.Temp_Range)
                             {
                                 case 0:
                                     maxRange = 150;
@@ -408,30 +405,30 @@ namespace IRMeterLibrary
                             }
                             if (headdata.File_version >= 100)
                             {
-                                IR_Para_ext = (IR160struct.IR_Para_ext_t)BytesToStruct(typeof(IR160struct.IR_Para_ext_t), 256 + temp.pointer);
+                                IR_Para_ext = (IR160struct.IR_Para_ext_t)BytesToStruct(typeof(IR160struct.IR_Para_ext_t), 256 + typeData.pointer);
 
                             }
                             else
                             {
-                                IR_Para = (IR160struct.IR_Para_t)BytesToStruct(typeof(IR160struct.IR_Para_t), 256 + temp.pointer);
+                                IR_Para = (IR160struct.IR_Para_t)BytesToStruct(typeof(IR160struct.IR_Para_t), 256 + typeData.pointer);
                             }
                             break;
                         case IR160struct.DataType.IR_DAT_VOICE:
                         case IR160struct.DataType.IR_DAT_VOICE_EX:
-                            audioFile = SoundFile(temp.pointer, temp.length);
+                            audioFile = SoundFile(typeData.pointer, typeData.length);
                             break;
                         case IR160struct.DataType.IR_DAT_INFO:
                         case IR160struct.DataType.IR_DAT_INFO_EX:
-                            userstr = System.Text.Encoding.ASCII.GetString(irFileInfo.file2byte(temp.pointer, temp.length));
+                            userstr = System.Text.Encoding.ASCII.GetString(irFileInfo.file2byte(typeData.pointer, typeData.length));
                             userstr = userstr.Replace("?", "");
                             break;
                         case IR160struct.DataType.VL_DAT_NORMAL:
                         case IR160struct.DataType.VL_DAT_NORMAL_EX:
-                            if (temp.length > 0)
+                            if (typeData.length > 0)
                             {
                                 try
                                 {
-                                    visibleImage = DealVisibleLightImage(temp.pointer, temp.length);
+                                    visibleImage = DealVisibleLightImage(typeData.pointer, typeData.length);
                                 }
                                 catch (Exception)
                                 {
@@ -440,34 +437,34 @@ namespace IRMeterLibrary
                             break;
                         case IR160struct.DataType.TYPE_DEFINE:
                         case IR160struct.DataType.TYPE_DEFINE_EX:
-                            userTypeIndex = Marshal.SizeOf(headdata.GetType()) + i * Marshal.SizeOf(temp.GetType());
-                            usetType = temp;
-                            userByres = CustomData(temp.pointer, temp.length);
+                            userTypeIndex = Marshal.SizeOf(headdata.GetType()) + i * Marshal.SizeOf(typeData.GetType());
+                            usetType = typeData;
+                            userByres = CustomData(typeData.pointer, typeData.length);
                             break;
                         case IR160struct.DataType.IR_DUMM_INFO:
                         case IR160struct.DataType.IR_DUMM_INFO_EX:
-                            multimeter = CustomData(temp.pointer, temp.length);
+                            multimeter = CustomData(typeData.pointer, typeData.length);
                             break;
                         case IR160struct.DataType.IR_IMAGE:
                         case IR160struct.DataType.IR_IMAGE_EX:
-                            Bitmap idbitmap = DealVisibleLightImage(temp.pointer, temp.length);
+                            DealVisibleLightImage(typeData.pointer, typeData.length);
                             break;
                         case IR160struct.DataType.IR_HEAD:
                         case IR160struct.DataType.IR_HEAD_EX:
-                            byte[] idbytes = CustomData(temp.pointer, temp.length);
-                            if (temp.length > 0)
+                            byte[] idbytes = CustomData(typeData.pointer, typeData.length);
+                            if (typeData.length > 0)
                             {
                                 visibleImage = rawByteArray2RGBABitmap2(idbytes, headdata.Image_Width, headdata.Image_Height);
                             }
                             break;
                         case IR160struct.DataType.IR_USERDAT:
                         case IR160struct.DataType.IR_USERDAT_EX:
-                            byte[] bytes = CustomData(temp.pointer, temp.length);
+                            byte[] bytes = CustomData(typeData.pointer, typeData.length);
                             enableIrMapTemp = FPGAFuntionClass.setImageMap(fileHandle, bytes, bytes.Length);
                             break;
                         case IR160struct.DataType.VIDEO_HEAD:
                         case IR160struct.DataType.VIDEO_HEAD_EX:
-                            iVideoHeader = (IR160struct.IR_Video_Header)BytesToStruct(typeof(IR160struct.IR_Video_Header), temp.pointer);
+                            iVideoHeader = (IR160struct.IR_Video_Header)BytesToStruct(typeof(IR160struct.IR_Video_Header), typeData.pointer);
                             IR_head = iVideoHeader.image_Para_T.IR_Header;
                             initVideoInfo();//初始化视频信息
                             IR160struct._IR_Para_Setup irPare = new IR160struct._IR_Para_Setup();
@@ -477,12 +474,12 @@ namespace IRMeterLibrary
                             irPare.Dist = iVideoHeader.image_Para_T.IR_Header.Dist;
                             irPare.Env = iVideoHeader.image_Para_T.IR_Header.Env / 10 - 100;
                             SetIrParaSetupAll(irPare);
-                            irStartIndex = temp.pointer + 2048;
+                            irStartIndex = typeData.pointer + 2048;
                             break;
                         case IR160struct.DataType.IR_MAP_T:
                         case IR160struct.DataType.IR_MAP_T_EX:
-                            byte[] irmapdata = CustomData(temp.pointer, temp.length);
-                            float[] irmaptemps = new float[temp.length/4];
+                            byte[] irmapdata = CustomData(typeData.pointer, typeData.length);
+                            float[] irmaptemps = new float[typeData.length/4];
                             for(int i2=0; i2 < irmaptemps.Length; i2++)
                             {  
                                 irmaptemps[i2] = BitConverter.ToSingle(irmapdata, i2 * 4);
@@ -560,13 +557,13 @@ namespace IRMeterLibrary
             long position = 0;//当前帧
             int fps = iVideoHeader.Fps;
             int startIndex = irStartIndex;
-            int fpsHeaderLen = Marshal.SizeOf(typeof(IR160struct.Temp_Tab_t)) + Marshal.SizeOf(typeof(IR160struct.IR_Header_t));//每帧头信息长度
+            int frameHeaderLen = Marshal.SizeOf(typeof(IR160struct.Temp_Tab_t)) + Marshal.SizeOf(typeof(IR160struct.IR_Header_t));//每帧头信息长度
             int adLen = headdata.IR_Height * headdata.IR_Width * 2;
             if (fps > 0)
             {
                 int totalTime = (int)(iVideoHeader.VideoLength / fps);
-                int fpsTime = (int)(1f / fps * 1000f);//每帧时间
-                Thread thread = new Thread(() => siphonVideoThumbnail(iVideoHeader.VideoLength, adLen, fpsHeaderLen));
+                int frameTime = (int)(1f / fps * 1000f);//每帧时间
+                Thread thread = new Thread(() => siphonVideoThumbnail(iVideoHeader.VideoLength, adLen, frameHeaderLen));
                 thread.Start();
                 Console.WriteLine(DateTime.Now.ToString("HH: mm:ss.fff") + "开始播放：" + totalTime);
                 playMode = VideoPlayMode.Player;//设置为正在播放
@@ -587,7 +584,7 @@ namespace IRMeterLibrary
                     if (position < 0)
                         position = 0;
 
-                    long index = startIndex + position * (adLen + fpsHeaderLen);
+                    long index = startIndex + position * (adLen + frameHeaderLen);
                     byte[] ads = irFileInfo.file2byte(index, adLen);
                     if (ads != null)
                     {
@@ -603,7 +600,7 @@ namespace IRMeterLibrary
                             SetCalculateSetImageParam(iVideoHeader.image_Para_T);
                             RefreshBitmap();//更新图像
                             time = (long)((DateTime.Now.Ticks - time) / 10000.0);
-                            int sleeptime = fpsTime - (int)time;
+                            int sleeptime = frameTime - (int)time;
                             int sec = (int)(position / fps);
                             if (IrVideoProgressUpdata != null)
                             {
@@ -641,7 +638,7 @@ namespace IRMeterLibrary
         }
 
         private int videoHumbnailLen = 12;//视频图像的长度
-        private void siphonVideoThumbnail(uint videoLen, int adLen, int fpsHeaderLen)
+        private void siphonVideoThumbnail(uint videoLen, int adLen, int frameHeaderLen)
         {
             int startIndex = irStartIndex;
             int count = videoHumbnailLen;
@@ -655,7 +652,7 @@ namespace IRMeterLibrary
             for (int i = 0; i < count; i++)
             {
                 int position = i * interval;
-                long index = startIndex + (long)position * (adLen + fpsHeaderLen);
+                long index = startIndex + (long)position * (adLen + frameHeaderLen);
                 byte[] ads = irFileInfo.file2byte(index, adLen);
                 if (ads != null)
                 {
@@ -846,13 +843,13 @@ namespace IRMeterLibrary
             }
             set
             {
-                if (colortype != value||selectcolortpye==null)
+                if (colortype != value||colorArray==null)
                 {
                     colortype = value;
-                    selectcolortpye = Colordata.getColorData(colortype);
+                    colorArray = Colordata.getColorData(colortype);
                     RefreshBitmap();
                     if (IrColorUpdata != null)
-                        IrColorUpdata(fileHandle, filename, value, selectcolortpye);
+                        IrColorUpdata(fileHandle, filename, value, colorArray);
                 }
                 else
                 {
@@ -1068,17 +1065,17 @@ namespace IRMeterLibrary
         /// <param name="span">图像跨度</param>
         private int AdToBmp(int colortype, int level, int span)
         {
-            int b = 0;
+            int time = 0;
             switch (imagePossMode)
             {
                 case 1:
-                    b = AdToBmp3(irAdBytes, colortype, level, span);
+                    time = AdToBmp3(irAdBytes, colortype, level, span);
                     break;
                 default:
-                    b = AdToBmp(irAdBytes, colortype, level, span);
+                    time = AdToBmp(irAdBytes, colortype, level, span);
                     break;
             }
-            return b;
+            return time;
         }
 
         /// <summary>
@@ -1091,7 +1088,7 @@ namespace IRMeterLibrary
         /// <returns>更行图像所花费的时间</returns>
         private int AdToBmp2(byte[] imagebytes, int colortype, int level, int span)
         {
-            long gotempTime = System.DateTime.Now.Ticks;
+            long time = System.DateTime.Now.Ticks;
             Dictionary<Int32, int> newDictinary = new Dictionary<Int32, int>();
             if (imagebytes != null)
             {
@@ -1119,9 +1116,9 @@ namespace IRMeterLibrary
                         {
                             for (int xh = 0; xh < headdata.IR_Width; xh++)
                             {
-                                int temp = getShort(imagebytes, index);
-                                min = min > temp && temp != 0 ? temp : min;
-                                max = max > temp ? max : temp;
+                                int pixelAD = getShort(imagebytes, index);
+                                min = min > pixelAD && pixelAD != 0 ? pixelAD : min;
+                                max = max > pixelAD ? max : pixelAD;
                                 index = index + 2;
                             }
                         }
@@ -1132,9 +1129,7 @@ namespace IRMeterLibrary
 
                     irImage = new Bitmap((int)headdata.IR_Width, (int)headdata.IR_Height, PixelFormat.Format8bppIndexed);
                     int imageindex = 0;
-                    int ss = 0;
-                    bool getsum = false;
-                    getsum = true;
+                    bool getsum = true;
                     colorStatisticsMaxNumber = 0;//颜色统计表中的最大颜色数量 为了转换到[0:1]
                     Array.Clear(colorStatistics, 0, colorStatistics.Length);
                     bool isupatanewad = false;
@@ -1170,8 +1165,7 @@ namespace IRMeterLibrary
                                     newDictinary.Add(ad, 1);
                                 else
                                     newDictinary[ad] += 1;
-                            int c = 0;
-                            c = (int)((ad - level) * 256.0 / span + 0.5);
+                            int c = (int)((ad - level) * 256.0 / span + 0.5);
                             if (c > 255)
                                 c = 255;
                             if (c < 0)
@@ -1188,17 +1182,16 @@ namespace IRMeterLibrary
                                 }
                             }
                             imageindex = imageindex + 1;
-                            ss++;
                         }
                     }
 
-                    if (selectcolortpye == null)
-                        selectcolortpye = Colordata.getColorData(colortype);
+                    if (colorArray == null)
+                        colorArray = Colordata.getColorData(colortype);
                     for (int i = 0; i < 256; i++)//上色 parallel.for 会导致 Below is a informational message only. No user action is required
                     {
-                        int r = selectcolortpye[i, 0];
-                        int g = selectcolortpye[i, 1];
-                        int b = selectcolortpye[i, 2];
+                        int r = colorArray[i, 0];
+                        int g = colorArray[i, 1];
+                        int b = colorArray[i, 2];
                         cp.Entries[i] = Color.FromArgb(r, g, b);
                         if (equalList != null && equalList.Count > 0)
                         {
@@ -1241,14 +1234,14 @@ namespace IRMeterLibrary
                 if (IrBimapUpdata != null)
                     IrBimapUpdata(fileHandle, filename, null);
             }
-            gotempTime = (long)((DateTime.Now.Ticks - gotempTime) / 10000.0);
-            return (int)gotempTime;
+            time = (long)((DateTime.Now.Ticks - time) / 10000.0);
+            return (int)time;
 
         }
 
         private int AdToBmp(byte[] imagebytes, int colortype, int level, int span)
         {
-            long gotempTime = System.DateTime.Now.Ticks;
+            long time = System.DateTime.Now.Ticks;
             Dictionary<Int32, int> newDictinary = new Dictionary<Int32, int>();
             if (imagebytes != null)
             {
@@ -1276,16 +1269,12 @@ namespace IRMeterLibrary
                             rectMinAD = 999999;
                             bmpisLock = true;
                             lockBitmap.LockBits();//锁定一个位图到系统内存
-                            if (selectcolortpye == null)
+                            if (colorArray == null)
                                 ColorType = 0;
                             int r = 0;
                             int g = 0;
                             int b = 0;
-                            int x = 0;
-                            int y = 0;
-                            int pxcount = 0;
-                            bool getsum = false;
-                            getsum = true;
+                            bool getsum = true;
                             colorStatisticsMaxNumber = 0;//颜色统计表中的最大颜色数量 为了转换到[0:1]
                             Array.Clear(colorStatistics, 0, colorStatistics.Length);
                             for (int yh = 0; yh < headdata.IR_Height; yh++)
@@ -1313,20 +1302,18 @@ namespace IRMeterLibrary
                                         newDictinary.Add(ad, 1);
                                     else
                                         newDictinary[ad] += 1;
-                                    y = y + 2;
 
-                                    int c = 0;
-                                    c = (int)((ad - level) * 256.0 / span + 0.5);
+                                    int c = (int)((ad - level) * 256.0 / span + 0.5);
                                     if (c > 255)
                                         c = 255;
                                     if (c < 0)
                                         c = 0;
 
-                                    if (selectcolortpye != null)
+                                    if (colorArray != null)
                                     {
-                                        r = selectcolortpye[c, 0];
-                                        g = selectcolortpye[c, 1];
-                                        b = selectcolortpye[c, 2];
+                                        r = colorArray[c, 0];
+                                        g = colorArray[c, 1];
+                                        b = colorArray[c, 2];
                                         if (getsum)
                                             cloorStatistics(c);
                                         Color fcolor = Color.FromArgb(r, g, b);
@@ -1354,7 +1341,6 @@ namespace IRMeterLibrary
                                             }
                                         }
                                         lockBitmap.SetPixel(xh, yh, fcolor);
-                                        pxcount++;
                                     }
                                 }
                             }
@@ -1362,10 +1348,10 @@ namespace IRMeterLibrary
                             lockBitmap.UnlockBits();
                             if (irImage != null)
                             {
-                                Bitmap mage = new Bitmap(irImage);
+                                Bitmap bitmapCopy = new Bitmap(irImage);
                                 bmpisLock = false;
                                 if (IrBimapUpdata != null)
-                                    IrBimapUpdata(fileHandle, filename, mage);
+                                    IrBimapUpdata(fileHandle, filename, bitmapCopy);
                             }
                         }
                     }
@@ -1381,8 +1367,8 @@ namespace IRMeterLibrary
                 if (IrBimapUpdata != null)
                     IrBimapUpdata(fileHandle, filename, null);
             }
-            gotempTime = (long)((DateTime.Now.Ticks - gotempTime) / 10000.0);
-            return (int)gotempTime;
+            time = (long)((DateTime.Now.Ticks - time) / 10000.0);
+            return (int)time;
         }
 
         private int poseit = 2;
@@ -1397,7 +1383,7 @@ namespace IRMeterLibrary
         /// <returns>更行图像所花费的时间</returns>
         private int AdToBmp3(byte[] imagebytes, int colortype, int level, int span)
         {
-            long gotempTime = System.DateTime.Now.Ticks;
+            long time = System.DateTime.Now.Ticks;
             Dictionary<Int32, int> newDictinary = new Dictionary<Int32, int>();
             if (imagebytes != null)
             {
@@ -1426,22 +1412,17 @@ namespace IRMeterLibrary
                             rectMinAD = 999999;
                             bmpisLock = true;
                             lockBitmap.LockBits();//锁定一个位图到系统内存
-                            if (selectcolortpye == null)
+                            if (colorArray == null)
                                 ColorType = 0;
                             int r = 0;
                             int g = 0;
                             int b = 0;
-                            int x = 0;
-                            int y = 0;
-                            int pxcount = 0;
-                            bool getsum = false;
-                            getsum = true;
+                            bool getsum = true;
                             colorStatisticsMaxNumber = 0;//颜色统计表中的最大颜色数量 为了转换到[0:1]
                             Array.Clear(colorStatistics, 0, colorStatistics.Length);
 
                             int[] luminosity = new int[256];//统计亮度
                             Color[,] colors = new Color[(int)headdata.IR_Width, (int)headdata.IR_Height];
-                            int[,] adGray = new int[(int)headdata.IR_Width, (int)headdata.IR_Height];
                             for (int yh = 0; yh < headdata.IR_Height; yh++)
                             {
                                 for (int xh = 0; xh < headdata.IR_Width; xh++)
@@ -1467,10 +1448,8 @@ namespace IRMeterLibrary
                                         newDictinary.Add(ad, 1);
                                     else
                                         newDictinary[ad] += 1;
-                                    y = y + 2;
 
-                                    int c = 0;
-                                    c = (int)((ad - level) * 256.0 / span + 0.5);
+                                    int c = (int)((ad - level) * 256.0 / span + 0.5);
                                     if (c > 255)
                                         c = 255;
                                     if (c < 0)
@@ -1517,11 +1496,11 @@ namespace IRMeterLibrary
                                     if (newLumin < 0)
                                         newLumin = 0;
 
-                                    if (selectcolortpye != null)
+                                    if (colorArray != null)
                                     {
-                                        r = selectcolortpye[newLumin, 0];
-                                        g = selectcolortpye[newLumin, 1];
-                                        b = selectcolortpye[newLumin, 2];
+                                        r = colorArray[newLumin, 0];
+                                        g = colorArray[newLumin, 1];
+                                        b = colorArray[newLumin, 2];
                                         if (getsum)
                                             cloorStatistics(newLumin);
                                         Color fcolor = Color.FromArgb(r, g, b);
@@ -1550,7 +1529,6 @@ namespace IRMeterLibrary
                                             }
                                         }
                                         lockBitmap.SetPixel(xh, yh, fcolor);
-                                        pxcount++;
                                     }
                                 }
                             }
@@ -1558,10 +1536,10 @@ namespace IRMeterLibrary
                             lockBitmap.UnlockBits();
                             if (irImage != null)
                             {
-                                Bitmap mage = new Bitmap(irImage);
+                                Bitmap bitmapCopy = new Bitmap(irImage);
                                 bmpisLock = false;
                                 if (IrBimapUpdata != null)
-                                    IrBimapUpdata(fileHandle, filename, mage);
+                                    IrBimapUpdata(fileHandle, filename, bitmapCopy);
                             }
                         }
                     }
@@ -1577,8 +1555,8 @@ namespace IRMeterLibrary
                 if (IrBimapUpdata != null)
                     IrBimapUpdata(fileHandle, filename, null);
             }
-            gotempTime = (long)((DateTime.Now.Ticks - gotempTime) / 10000.0);
-            return (int)gotempTime;
+            time = (long)((DateTime.Now.Ticks - time) / 10000.0);
+            return (int)time;
         }
 
         private Bitmap ad2bitmap(byte[] imagebytes, int colortype, int level, int span)
@@ -1586,7 +1564,7 @@ namespace IRMeterLibrary
             Bitmap bitmap = new Bitmap((int)headdata.IR_Width, (int)headdata.IR_Height);
             LockBitmap lockbitmap = new LockBitmap(bitmap);
             lockbitmap.LockBits();
-            int[,] sillecolortype = Colordata.getColorData(colortype);
+            int[,] colorTable = Colordata.getColorData(colortype);
             for (int yh = 0; yh < headdata.IR_Height; yh++)
             {
                 for (int xh = 0; xh < headdata.IR_Width; xh++)
@@ -1597,11 +1575,11 @@ namespace IRMeterLibrary
                         value = 255;
                     if (value < 0)
                         value = 0;
-                    if (sillecolortype != null)
+                    if (colorTable != null)
                     {
-                        int r = sillecolortype[value, 0];
-                        int g = sillecolortype[value, 1];
-                        int b = sillecolortype[value, 2];
+                        int r = colorTable[value, 0];
+                        int g = colorTable[value, 1];
+                        int b = colorTable[value, 2];
                         Color fcolor = Color.FromArgb(r, g, b);
                         lockbitmap.SetPixel(xh, yh, fcolor);
                     }
@@ -1624,11 +1602,11 @@ namespace IRMeterLibrary
             {
                 if (emiss == 0)
                     emiss = IR_head.Emiss;
-                int maxtemp = -900000;
-                int mintemp = 900000;
+                int maxAD = -900000;
+                int minAD = 900000;
                 PointF maxpoint = new PointF();
                 PointF minpoint = new PointF();
-                long portsum = 0;
+                long adSum = 0;
                 if (tempobj == null)
                     tempobj = new IRMeterLibrary.IRObject.IrRectDataObj();
                 tempobj.Clear();
@@ -1647,29 +1625,29 @@ namespace IRMeterLibrary
                         else if (x < 0)
                             x = 0;
                         UInt16 ad = ADbytesToAD(x, y);
-                        if (ad > maxtemp)
+                        if (ad > maxAD)
                         {
-                            maxtemp = ad;
+                            maxAD = ad;
                             maxpoint = item;
                         }
-                        if (ad < mintemp)
+                        if (ad < minAD)
                         {
-                            mintemp = ad;
+                            minAD = ad;
                             minpoint = item;
                         }
-                        portsum += ad;
+                        adSum += ad;
                     }
                 }
 
 
 
-                int avgporttemp = (int)(portsum * 1.0 / pointList.Length);
+                int avgAD = (int)(adSum * 1.0 / pointList.Length);
                 if (fileHandle != 0 || videoMode)
                 {
-                    float max = getSpotTemp_para(maxtemp, emiss, dist, offset, env, humid, reflec);
+                    float max = getSpotTemp_para(maxAD, emiss, dist, offset, env, humid, reflec);
 
-                    float min = getSpotTemp_para(mintemp, emiss, dist, offset, env, humid, reflec);
-                    float avg = getSpotTemp_para(avgporttemp, emiss, dist, offset, env, humid, reflec);
+                    float min = getSpotTemp_para(minAD, emiss, dist, offset, env, humid, reflec);
+                    float avg = getSpotTemp_para(avgAD, emiss, dist, offset, env, humid, reflec);
                     tempobj.MaxTemp = max;
                     tempobj.MinTemp = min;
                     tempobj.AvgTemp = avg;
@@ -1705,17 +1683,17 @@ namespace IRMeterLibrary
         {
             get
             {
-                return selectcolortpye;
+                return colorArray;
             }
         }
 
-        private void cloorStatistics(int num)
+        private void cloorStatistics(int colorIndex)
         {
-            int pig = colorStatistics[num] + 1;
-            colorStatistics[num] = pig;
-            if (pig > colorStatisticsMaxNumber)//更新 每种颜色的数量的最大值 为了箔纸渐变
+            int count = colorStatistics[colorIndex] + 1;
+            colorStatistics[colorIndex] = count;
+            if (count > colorStatisticsMaxNumber)//更新 每种颜色的数量的最大值 为了箔纸渐变
             {
-                colorStatisticsMaxNumber = pig;
+                colorStatisticsMaxNumber = count;
             }
         }
 
@@ -1867,14 +1845,12 @@ namespace IRMeterLibrary
 
         public float MaxTempHead()//头信息上的温度上限
         {
-            float value = getSpotTempdefaul(IR_head.FPGA_Level + IR_head.FPGA_Span);
-            return value;
+            return getSpotTempdefaul(IR_head.FPGA_Level + IR_head.FPGA_Span);
         }
 
         public float MinTempHead()//头信息上的温度下限
         {
-            float value = getSpotTempdefaul(IR_head.FPGA_Level);
-            return value;
+            return getSpotTempdefaul(IR_head.FPGA_Level);
         }
 
         /// <summary>
@@ -1907,13 +1883,13 @@ namespace IRMeterLibrary
                     {
                         width = headdata.Image_Width;
                         height = headdata.Image_Height;
-                        double a = width * 1.0 / headdata.IR_Width;
-                        double b = height * 1.0 / headdata.IR_Height;
-                        if (a != b)
+                        double scaleX = width * 1.0 / headdata.IR_Width;
+                        double scaleY = height * 1.0 / headdata.IR_Height;
+                        if (scaleX != scaleY)
                         {
-                            double sc = Math.Min(a, b);
-                            width = (int)(headdata.IR_Width * sc);
-                            height = (int)(headdata.IR_Height * sc);
+                            double scale = Math.Min(scaleX, scaleY);
+                            width = (int)(headdata.IR_Width * scale);
+                            height = (int)(headdata.IR_Height * scale);
                         }
 
                         if (width == 80 && height == 80)//保存图像时的边框适当调整
@@ -2135,7 +2111,7 @@ namespace IRMeterLibrary
                 FPGAFuntionClass.CloseIrMap(fileHandle);
             audioFile = null;
             userByres = null;
-            selectcolortpye = null;
+            colorArray = null;
             adTempList.Clear();
             multimeter = null;
             return result;

@@ -3,7 +3,7 @@
 // - FPGA_open parses a .hir/.jpg ([JPEG][File_Para_t][16 x Type_Data_t][blocks][int32 JPEG length], pointers absolute;
 //   IR block IR_DAT_NORMAL(_EX): IR_Header_t at p, Temp_Tab_t at p+1536, AD at p+1792) and keeps the bytes in memory.
 // - Parameters from IR_Header_t: Emiss in %, Humid in %, Env/Ref_Temp/Offset_Temp as (degC + 100) * 10,
-//   Dist in metres as it is (Irimage_data and IRVideoPictureBox copy the header Dist unscaled; pageimg shows it in "m").
+//   Dist in metres as it is (Irimage_data and IRVideoPictureBox copy the header Dist unscaled; PageImg shows it in "m").
 // - Temp_Tab_t.temp[i] is in tenths of a degree C; table temperature = piecewise-linear over (ad[i] -> temp[i] / 10),
 //   i < min(ad_num, temp_num), extended past both ends by the end segments.
 // - Correction (radiometric, on T^4 in Kelvin): W = (Ttab+273.15)^4 is taken as e*Wobj + (1-e)*(Reflec+273.15)^4,
