@@ -9,7 +9,7 @@ using Xunit;
 
 namespace InfraRead.Tests
 {
-    /// <summary>The library's jobs, through IrImageLibrary as IRPictureBoxLibrary/IRVideoPictureBox use it.</summary>
+    /// <summary>The library's work (open, render, measure, level/span, isotherms, save), through IrImageLibrary as IRPictureBoxLibrary/IRVideoPictureBox use it.</summary>
     public class IRMeterLibraryTests
     {
         private const int W = TestFiles.Width, H = TestFiles.Height;

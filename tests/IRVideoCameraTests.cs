@@ -11,7 +11,7 @@ using static IRImageView.IRVideoPictureBox;
 namespace InfraRead.Tests
 {
     /// <summary>
-    /// The USB camera path (job 13, 14, 16) with the stand-in camera: IRCAMERA_VIR names a synthetic .vir whose frames it replays.
+    /// The USB camera path (find the device, show its frames, record them) with the stand-in camera: IRCAMERA_VIR names a synthetic .vir whose frames it replays.
     /// </summary>
     [Collection("WinForms")]
     public class IRVideoCameraTests
