@@ -328,17 +328,17 @@ namespace TelmeRa
                 {
                     break;
                 }
-                RPControl val = (RPControl)IRImageView.Tools.BytesToStruct(info, typeof(RPControl));
+                RPControl head = (RPControl)IRImageView.Tools.BytesToStruct(info, typeof(RPControl));
                 RPPageControls page = new RPPageControls();
-                if (val.ControlCount > 0 && val.Controls != null)
+                if (head.ControlCount > 0 && head.Controls != null)
                 {
-                    page.controlXY = val.Controls.Take(Math.Min(val.ControlCount, val.Controls.Length)).ToArray();
+                    page.controlXY = head.Controls.Take(Math.Min(head.ControlCount, head.Controls.Length)).ToArray();
                 }
-                list[val] = page;
+                list[head] = page;
 
-                info = br.ReadBytes(val.Length);
+                info = br.ReadBytes(head.Length);
                 maxlen -= info.Length;
-                string target = Path.Combine(savePath, val.Name);
+                string target = Path.Combine(savePath, head.Name);
                 if (IsInsideFolder(savePath, target))
                 {
                     File.WriteAllBytes(target, info);

@@ -40,7 +40,7 @@ namespace TelmeRa
 
 		public string Path;
 
-		private IR160struct._IR_Para_Setup IRHeaderDistancePatch;
+		private IR160struct._IR_Para_Setup IRParaSetup;
 
 		private IR160struct.IR_Header_t IRHeader;
 
@@ -105,9 +105,9 @@ namespace TelmeRa
 				leftStyle = workbook.CreateCellStyle();
 				leftStyle.Alignment = HorizontalAlignment.Left;
 				leftStyle.VerticalAlignment = VerticalAlignment.Center;
-				IFont font = workbook.CreateFont();
-				font.FontHeightInPoints = 10.0;
-				leftStyle.SetFont(font);
+				IFont leftFont = workbook.CreateFont();
+				leftFont.FontHeightInPoints = 10.0;
+				leftStyle.SetFont(leftFont);
 				centerStyle = workbook.CreateCellStyle();
 				centerStyle.Alignment = HorizontalAlignment.Center;
 				centerStyle.VerticalAlignment = VerticalAlignment.Center;
@@ -115,9 +115,9 @@ namespace TelmeRa
 				centerStyle.BorderLeft = BorderStyle.Thin;
 				centerStyle.BorderRight = BorderStyle.Thin;
 				centerStyle.BorderTop = BorderStyle.Thin;
-				IFont font2 = workbook.CreateFont();
-				font2.FontHeightInPoints = 10.0;
-				centerStyle.SetFont(font2);
+				IFont centerFont = workbook.CreateFont();
+				centerFont.FontHeightInPoints = 10.0;
+				centerStyle.SetFont(centerFont);
 				centerGrey = workbook.CreateCellStyle();
 				centerGrey.Alignment = HorizontalAlignment.Center;
 				centerGrey.VerticalAlignment = VerticalAlignment.Center;
@@ -127,9 +127,9 @@ namespace TelmeRa
 				centerGrey.BorderTop = BorderStyle.Thin;
 				centerGrey.FillForegroundColor = IndexedColors.Grey25Percent.Index;
 				centerGrey.FillPattern = FillPattern.SolidForeground;
-				IFont font3 = workbook.CreateFont();
-				font3.FontHeightInPoints = 10.0;
-				centerGrey.SetFont(font3);
+				IFont greyFont = workbook.CreateFont();
+				greyFont.FontHeightInPoints = 10.0;
+				centerGrey.SetFont(greyFont);
 				mainWindow.Dispatcher.Invoke(delegate
 				{
 					PageCover pageCover = mainWindow.pagelist.PageContentList[mainWindow.pagelist.lstImgList[0]] as PageCover;
@@ -157,14 +157,14 @@ namespace TelmeRa
 						}
 						if (type == typeof(global::System.Windows.Controls.TextBox))
 						{
-							ImageObj imageObj2 = new ImageObj();
+							ImageObj textBoxImage = new ImageObj();
 							global::System.Windows.Controls.TextBox textBox = content as global::System.Windows.Controls.TextBox;
-							imageObj2.X = (double)textBox.GetValue(Canvas.LeftProperty);
-							imageObj2.Y = (double)textBox.GetValue(Canvas.TopProperty);
-							imageObj2.Height = textBox.ActualHeight;
-							imageObj2.Width = textBox.ActualWidth;
-							imageObj2.Image = Common.ImageSourceToImage(Common.ConvertToBitmapSource(textBox)) as Bitmap;
-							pDFCover.ObjCollect.Add(imageObj2);
+							textBoxImage.X = (double)textBox.GetValue(Canvas.LeftProperty);
+							textBoxImage.Y = (double)textBox.GetValue(Canvas.TopProperty);
+							textBoxImage.Height = textBox.ActualHeight;
+							textBoxImage.Width = textBox.ActualWidth;
+							textBoxImage.Image = Common.ImageSourceToImage(Common.ConvertToBitmapSource(textBox)) as Bitmap;
+							pDFCover.ObjCollect.Add(textBoxImage);
 						}
 					}
 					sheet = workbook.CreateSheet();
@@ -173,8 +173,8 @@ namespace TelmeRa
 					{
 						if (item.GetType() == typeof(ImageObj))
 						{
-							ImageObj imageObj3 = item as ImageObj;
-							InsertImage(imageObj3.Image, (int)imageObj3.Width, (int)imageObj3.Height, (int)imageObj3.X, (int)imageObj3.Y);
+							ImageObj imageObj = item as ImageObj;
+							InsertImage(imageObj.Image, (int)imageObj.Width, (int)imageObj.Height, (int)imageObj.X, (int)imageObj.Y);
 						}
 						if (item.GetType() == typeof(TextBoxObj))
 						{
@@ -210,7 +210,7 @@ namespace TelmeRa
 						{
 							pageRpt = new PageRpt2(mainWindow.pagelist.lstImgList[i].Path);
 						}
-						IRHeaderDistancePatch = irbox.IRImageLibrary.IrParaSetupAll();
+						IRParaSetup = irbox.IRImageLibrary.IrParaSetupAll();
 						IRHeader = irbox.IRImageLibrary.IRHeader;
 						FilePara = irbox.IRImageLibrary.FilePara;
 						sheet = workbook.CreateSheet();
@@ -252,7 +252,7 @@ namespace TelmeRa
 						}
 						if (pageRpt.chk_Comment.IsChecked ?? false)
 						{
-							string text = "";
+							string comment = "";
 							IEnumerator<WPFDesigner.DesignerComponent> enumerator = pageRpt.designer.GetEnumerator();
 							while (enumerator.MoveNext())
 							{
@@ -261,8 +261,8 @@ namespace TelmeRa
 								if ((content as FrameworkElement).Name == "PART_COMMENT")
 								{
 									CommentControl commentControl = content as CommentControl;
-									text += commentControl.txtComment.Text.Trim();
-									InsertComment(text);
+									comment += commentControl.txtComment.Text.Trim();
+									InsertComment(comment);
 								}
 							}
 						}
@@ -504,8 +504,8 @@ namespace TelmeRa
 			}
 			iRow.CreateCell(0).SetCellValue(strFileName);
 			iRow.GetCell(0).CellStyle = centerGrey;
-			string text = path.Split('\\')[path.Split('\\').Length - 1];
-			iRow.CreateCell(2).SetCellValue(text);
+			string fileName = path.Split('\\')[path.Split('\\').Length - 1];
+			iRow.CreateCell(2).SetCellValue(fileName);
 			iRow.GetCell(2).CellStyle = centerStyle;
 			iRow.CreateCell(4).SetCellValue(strEmis);
 			iRow.GetCell(4).CellStyle = centerGrey;
@@ -634,7 +634,7 @@ namespace TelmeRa
 			iRow.GetCell(2).CellStyle = centerStyle;
 			iRow.CreateCell(4).SetCellValue(strDistance);
 			iRow.GetCell(4).CellStyle = centerGrey;
-			iRow.CreateCell(6).SetCellValue($"{Common.GetLength(IRHeaderDistancePatch.Dist).ToString("0.0")}{Common.LengthUnit}");
+			iRow.CreateCell(6).SetCellValue($"{Common.GetLength(IRParaSetup.Dist).ToString("0.0")}{Common.LengthUnit}");
 			iRow.GetCell(6).CellStyle = centerStyle;
 			CellRangeAddress region17 = new CellRangeAddress(RowCount, RowCount, 0, 1);
 			CellRangeAddress region18 = new CellRangeAddress(RowCount, RowCount, 2, 3);
@@ -693,10 +693,10 @@ namespace TelmeRa
 			CellRangeAddress region3 = new CellRangeAddress(RowCount, RowCount, 7, 8);
 			sheet.AddMergedRegion(region3);
 			RowCount++;
-			foreach (IRPointObj item in listPoint)
+			foreach (IRPointObj point in listPoint)
 			{
-				IRow iRow2 = sheet.CreateRow(RowCount);
-				iRow2.HeightInPoints = RowHeight;
+				IRow row = sheet.CreateRow(RowCount);
+				row.HeightInPoints = RowHeight;
 				CellRangeAddress region4 = new CellRangeAddress(RowCount, RowCount, 1, 2);
 				sheet.AddMergedRegion(region4);
 				CellRangeAddress region5 = new CellRangeAddress(RowCount, RowCount, 4, 5);
@@ -705,33 +705,33 @@ namespace TelmeRa
 				sheet.AddMergedRegion(region6);
 				for (int j = 0; j < arrColWidth.Length; j++)
 				{
-					iRow2.CreateCell(j);
+					row.CreateCell(j);
 				}
-				iRow2.Cells[0].SetCellValue($"{"P"} {item.Index}");
-				iRow2.Cells[1].SetCellValue($"{Common.GetTemp(item.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow2.Cells[3].SetCellValue($"{Common.GetTemp(item.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow2.Cells[4].SetCellValue($"{Common.GetTemp(item.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow2.Cells[6].SetCellValue(item.Tempobj.Eess.ToString("0.0#"));
-				iRow2.Cells[7].SetCellValue($"{Common.GetTemp(item.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
-				if (item.Tempobj.Humid == 0f)
+				row.Cells[0].SetCellValue($"{"P"} {point.Index}");
+				row.Cells[1].SetCellValue($"{Common.GetTemp(point.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[3].SetCellValue($"{Common.GetTemp(point.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[4].SetCellValue($"{Common.GetTemp(point.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[6].SetCellValue(point.Tempobj.Eess.ToString("0.0#"));
+				row.Cells[7].SetCellValue($"{Common.GetTemp(point.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
+				if (point.Tempobj.Humid == 0f)
 				{
-					iRow2.Cells[9].SetCellValue("-");
+					row.Cells[9].SetCellValue("-");
 				}
 				else
 				{
-					iRow2.Cells[9].SetCellValue($"{item.Tempobj.Humid.ToString("F0")}%");
+					row.Cells[9].SetCellValue($"{point.Tempobj.Humid.ToString("F0")}%");
 				}
-				iRow2.Cells[10].SetCellValue($"{Common.GetLength(item.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
+				row.Cells[10].SetCellValue($"{Common.GetLength(point.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
 				for (int k = 0; k < arrColWidth.Length; k++)
 				{
-					iRow2.GetCell(k).CellStyle = centerStyle;
+					row.GetCell(k).CellStyle = centerStyle;
 				}
 				RowCount++;
 			}
-			foreach (IRLineObj item2 in listLine)
+			foreach (IRLineObj line in listLine)
 			{
-				IRow iRow3 = sheet.CreateRow(RowCount);
-				iRow3.HeightInPoints = RowHeight;
+				IRow row = sheet.CreateRow(RowCount);
+				row.HeightInPoints = RowHeight;
 				CellRangeAddress region7 = new CellRangeAddress(RowCount, RowCount, 1, 2);
 				sheet.AddMergedRegion(region7);
 				CellRangeAddress region8 = new CellRangeAddress(RowCount, RowCount, 4, 5);
@@ -740,33 +740,33 @@ namespace TelmeRa
 				sheet.AddMergedRegion(region9);
 				for (int l = 0; l < arrColWidth.Length; l++)
 				{
-					iRow3.CreateCell(l);
+					row.CreateCell(l);
 				}
-				iRow3.Cells[0].SetCellValue($"{"L"} {item2.Index}");
-				iRow3.Cells[1].SetCellValue($"{Common.GetTemp(item2.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow3.Cells[3].SetCellValue($"{Common.GetTemp(item2.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow3.Cells[4].SetCellValue($"{Common.GetTemp(item2.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow3.Cells[6].SetCellValue(item2.Tempobj.Eess.ToString("0.0#"));
-				iRow3.Cells[7].SetCellValue($"{Common.GetTemp(item2.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
-				if (item2.Tempobj.Humid == 0f)
+				row.Cells[0].SetCellValue($"{"L"} {line.Index}");
+				row.Cells[1].SetCellValue($"{Common.GetTemp(line.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[3].SetCellValue($"{Common.GetTemp(line.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[4].SetCellValue($"{Common.GetTemp(line.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[6].SetCellValue(line.Tempobj.Eess.ToString("0.0#"));
+				row.Cells[7].SetCellValue($"{Common.GetTemp(line.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
+				if (line.Tempobj.Humid == 0f)
 				{
-					iRow3.Cells[9].SetCellValue("-");
+					row.Cells[9].SetCellValue("-");
 				}
 				else
 				{
-					iRow3.Cells[9].SetCellValue($"{item2.Tempobj.Humid.ToString("F0")}%");
+					row.Cells[9].SetCellValue($"{line.Tempobj.Humid.ToString("F0")}%");
 				}
-				iRow3.Cells[10].SetCellValue($"{Common.GetLength(item2.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
+				row.Cells[10].SetCellValue($"{Common.GetLength(line.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
 				for (int m = 0; m < arrColWidth.Length; m++)
 				{
-					iRow3.GetCell(m).CellStyle = centerStyle;
+					row.GetCell(m).CellStyle = centerStyle;
 				}
 				RowCount++;
 			}
-			foreach (IRPointToPointObj item3 in listPointToPoint)
+			foreach (IRPointToPointObj pointToPoint in listPointToPoint)
 			{
-				IRow iRow4 = sheet.CreateRow(RowCount);
-				iRow4.HeightInPoints = RowHeight;
+				IRow row = sheet.CreateRow(RowCount);
+				row.HeightInPoints = RowHeight;
 				CellRangeAddress region10 = new CellRangeAddress(RowCount, RowCount, 1, 2);
 				sheet.AddMergedRegion(region10);
 				CellRangeAddress region11 = new CellRangeAddress(RowCount, RowCount, 4, 5);
@@ -775,33 +775,33 @@ namespace TelmeRa
 				sheet.AddMergedRegion(region12);
 				for (int n = 0; n < arrColWidth.Length; n++)
 				{
-					iRow4.CreateCell(n);
+					row.CreateCell(n);
 				}
-				iRow4.Cells[0].SetCellValue($"{"D"} {item3.Index}");
-				iRow4.Cells[1].SetCellValue($"{Common.GetTemp(item3.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow4.Cells[3].SetCellValue($"{Common.GetTemp(item3.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow4.Cells[4].SetCellValue($"{Common.GetTemp(item3.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow4.Cells[6].SetCellValue(item3.Tempobj.Eess.ToString("0.0#"));
-				iRow4.Cells[7].SetCellValue($"{Common.GetTemp(item3.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
-				if (item3.Tempobj.Humid == 0f)
+				row.Cells[0].SetCellValue($"{"D"} {pointToPoint.Index}");
+				row.Cells[1].SetCellValue($"{Common.GetTemp(pointToPoint.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[3].SetCellValue($"{Common.GetTemp(pointToPoint.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[4].SetCellValue($"{Common.GetTemp(pointToPoint.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[6].SetCellValue(pointToPoint.Tempobj.Eess.ToString("0.0#"));
+				row.Cells[7].SetCellValue($"{Common.GetTemp(pointToPoint.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
+				if (pointToPoint.Tempobj.Humid == 0f)
 				{
-					iRow4.Cells[9].SetCellValue("-");
+					row.Cells[9].SetCellValue("-");
 				}
 				else
 				{
-					iRow4.Cells[9].SetCellValue($"{item3.Tempobj.Humid.ToString("F0")}%");
+					row.Cells[9].SetCellValue($"{pointToPoint.Tempobj.Humid.ToString("F0")}%");
 				}
-				iRow4.Cells[10].SetCellValue($"{Common.GetLength(item3.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
+				row.Cells[10].SetCellValue($"{Common.GetLength(pointToPoint.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
 				for (int styleCol = 0; styleCol < arrColWidth.Length; styleCol++)
 				{
-					iRow4.GetCell(styleCol).CellStyle = centerStyle;
+					row.GetCell(styleCol).CellStyle = centerStyle;
 				}
 				RowCount++;
 			}
-			foreach (IRRectObj item4 in listRect)
+			foreach (IRRectObj rect in listRect)
 			{
-				IRow iRow5 = sheet.CreateRow(RowCount);
-				iRow5.HeightInPoints = RowHeight;
+				IRow row = sheet.CreateRow(RowCount);
+				row.HeightInPoints = RowHeight;
 				CellRangeAddress region13 = new CellRangeAddress(RowCount, RowCount, 1, 2);
 				sheet.AddMergedRegion(region13);
 				CellRangeAddress region14 = new CellRangeAddress(RowCount, RowCount, 4, 5);
@@ -810,26 +810,26 @@ namespace TelmeRa
 				sheet.AddMergedRegion(region15);
 				for (int createCol = 0; createCol < arrColWidth.Length; createCol++)
 				{
-					iRow5.CreateCell(createCol);
+					row.CreateCell(createCol);
 				}
-				iRow5.Cells[0].SetCellValue($"{"R"} {item4.Index}");
-				iRow5.Cells[1].SetCellValue($"{Common.GetTemp(item4.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow5.Cells[3].SetCellValue($"{Common.GetTemp(item4.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow5.Cells[4].SetCellValue($"{Common.GetTemp(item4.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
-				iRow5.Cells[6].SetCellValue(item4.Tempobj.Eess.ToString("0.0#"));
-				iRow5.Cells[7].SetCellValue($"{Common.GetTemp(item4.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
-				if (item4.Tempobj.Humid == 0f)
+				row.Cells[0].SetCellValue($"{"R"} {rect.Index}");
+				row.Cells[1].SetCellValue($"{Common.GetTemp(rect.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[3].SetCellValue($"{Common.GetTemp(rect.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[4].SetCellValue($"{Common.GetTemp(rect.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
+				row.Cells[6].SetCellValue(rect.Tempobj.Eess.ToString("0.0#"));
+				row.Cells[7].SetCellValue($"{Common.GetTemp(rect.Tempobj.Reflec).ToString("0.0")}{Common.TempUnit}");
+				if (rect.Tempobj.Humid == 0f)
 				{
-					iRow5.Cells[9].SetCellValue("-");
+					row.Cells[9].SetCellValue("-");
 				}
 				else
 				{
-					iRow5.Cells[9].SetCellValue($"{item4.Tempobj.Humid.ToString("F0")}%");
+					row.Cells[9].SetCellValue($"{rect.Tempobj.Humid.ToString("F0")}%");
 				}
-				iRow5.Cells[10].SetCellValue($"{Common.GetLength(item4.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
+				row.Cells[10].SetCellValue($"{Common.GetLength(rect.Tempobj.Dist).ToString("0.0")}{Common.LengthUnit}");
 				for (int styleCol = 0; styleCol < arrColWidth.Length; styleCol++)
 				{
-					iRow5.GetCell(styleCol).CellStyle = centerStyle;
+					row.GetCell(styleCol).CellStyle = centerStyle;
 				}
 				RowCount++;
 			}

@@ -45,7 +45,7 @@ namespace TelmeRa
 
         public IRPictureBoxLibrary irbox;
         public string Path;
-        IR160struct._IR_Para_Setup IRHeaderDistancePatch;
+        IR160struct._IR_Para_Setup IRParaSetup;
         IR160struct.IR_Header_t IRHeader;
         IR160struct.File_Para_t FilePara;
         XWPFDocument m_Docx;
@@ -166,7 +166,7 @@ namespace TelmeRa
                             _pageRpt = mainWindow.pagelist.PageContentList[mainWindow.pagelist.lstImgList[i]] as PageRpt2;
                         }
                         #region irPara
-                        this.IRHeaderDistancePatch = this.irbox.IRImageLibrary.IrParaSetupAll();
+                        this.IRParaSetup = this.irbox.IRImageLibrary.IrParaSetupAll();
                         this.IRHeader = this.irbox.IRImageLibrary.IRHeader;
                         this.FilePara = this.irbox.IRImageLibrary.FilePara;
                         #endregion
@@ -210,12 +210,12 @@ namespace TelmeRa
                             iImageOrTable = 4;
                             #region 备注
                             string comment = "";
-                            var tmpComInEmpty = _pageRpt.designer.GetEnumerator();
+                            var componentEnumerator = _pageRpt.designer.GetEnumerator();
 
 
-                            while (tmpComInEmpty.MoveNext())
+                            while (componentEnumerator.MoveNext())
                             {
-                                var element = tmpComInEmpty.Current.Content;
+                                var element = componentEnumerator.Current.Content;
                                 if ((element as System.Windows.FrameworkElement).Name == "PART_COMMENT")
                                 {
                                     var _cc = element as CommentControl;
@@ -358,7 +358,7 @@ namespace TelmeRa
                 strSaveDate, times.Length > 0 ? times[0] : "---", strAmbient, IRHeader.Env == 0 ? "-" : $"{Common.GetTemp((float)IRHeader.Env / 10 - 100).ToString("0.0")}{Common.TempUnit}",
                 strSaveHour, times.Length > 1 ? times[1] : "---", strRefTemp, $"{Common.GetTemp((float)IRHeader.Ref_Temp / 10 - 100).ToString("0.0")}{Common.TempUnit}",
                 strMaxTemp, $"{Common.GetTemp(irbox.IRImageLibrary.RectMaxTemp).ToString("0.0")}{Common.TempUnit}", strHum, IRHeader.Humid == 0 ? "-" : $"{IRHeader.Humid}%",
-                strMinTemp, $"{Common.GetTemp(irbox.IRImageLibrary.RectMinTemp).ToString("0.0")}{Common.TempUnit}", strDistance, $"{Common.GetLength(IRHeaderDistancePatch.Dist).ToString("0.0")}{Common.LengthUnit}",
+                strMinTemp, $"{Common.GetTemp(irbox.IRImageLibrary.RectMinTemp).ToString("0.0")}{Common.TempUnit}", strDistance, $"{Common.GetLength(IRParaSetup.Dist).ToString("0.0")}{Common.LengthUnit}",
             };
             //写入 CreatWord 为这一页建的 tableImNameAndDate (6x5), 用 5 行 4 列
             XWPFTable table = m_Docx.Tables[m_Docx.Tables.Count - 1];

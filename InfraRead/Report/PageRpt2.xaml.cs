@@ -155,61 +155,61 @@ namespace TelmeRa
             GridView gridView = new GridView();
             gridView.ColumnHeaderContainerStyle = (Style)this.FindResource("ReportGridViewColumnHeader");
             //编号
-            GridViewColumn gvc1 = new GridViewColumn();
-            gvc1.Header = this.FindResource("rpt_No").ToString();
-            gvc1.Width = 36;
-            gvc1.DisplayMemberBinding = new Binding("Name");
+            GridViewColumn colNo = new GridViewColumn();
+            colNo.Header = this.FindResource("rpt_No").ToString();
+            colNo.Width = 36;
+            colNo.DisplayMemberBinding = new Binding("Name");
 
             //最高温
-            GridViewColumn gvc5 = new GridViewColumn();
-            gvc5.Header = this.FindResource("rpt_MaxTemp").ToString();
-            gvc5.Width = 65;
-            gvc5.DisplayMemberBinding = new Binding("MaxTemp");
+            GridViewColumn colMaxTemp = new GridViewColumn();
+            colMaxTemp.Header = this.FindResource("rpt_MaxTemp").ToString();
+            colMaxTemp.Width = 65;
+            colMaxTemp.DisplayMemberBinding = new Binding("MaxTemp");
 
             //最低温
-            GridViewColumn gvc6 = new GridViewColumn();
-            gvc6.Header = this.FindResource("rpt_MinTemp").ToString();
-            gvc6.Width = 65;
-            gvc6.DisplayMemberBinding = new Binding("MinTemp");
+            GridViewColumn colMinTemp = new GridViewColumn();
+            colMinTemp.Header = this.FindResource("rpt_MinTemp").ToString();
+            colMinTemp.Width = 65;
+            colMinTemp.DisplayMemberBinding = new Binding("MinTemp");
 
             //平均温
-            GridViewColumn gvc7 = new GridViewColumn();
-            gvc7.Header = this.FindResource("rpt_AvgTemp").ToString();
-            gvc7.Width = 65;
-            gvc7.DisplayMemberBinding = new Binding("AvgTemp");
+            GridViewColumn colAvgTemp = new GridViewColumn();
+            colAvgTemp.Header = this.FindResource("rpt_AvgTemp").ToString();
+            colAvgTemp.Width = 65;
+            colAvgTemp.DisplayMemberBinding = new Binding("AvgTemp");
 
             //发射率
-            GridViewColumn gvc2 = new GridViewColumn();
-            gvc2.Header = this.FindResource("rpt_Emiss").ToString();
-            gvc2.Width = 65;
-            gvc2.DisplayMemberBinding = new Binding("Emis");
+            GridViewColumn colEmiss = new GridViewColumn();
+            colEmiss.Header = this.FindResource("rpt_Emiss").ToString();
+            colEmiss.Width = 65;
+            colEmiss.DisplayMemberBinding = new Binding("Emis");
 
             //反射温
-            GridViewColumn gvc8 = new GridViewColumn();
-            gvc8.Header = this.FindResource("rpt_RefTemp").ToString();
-            gvc8.Width = 65;
-            gvc8.DisplayMemberBinding = new Binding("Show_RefTemp");
+            GridViewColumn colRefTemp = new GridViewColumn();
+            colRefTemp.Header = this.FindResource("rpt_RefTemp").ToString();
+            colRefTemp.Width = 65;
+            colRefTemp.DisplayMemberBinding = new Binding("Show_RefTemp");
 
             //距离
-            GridViewColumn gvc3 = new GridViewColumn();
-            gvc3.Header = this.FindResource("rpt_Distance").ToString();
-            gvc3.Width = 80;
-            gvc3.DisplayMemberBinding = new Binding("Distance");
+            GridViewColumn colDistance = new GridViewColumn();
+            colDistance.Header = this.FindResource("rpt_Distance").ToString();
+            colDistance.Width = 80;
+            colDistance.DisplayMemberBinding = new Binding("Distance");
 
             //湿度
-            GridViewColumn gvc4 = new GridViewColumn();
-            gvc4.Header = this.FindResource("rpt_Hum").ToString();
-            gvc4.Width = 65;
-            gvc4.DisplayMemberBinding = new Binding("Hum");
+            GridViewColumn colHum = new GridViewColumn();
+            colHum.Header = this.FindResource("rpt_Hum").ToString();
+            colHum.Width = 65;
+            colHum.DisplayMemberBinding = new Binding("Hum");
 
-            gridView.Columns.Add(gvc1);
-            gridView.Columns.Add(gvc5);
-            gridView.Columns.Add(gvc6);
-            gridView.Columns.Add(gvc7);
-            gridView.Columns.Add(gvc2);
-            gridView.Columns.Add(gvc8);
-            gridView.Columns.Add(gvc4);
-            gridView.Columns.Add(gvc3);
+            gridView.Columns.Add(colNo);
+            gridView.Columns.Add(colMaxTemp);
+            gridView.Columns.Add(colMinTemp);
+            gridView.Columns.Add(colAvgTemp);
+            gridView.Columns.Add(colEmiss);
+            gridView.Columns.Add(colRefTemp);
+            gridView.Columns.Add(colHum);
+            gridView.Columns.Add(colDistance);
 
             IRObjData.View = gridView;
 
@@ -645,36 +645,36 @@ namespace TelmeRa
             var item = sender as CheckBox;
             switch (item.Name){
                   case "chk_IR":
-                      var enumerator0 = designer.GetEnumerator();
-                      while (enumerator0.MoveNext()) {
-                        var name = (enumerator0.Current.Content as FrameworkElement).Name;
+                      var irEnumerator = designer.GetEnumerator();
+                      while (irEnumerator.MoveNext()) {
+                        var name = (irEnumerator.Current.Content as FrameworkElement).Name;
                         if (name == "PART_IR")
                         {
-                            var remove = designer.Remove(enumerator0.Current);
+                            var remove = designer.Remove(irEnumerator.Current);
                             System.Console.WriteLine(remove);
                             break;
                         }
                       }
                       break;
                   case "chk_VL":
-                      var enumerator1 = designer.GetEnumerator();
-                      while (enumerator1.MoveNext()){
-                        var name = (enumerator1.Current.Content as FrameworkElement).Name;
+                      var vlEnumerator = designer.GetEnumerator();
+                      while (vlEnumerator.MoveNext()){
+                        var name = (vlEnumerator.Current.Content as FrameworkElement).Name;
                         if (name == "PART_VL")
                         {
-                            designer.Remove(enumerator1.Current);
+                            designer.Remove(vlEnumerator.Current);
                             break;
                         }
                       }
                       break;
                   case "chk_INF":
-                      var enumerator2 = designer.GetEnumerator();
-                      while (enumerator2.MoveNext())
+                      var infEnumerator = designer.GetEnumerator();
+                      while (infEnumerator.MoveNext())
                       {
-                          var name = (enumerator2.Current.Content as FrameworkElement).Name;
+                          var name = (infEnumerator.Current.Content as FrameworkElement).Name;
                           if (name == "PART_INF")
                           {
-                              designer.Remove(enumerator2.Current);
+                              designer.Remove(infEnumerator.Current);
                               break;
                           }
                       }
@@ -682,12 +682,12 @@ namespace TelmeRa
                       DynamicLayout();
                       break;
                   case "chk_Data":
-                      var enumerator3 = designer.GetEnumerator();
-                      while (enumerator3.MoveNext()){
-                        var name = (enumerator3.Current.Content as FrameworkElement).Name;
+                      var dataEnumerator = designer.GetEnumerator();
+                      while (dataEnumerator.MoveNext()){
+                        var name = (dataEnumerator.Current.Content as FrameworkElement).Name;
                         if (name == "PART_Data")
                         {
-                           designer.Remove(enumerator3.Current);
+                           designer.Remove(dataEnumerator.Current);
                            break;
                         }
                       }
@@ -697,13 +697,13 @@ namespace TelmeRa
                   case "chk_ItemT":
                       break;
                   case "chk_Comment":
-                      var enumerator6 = designer.GetEnumerator();
-                      while (enumerator6.MoveNext())
+                      var commentEnumerator = designer.GetEnumerator();
+                      while (commentEnumerator.MoveNext())
                       {
-                          var name = (enumerator6.Current.Content as FrameworkElement).Name;
+                          var name = (commentEnumerator.Current.Content as FrameworkElement).Name;
                           if (name == "PART_COMMENT")
                           {
-                              designer.Remove(enumerator6.Current);
+                              designer.Remove(commentEnumerator.Current);
                               break;
                           }
                       }
@@ -712,12 +712,12 @@ namespace TelmeRa
                       break;
                   case "chk_Fuse":
 
-                      var enumerator71 = designer.GetEnumerator();
-                      while (enumerator71.MoveNext()){
-                        var name = (enumerator71.Current.Content as FrameworkElement).Name;
+                      var fuseEnumerator = designer.GetEnumerator();
+                      while (fuseEnumerator.MoveNext()){
+                        var name = (fuseEnumerator.Current.Content as FrameworkElement).Name;
                         if (name == "PART_FUSE")
                         {
-                            designer.Remove(enumerator71.Current);
+                            designer.Remove(fuseEnumerator.Current);
                             break;
                         }
                       }
