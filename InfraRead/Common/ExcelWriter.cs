@@ -88,10 +88,6 @@ namespace TelmeRa
 
 		public ProgressDelegate progressDelegate;
 
-		public ExcelWriter()
-		{
-		}
-
 		public void CreatExcel(MainWindow mainWindow, string SavePath)
 		{
 			try
@@ -99,8 +95,7 @@ namespace TelmeRa
 				FileStream fileStream = new FileStream(SavePath, FileMode.Create);
 				workbook = new XSSFWorkbook();
 				POIXMLProperties properties = (workbook as XSSFWorkbook).GetProperties();
-				CoreProperties coreProperties = properties.CoreProperties;
-				coreProperties.Creator = "";
+				properties.CoreProperties.Creator = "";
 				properties.ExtendedProperties.props.AddNewProperties().Application = "";
 				leftStyle = workbook.CreateCellStyle();
 				leftStyle.Alignment = HorizontalAlignment.Left;
@@ -141,8 +136,7 @@ namespace TelmeRa
 					IEnumerator<WPFDesigner.DesignerComponent> enumerator = pageCover.designer.GetEnumerator();
 					while (enumerator.MoveNext())
 					{
-						WPFDesigner.DesignerComponent current = enumerator.Current;
-						object content = current.Content;
+						object content = enumerator.Current.Content;
 						Type type = content.GetType();
 						if (type == typeof(Image))
 						{
@@ -218,18 +212,8 @@ namespace TelmeRa
 						{
 							sheet.SetColumnWidth(j, (int)((arrColWidth[j] + 0.63) * 256.0));
 						}
-						ISheet iSheet = sheet;
-						int rowCount = RowCount;
-						RowCount = rowCount + 1;
-						IRow iRow = iSheet.CreateRow(rowCount);
-						float rowHeight = RowHeight;
-						iRow.HeightInPoints = rowHeight;
-						ISheet iSheet2 = sheet;
-						int rowCount2 = RowCount;
-						RowCount = rowCount2 + 1;
-						IRow iRow2 = iSheet2.CreateRow(rowCount2);
-						float rowHeight2 = RowHeight;
-						iRow2.HeightInPoints = rowHeight2;
+						sheet.CreateRow(RowCount++).HeightInPoints = RowHeight;
+						sheet.CreateRow(RowCount++).HeightInPoints = RowHeight;
 						bool showIR = false;
 						bool showVis = false;
 						bool showFuse = false;
@@ -256,8 +240,7 @@ namespace TelmeRa
 							IEnumerator<WPFDesigner.DesignerComponent> enumerator = pageRpt.designer.GetEnumerator();
 							while (enumerator.MoveNext())
 							{
-								WPFDesigner.DesignerComponent current = enumerator.Current;
-								object content = current.Content;
+								object content = enumerator.Current.Content;
 								if ((content as FrameworkElement).Name == "PART_COMMENT")
 								{
 									CommentControl commentControl = content as CommentControl;
@@ -277,8 +260,7 @@ namespace TelmeRa
 						irbox.CloseImage();
 					});
 					Thread.Sleep(10);
-					int previousPage = pageNum;
-					pageNum = previousPage + 1;
+					pageNum++;
 				}
 				workbook.Write(fileStream);
 				if (progressDelegate != null)
@@ -341,14 +323,11 @@ namespace TelmeRa
 			{
 				iRow = sheet.CreateRow(RowCount);
 				iRow.HeightInPoints = 200f;
-				CellRangeAddress region = new CellRangeAddress(RowCount, RowCount, 0, 5);
-				sheet.AddMergedRegion(region);
-				CellRangeAddress region2 = new CellRangeAddress(RowCount, RowCount, 6, 11);
-				sheet.AddMergedRegion(region2);
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 5));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 11));
 				if (imageCount == 3)
 				{
-					CellRangeAddress region3 = new CellRangeAddress(RowCount, RowCount, 12, 17);
-					sheet.AddMergedRegion(region3);
+					sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 12, 17));
 				}
 			}
 			int column = 0;
@@ -360,7 +339,7 @@ namespace TelmeRa
 				IClientAnchor iClientAnchor = iDrawing.CreateAnchor(9 * anchorOffset, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
 				iClientAnchor.AnchorType = AnchorType.MoveDontResize;
 				IPicture iPicture = iDrawing.CreatePicture(iClientAnchor, irPictureIndex);
-				double irScale = (double)irBitmap.Width * 1.0 / irBitmap.Height / 1.3965087281795512;
+				double irScale = (double)irBitmap.Width / irBitmap.Height / 1.3965087281795512;
 				iPicture.Resize(irScale, 1.0);
 				column += 6;
 			}
@@ -379,15 +358,14 @@ namespace TelmeRa
 					IClientAnchor iClientAnchor2 = iDrawing2.CreateAnchor(0, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
 					iClientAnchor2.AnchorType = AnchorType.MoveAndResize;
 					IPicture iPicture2 = iDrawing2.CreatePicture(iClientAnchor2, visPictureIndex);
-					double visScale = (double)visBitmap.Width * 1.0 / visBitmap.Height / 1.4638403990024937;
+					double visScale = (double)visBitmap.Width / visBitmap.Height / 1.4638403990024937;
 					iPicture2.Resize(visScale, 1.0);
 				}
 				column += 6;
 			}
 			if (showFuse)
 			{
-				byte[] fuseData = null;
-				fuseData = ImageToByte(fuseBitmap);
+				byte[] fuseData = ImageToByte(fuseBitmap);
 				int fusePictureIndex = 0;
 				if (fuseData != null)
 				{
@@ -396,15 +374,14 @@ namespace TelmeRa
 					IClientAnchor iClientAnchor3 = iDrawing3.CreateAnchor(0, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
 					iClientAnchor3.AnchorType = AnchorType.MoveAndResize;
 					IPicture iPicture3 = iDrawing3.CreatePicture(iClientAnchor3, fusePictureIndex);
-					double fuseScale = (double)fuseBitmap.Width * 1.0 / fuseBitmap.Height / 1.4638403990024937;
+					double fuseScale = (double)fuseBitmap.Width / fuseBitmap.Height / 1.4638403990024937;
 					iPicture3.Resize(fuseScale, 1.0);
 				}
 			}
 			if (imageCount > 0)
 			{
 				RowCount++;
-				IRow iRow2 = sheet.CreateRow(RowCount++);
-				iRow2.HeightInPoints = RowHeight;
+				sheet.CreateRow(RowCount++).HeightInPoints = RowHeight;
 			}
 		}
 
@@ -415,12 +392,12 @@ namespace TelmeRa
 			double pageWidth = 595.0;
 			double pageHeight = 842.0;
 			int anchorOffset = 14300;
-			int col = (int)((double)x * (double)columnCount / pageWidth);
-			int row = (int)((double)y * (double)rowCountPerPage / pageHeight);
-			int dx = (int)(((double)x * (double)columnCount / pageWidth - (double)col) * 1.9 * 28.35);
-			int dy = (int)(((double)y * (double)rowCountPerPage / pageHeight - (double)row) * 0.48 * 28.35);
-			int colSpan = (int)Math.Ceiling((double)w * (double)columnCount / pageWidth);
-			int rowSpan = (int)Math.Ceiling((double)h * (double)rowCountPerPage / pageHeight);
+			int col = (int)((double)x * columnCount / pageWidth);
+			int row = (int)((double)y * rowCountPerPage / pageHeight);
+			int dx = (int)(((double)x * columnCount / pageWidth - col) * 1.9 * 28.35);
+			int dy = (int)(((double)y * rowCountPerPage / pageHeight - row) * 0.48 * 28.35);
+			int colSpan = (int)Math.Ceiling((double)w * columnCount / pageWidth);
+			int rowSpan = (int)Math.Ceiling((double)h * rowCountPerPage / pageHeight);
 			byte[] data = ImageToByte(bitmap);
 			int pictureIndex = workbook.AddPicture(data, PictureType.PNG);
 			IDrawing iDrawing = sheet.CreateDrawingPatriarch();
@@ -437,12 +414,12 @@ namespace TelmeRa
 			double pageWidth = 595.0;
 			double pageHeight = 842.0;
 			int anchorOffset = 14300;
-			int col = (int)((double)x * (double)columnCount / pageWidth);
-			int row = (int)((double)y * (double)rowCountPerPage / pageHeight);
-			int dx = (int)(((double)x * (double)columnCount / pageWidth - (double)col) * 1.9 * 28.35);
-			int dy = (int)(((double)y * (double)rowCountPerPage / pageHeight - (double)row) * 0.48 * 28.35);
-			int colSpan = (int)Math.Ceiling((double)w * (double)columnCount / pageWidth);
-			int rowSpan = (int)Math.Ceiling((double)h * (double)rowCountPerPage / pageHeight);
+			int col = (int)((double)x * columnCount / pageWidth);
+			int row = (int)((double)y * rowCountPerPage / pageHeight);
+			int dx = (int)(((double)x * columnCount / pageWidth - col) * 1.9 * 28.35);
+			int dy = (int)(((double)y * rowCountPerPage / pageHeight - row) * 0.48 * 28.35);
+			int colSpan = (int)Math.Ceiling((double)w * columnCount / pageWidth);
+			int rowSpan = (int)Math.Ceiling((double)h * rowCountPerPage / pageHeight);
 			IDrawing iDrawing = sheet.CreateDrawingPatriarch();
 			IClientAnchor iClientAnchor = iDrawing.CreateAnchor(dx * anchorOffset, dy * anchorOffset, dx * anchorOffset, dy * anchorOffset, col, row, col + colSpan, row + rowSpan);
 			XSSFTextBox xSSFTextBox = (iDrawing as XSSFDrawing).CreateTextbox(iClientAnchor);
@@ -450,7 +427,7 @@ namespace TelmeRa
 			global::System.Drawing.Color white = global::System.Drawing.Color.White;
 			xSSFTextBox.SetFillColor(white.R, white.G, white.B);
 			IFont iFont = workbook.CreateFont();
-			iFont.FontHeightInPoints = (double)TextObj.FontSize;
+			iFont.FontHeightInPoints = TextObj.FontSize;
 			iFont.FontName = TextObj.FontName;
 			if (TextObj.IsBold)
 			{
@@ -465,17 +442,17 @@ namespace TelmeRa
 				iFont.Underline = FontUnderlineType.Single;
 			}
 			xSSFRichTextString.ApplyFont(iFont);
-			((XSSFSimpleShape)xSSFTextBox).SetText(xSSFRichTextString);
+			xSSFTextBox.SetText(xSSFRichTextString);
 			switch (TextObj.HorizontalAlignment)
 			{
 			case 0:
-				((XSSFSimpleShape)xSSFTextBox).TextParagraphs[0].TextAlign = TextAlign.LEFT;
+				xSSFTextBox.TextParagraphs[0].TextAlign = TextAlign.LEFT;
 				break;
 			case 1:
-				((XSSFSimpleShape)xSSFTextBox).TextParagraphs[0].TextAlign = TextAlign.CENTER;
+				xSSFTextBox.TextParagraphs[0].TextAlign = TextAlign.CENTER;
 				break;
 			case 2:
-				((XSSFSimpleShape)xSSFTextBox).TextParagraphs[0].TextAlign = TextAlign.RIGHT;
+				xSSFTextBox.TextParagraphs[0].TextAlign = TextAlign.RIGHT;
 				break;
 			}
 		}
@@ -489,8 +466,7 @@ namespace TelmeRa
 			iRow.CreateCell(1).SetCellValue(comment);
 			iRow.GetCell(1).CellStyle = leftStyle;
 			RowCount++;
-			IRow iRow2 = sheet.CreateRow(RowCount++);
-			iRow2.HeightInPoints = RowHeight;
+			sheet.CreateRow(RowCount++).HeightInPoints = RowHeight;
 		}
 
 		public void InsertTableInfo(string path)
@@ -509,16 +485,12 @@ namespace TelmeRa
 			iRow.GetCell(2).CellStyle = centerStyle;
 			iRow.CreateCell(4).SetCellValue(strEmis);
 			iRow.GetCell(4).CellStyle = centerGrey;
-			iRow.CreateCell(6).SetCellValue($"{(float)IRHeader.Emiss / 100f}");
+			iRow.CreateCell(6).SetCellValue($"{IRHeader.Emiss / 100f}");
 			iRow.GetCell(6).CellStyle = centerStyle;
-			CellRangeAddress region = new CellRangeAddress(RowCount, RowCount, 0, 1);
-			CellRangeAddress region2 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-			CellRangeAddress region3 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-			CellRangeAddress region4 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-			sheet.AddMergedRegion(region);
-			sheet.AddMergedRegion(region2);
-			sheet.AddMergedRegion(region3);
-			sheet.AddMergedRegion(region4);
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
 			RowCount++;
 			iRow = sheet.CreateRow(RowCount);
 			iRow.HeightInPoints = RowHeight;
@@ -532,11 +504,11 @@ namespace TelmeRa
 			string time = Common.GetTime(FilePara.Save_Time);
 			try
 			{
-				iRow.CreateCell(2).SetCellValue($"{time.Split(' ')[0]}");
+				iRow.CreateCell(2).SetCellValue(time.Split(' ')[0]);
 			}
 			catch
 			{
-				iRow.CreateCell(2).SetCellValue($"{"---"}");
+				iRow.CreateCell(2).SetCellValue("---");
 			}
 			iRow.GetCell(2).CellStyle = centerStyle;
 			iRow.CreateCell(4).SetCellValue(strAmbient);
@@ -550,14 +522,10 @@ namespace TelmeRa
 				iRow.CreateCell(6).SetCellValue($"{Common.GetTemp((float)IRHeader.Env / 10 - 100).ToString("0.0")}{Common.TempUnit}");
 			}
 			iRow.GetCell(6).CellStyle = centerStyle;
-			CellRangeAddress region5 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-			CellRangeAddress region6 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-			CellRangeAddress region7 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-			CellRangeAddress region8 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-			sheet.AddMergedRegion(region5);
-			sheet.AddMergedRegion(region6);
-			sheet.AddMergedRegion(region7);
-			sheet.AddMergedRegion(region8);
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
 			RowCount++;
 			iRow = sheet.CreateRow(RowCount);
 			iRow.HeightInPoints = RowHeight;
@@ -570,25 +538,21 @@ namespace TelmeRa
 			iRow.GetCell(0).CellStyle = centerGrey;
 			try
 			{
-				iRow.CreateCell(2).SetCellValue($"{time.Split(' ')[1]}");
+				iRow.CreateCell(2).SetCellValue(time.Split(' ')[1]);
 			}
 			catch
 			{
-				iRow.CreateCell(2).SetCellValue($"{"---"}");
+				iRow.CreateCell(2).SetCellValue("---");
 			}
 			iRow.GetCell(2).CellStyle = centerStyle;
 			iRow.CreateCell(4).SetCellValue(strRefTemp);
 			iRow.GetCell(4).CellStyle = centerGrey;
 			iRow.CreateCell(6).SetCellValue($"{Common.GetTemp((float)IRHeader.Ref_Temp / 10 - 100).ToString("0.0")}{Common.TempUnit}");
 			iRow.GetCell(6).CellStyle = centerStyle;
-			CellRangeAddress region9 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-			CellRangeAddress region10 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-			CellRangeAddress region11 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-			CellRangeAddress region12 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-			sheet.AddMergedRegion(region9);
-			sheet.AddMergedRegion(region10);
-			sheet.AddMergedRegion(region11);
-			sheet.AddMergedRegion(region12);
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
 			RowCount++;
 			iRow = sheet.CreateRow(RowCount);
 			iRow.HeightInPoints = RowHeight;
@@ -612,14 +576,10 @@ namespace TelmeRa
 				iRow.CreateCell(6).SetCellValue($"{IRHeader.Humid}%");
 			}
 			iRow.GetCell(6).CellStyle = centerStyle;
-			CellRangeAddress region13 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-			CellRangeAddress region14 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-			CellRangeAddress region15 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-			CellRangeAddress region16 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-			sheet.AddMergedRegion(region13);
-			sheet.AddMergedRegion(region14);
-			sheet.AddMergedRegion(region15);
-			sheet.AddMergedRegion(region16);
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
 			RowCount++;
 			iRow = sheet.CreateRow(RowCount);
 			iRow.HeightInPoints = RowHeight;
@@ -636,17 +596,12 @@ namespace TelmeRa
 			iRow.GetCell(4).CellStyle = centerGrey;
 			iRow.CreateCell(6).SetCellValue($"{Common.GetLength(IRParaSetup.Dist).ToString("0.0")}{Common.LengthUnit}");
 			iRow.GetCell(6).CellStyle = centerStyle;
-			CellRangeAddress region17 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-			CellRangeAddress region18 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-			CellRangeAddress region19 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-			CellRangeAddress region20 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-			sheet.AddMergedRegion(region17);
-			sheet.AddMergedRegion(region18);
-			sheet.AddMergedRegion(region19);
-			sheet.AddMergedRegion(region20);
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
 			RowCount++;
-			IRow iRow2 = sheet.CreateRow(RowCount++);
-			iRow2.HeightInPoints = RowHeight;
+			sheet.CreateRow(RowCount++).HeightInPoints = RowHeight;
 		}
 
 		public void InsertTableObject()
@@ -655,10 +610,10 @@ namespace TelmeRa
 			List<IRLineObj> listLine = irbox.ListLine;
 			List<IRRectObj> listRect = irbox.ListRect;
 			List<IRPointToPointObj> listPointToPoint = irbox.ListPointToPoint;
-			listPoint.Sort((IRPointObj a, IRPointObj b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
-			listLine.Sort((IRLineObj a, IRLineObj b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
-			listRect.Sort((IRRectObj a, IRRectObj b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
-			listPointToPoint.Sort((IRPointToPointObj a, IRPointToPointObj b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+			listPoint.Sort((a, b) => a.Index.CompareTo(b.Index));
+			listLine.Sort((a, b) => a.Index.CompareTo(b.Index));
+			listRect.Sort((a, b) => a.Index.CompareTo(b.Index));
+			listPointToPoint.Sort((a, b) => a.Index.CompareTo(b.Index));
 			if (listPoint.Count == 0 && listLine.Count == 0 && listRect.Count == 0 && listPointToPoint.Count == 0)
 			{
 				return;
@@ -686,28 +641,22 @@ namespace TelmeRa
 			iRow.GetCell(9).CellStyle = centerGrey;
 			iRow.Cells[10].SetCellValue(strDistance);
 			iRow.GetCell(10).CellStyle = centerGrey;
-			CellRangeAddress region = new CellRangeAddress(RowCount, RowCount, 1, 2);
-			sheet.AddMergedRegion(region);
-			CellRangeAddress region2 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-			sheet.AddMergedRegion(region2);
-			CellRangeAddress region3 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-			sheet.AddMergedRegion(region3);
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+			sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
 			RowCount++;
 			foreach (IRPointObj point in listPoint)
 			{
 				IRow row = sheet.CreateRow(RowCount);
 				row.HeightInPoints = RowHeight;
-				CellRangeAddress region4 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-				sheet.AddMergedRegion(region4);
-				CellRangeAddress region5 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-				sheet.AddMergedRegion(region5);
-				CellRangeAddress region6 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-				sheet.AddMergedRegion(region6);
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
 				for (int j = 0; j < arrColWidth.Length; j++)
 				{
 					row.CreateCell(j);
 				}
-				row.Cells[0].SetCellValue($"{"P"} {point.Index}");
+				row.Cells[0].SetCellValue($"P {point.Index}");
 				row.Cells[1].SetCellValue($"{Common.GetTemp(point.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
 				row.Cells[3].SetCellValue($"{Common.GetTemp(point.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
 				row.Cells[4].SetCellValue($"{Common.GetTemp(point.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
@@ -732,17 +681,14 @@ namespace TelmeRa
 			{
 				IRow row = sheet.CreateRow(RowCount);
 				row.HeightInPoints = RowHeight;
-				CellRangeAddress region7 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-				sheet.AddMergedRegion(region7);
-				CellRangeAddress region8 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-				sheet.AddMergedRegion(region8);
-				CellRangeAddress region9 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-				sheet.AddMergedRegion(region9);
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
 				for (int l = 0; l < arrColWidth.Length; l++)
 				{
 					row.CreateCell(l);
 				}
-				row.Cells[0].SetCellValue($"{"L"} {line.Index}");
+				row.Cells[0].SetCellValue($"L {line.Index}");
 				row.Cells[1].SetCellValue($"{Common.GetTemp(line.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
 				row.Cells[3].SetCellValue($"{Common.GetTemp(line.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
 				row.Cells[4].SetCellValue($"{Common.GetTemp(line.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
@@ -767,17 +713,14 @@ namespace TelmeRa
 			{
 				IRow row = sheet.CreateRow(RowCount);
 				row.HeightInPoints = RowHeight;
-				CellRangeAddress region10 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-				sheet.AddMergedRegion(region10);
-				CellRangeAddress region11 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-				sheet.AddMergedRegion(region11);
-				CellRangeAddress region12 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-				sheet.AddMergedRegion(region12);
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
 				for (int n = 0; n < arrColWidth.Length; n++)
 				{
 					row.CreateCell(n);
 				}
-				row.Cells[0].SetCellValue($"{"D"} {pointToPoint.Index}");
+				row.Cells[0].SetCellValue($"D {pointToPoint.Index}");
 				row.Cells[1].SetCellValue($"{Common.GetTemp(pointToPoint.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
 				row.Cells[3].SetCellValue($"{Common.GetTemp(pointToPoint.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
 				row.Cells[4].SetCellValue($"{Common.GetTemp(pointToPoint.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
@@ -802,17 +745,14 @@ namespace TelmeRa
 			{
 				IRow row = sheet.CreateRow(RowCount);
 				row.HeightInPoints = RowHeight;
-				CellRangeAddress region13 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-				sheet.AddMergedRegion(region13);
-				CellRangeAddress region14 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-				sheet.AddMergedRegion(region14);
-				CellRangeAddress region15 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-				sheet.AddMergedRegion(region15);
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+				sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
 				for (int createCol = 0; createCol < arrColWidth.Length; createCol++)
 				{
 					row.CreateCell(createCol);
 				}
-				row.Cells[0].SetCellValue($"{"R"} {rect.Index}");
+				row.Cells[0].SetCellValue($"R {rect.Index}");
 				row.Cells[1].SetCellValue($"{Common.GetTemp(rect.Tempobj.MaxTemp).ToString("0.0")}{Common.TempUnit}");
 				row.Cells[3].SetCellValue($"{Common.GetTemp(rect.Tempobj.MinTemp).ToString("0.0")}{Common.TempUnit}");
 				row.Cells[4].SetCellValue($"{Common.GetTemp(rect.Tempobj.AvgTemp).ToString("0.0")}{Common.TempUnit}");
@@ -833,18 +773,12 @@ namespace TelmeRa
 				}
 				RowCount++;
 			}
-			IRow iRow6 = sheet.CreateRow(RowCount++);
-			iRow6.HeightInPoints = RowHeight;
+			sheet.CreateRow(RowCount++).HeightInPoints = RowHeight;
 		}
 
 		private byte[] ImageToByte(Bitmap bitmap)
 		{
-			Bitmap source = bitmap;
-			int height = 0;
-			int width = 0;
-			height = source.Height;
-			width = source.Width;
-			Bitmap image = new Bitmap(source, width, height);
+			Bitmap image = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
 			MemoryStream memoryStream = new MemoryStream();
 			image.Save(memoryStream, global::System.Drawing.Imaging.ImageFormat.Png);
 			return memoryStream.GetBuffer();

@@ -21,7 +21,6 @@ using NPOI.OpenXmlFormats.Vml;
 using NPOI.OpenXmlFormats.Dml.Spreadsheet;
 using System.Data;
 using System.Windows.Media;
-using WinImage = System.Drawing.Image;
 
 namespace TelmeRa
 {
@@ -178,36 +177,30 @@ namespace TelmeRa
                             tableImNameAndDate.SetColumnWidth(ct, (ulong)(arrColWidth[ct] * 50));//设置表格列宽
                         }
 
-                        int iImageOrTable = 0;
                         bool showIR = false;
                         bool showVis = false;
                         bool showFuse = false;
                         if (_pageRpt.chk_IR.IsChecked == true)
                         {
-                            iImageOrTable = 1;
                             showIR = true;
                         }
                         if (_pageRpt.chk_VL.IsChecked == true)
                         {
-                            iImageOrTable = 1;
                             showVis = true;
                         }
                         if (_pageRpt.chk_Fuse.IsChecked == true)
                         {
-                            iImageOrTable = 1;
                             showFuse = true;
                         }
                         this.InsertImage(showIR, showVis, showFuse);
                         if (_pageRpt.chk_INF.IsChecked == true)
                         {
-                            iImageOrTable = 3;
                             #region 图像参数
                             this.InsertTableInfo(irAbsolutePath);
                             #endregion
                         }
                         if (_pageRpt.chk_Comment.IsChecked == true)
                         {
-                            iImageOrTable = 4;
                             #region 备注
                             string comment = "";
                             var componentEnumerator = _pageRpt.designer.GetEnumerator();
@@ -227,7 +220,6 @@ namespace TelmeRa
                         }
                         if (_pageRpt.chk_Data.IsChecked == true)
                         {
-                            iImageOrTable = 5;
                             this.InsertTableObject();
                         }
                         if (_pageRpt.chk_INF.IsChecked != true)
@@ -354,7 +346,7 @@ namespace TelmeRa
             string[] times = time.Split(' ');
             string[] cells = new string[]
             {
-                strFileName, path.Split('\\')[path.Split('\\').Length - 1], strEmis, $"{(float)IRHeader.Emiss / 100f}",
+                strFileName, path.Split('\\')[path.Split('\\').Length - 1], strEmis, $"{IRHeader.Emiss / 100f}",
                 strSaveDate, times.Length > 0 ? times[0] : "---", strAmbient, IRHeader.Env == 0 ? "-" : $"{Common.GetTemp((float)IRHeader.Env / 10 - 100).ToString("0.0")}{Common.TempUnit}",
                 strSaveHour, times.Length > 1 ? times[1] : "---", strRefTemp, $"{Common.GetTemp((float)IRHeader.Ref_Temp / 10 - 100).ToString("0.0")}{Common.TempUnit}",
                 strMaxTemp, $"{Common.GetTemp(irbox.IRImageLibrary.RectMaxTemp).ToString("0.0")}{Common.TempUnit}", strHum, IRHeader.Humid == 0 ? "-" : $"{IRHeader.Humid}%",
@@ -389,10 +381,10 @@ namespace TelmeRa
         public void InsertTableObject()
         {
             var rows = new List<(string, IRImageView.DrawIRObj.Ir_Temp_obj)>();
-            irbox.ListPoint.Sort((a, b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
-            irbox.ListLine.Sort((a, b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
-            irbox.ListPointToPoint.Sort((a, b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
-            irbox.ListRect.Sort((a, b) => Convert.ToInt32(a.Index).CompareTo(Convert.ToInt32(b.Index)));
+            irbox.ListPoint.Sort((a, b) => a.Index.CompareTo(b.Index));
+            irbox.ListLine.Sort((a, b) => a.Index.CompareTo(b.Index));
+            irbox.ListPointToPoint.Sort((a, b) => a.Index.CompareTo(b.Index));
+            irbox.ListRect.Sort((a, b) => a.Index.CompareTo(b.Index));
             foreach (var item in irbox.ListPoint) rows.Add(($"P {item.Index}", item.Tempobj));
             foreach (var item in irbox.ListLine) rows.Add(($"L {item.Index}", item.Tempobj));
             foreach (var item in irbox.ListPointToPoint) rows.Add(($"D {item.Index}", item.Tempobj));
@@ -431,19 +423,10 @@ namespace TelmeRa
         /// <returns></returns>
         private byte[] ImageToByte(Bitmap bitmap)
         {
-            byte[] picbyte;
-            WinImage image = bitmap;
-            double num2 = ((double)image.Width) / ((double)image.Height);
-            int width = 0;
-            int height = 0;
-            height = image.Height;
-            width = image.Width;
-
-            Bitmap btp = new Bitmap(image, width, height);
+            Bitmap btp = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
             MemoryStream ms = new MemoryStream();
             btp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-            picbyte = ms.GetBuffer();
-            return picbyte;
+            return ms.GetBuffer();
         }
         #endregion
     }

@@ -239,24 +239,23 @@ namespace TelmeRa
             {
                 ListViewData irData = new ListViewData();
 
-                IRPointObj objs = obj;
-                irData.Name = "P" + objs.Index.ToString();
-                irData.Index = objs.Key;
+                irData.Name = "P" + obj.Index.ToString();
+                irData.Index = obj.Key;
               
-                irData.AvgTemp = Common.GetTemp(objs.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
-                irData.MaxTemp = Common.GetTemp(objs.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
-                irData.MinTemp = Common.GetTemp(objs.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
+                irData.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                irData.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                irData.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
 
-                irData.RefTemp = Common.GetTemp(objs.Tempobj.Reflec);
+                irData.RefTemp = Common.GetTemp(obj.Tempobj.Reflec);
                 irData.RefTempUnit = Common.TempUnit;
                 irData.Show_RefTemp = irData.RefTemp.ToString("0.0") + irData.RefTempUnit;
 
-                irData.Hum = objs.Tempobj.Humid.ToString("F0") + "%";
-                irData.Distance = Common.GetLength(objs.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
+                irData.Hum = obj.Tempobj.Humid.ToString("F0") + "%";
+                irData.Distance = Common.GetLength(obj.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
                
-                irData.Type = (int)objs.Type;
+                irData.Type = (int)obj.Type;
 
-                irData.Emis = objs.Tempobj.Eess;
+                irData.Emis = obj.Tempobj.Eess;
 
                 listData.Add(irData);
             }
@@ -265,23 +264,22 @@ namespace TelmeRa
             {
                 ListViewData irData = new ListViewData();
 
-                IRLineObj objs = obj;
-                irData.Name = "L" + objs.Index.ToString();
-                irData.Index = objs.Key;
-                irData.AvgTemp = Common.GetTemp(objs.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
-                irData.MaxTemp = Common.GetTemp(objs.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
-                irData.MinTemp = Common.GetTemp(objs.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
+                irData.Name = "L" + obj.Index.ToString();
+                irData.Index = obj.Key;
+                irData.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                irData.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                irData.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
 
 
-                irData.RefTemp = Common.GetTemp(objs.Tempobj.Reflec);
+                irData.RefTemp = Common.GetTemp(obj.Tempobj.Reflec);
                 irData.RefTempUnit = Common.TempUnit;
                 irData.Show_RefTemp = irData.RefTemp.ToString("0.0") + irData.RefTempUnit;
 
-                irData.Hum = objs.Tempobj.Humid.ToString("F0") + "%";
-                irData.Distance = Common.GetLength(objs.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
+                irData.Hum = obj.Tempobj.Humid.ToString("F0") + "%";
+                irData.Distance = Common.GetLength(obj.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
                
-                irData.Type = (int)objs.Type;
-                irData.Emis = objs.Tempobj.Eess;
+                irData.Type = (int)obj.Type;
+                irData.Emis = obj.Tempobj.Eess;
 
                 listData.Add(irData);
             }
@@ -290,23 +288,22 @@ namespace TelmeRa
             {
                 ListViewData irData = new ListViewData();
 
-                IRPointToPointObj objs = obj;
-                irData.Name = "D" + objs.Index.ToString();
-                irData.Index = objs.Key;
-                irData.AvgTemp = objs.Tempobj.AvgTemp.ToString("0.0") + "°C";
-                irData.MaxTemp = objs.Tempobj.MaxTemp.ToString("0.0") + "°C";
-                irData.MinTemp = objs.Tempobj.MinTemp.ToString("0.0") + "°C";
+                irData.Name = "D" + obj.Index.ToString();
+                irData.Index = obj.Key;
+                irData.AvgTemp = obj.Tempobj.AvgTemp.ToString("0.0") + "°C";
+                irData.MaxTemp = obj.Tempobj.MaxTemp.ToString("0.0") + "°C";
+                irData.MinTemp = obj.Tempobj.MinTemp.ToString("0.0") + "°C";
 
-                irData.RefTemp = Common.GetTemp(objs.Tempobj.Reflec);
+                irData.RefTemp = Common.GetTemp(obj.Tempobj.Reflec);
                 irData.RefTempUnit = Common.TempUnit;
                 irData.Show_RefTemp = irData.RefTemp.ToString("0.0") + irData.RefTempUnit;
 
-                irData.Hum = objs.Tempobj.Humid.ToString("F0") + "%";
-                irData.Distance = Common.GetLength(objs.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
+                irData.Hum = obj.Tempobj.Humid.ToString("F0") + "%";
+                irData.Distance = Common.GetLength(obj.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
 
-                irData.Type = (int)objs.Type;
+                irData.Type = (int)obj.Type;
 
-                irData.Emis = objs.Tempobj.Eess;
+                irData.Emis = obj.Tempobj.Eess;
 
 
                 listData.Add(irData);
@@ -316,23 +313,22 @@ namespace TelmeRa
             {
                 ListViewData irData = new ListViewData();
 
-                IRRectObj objs = obj;
-                irData.Name = "R" + objs.Index.ToString();
-                irData.Index = objs.Key;
-                irData.AvgTemp = Common.GetTemp(objs.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
-                irData.MaxTemp = Common.GetTemp(objs.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
-                irData.MinTemp = Common.GetTemp(objs.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
+                irData.Name = "R" + obj.Index.ToString();
+                irData.Index = obj.Key;
+                irData.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                irData.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                irData.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
 
-                irData.RefTemp = Common.GetTemp(objs.Tempobj.Reflec);
+                irData.RefTemp = Common.GetTemp(obj.Tempobj.Reflec);
                 irData.RefTempUnit = Common.TempUnit;
                 irData.Show_RefTemp = irData.RefTemp.ToString("0.0") + irData.RefTempUnit;
 
-                irData.Hum = objs.Tempobj.Humid.ToString("F0") + "%";
-                irData.Distance = Common.GetLength(objs.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
+                irData.Hum = obj.Tempobj.Humid.ToString("F0") + "%";
+                irData.Distance = Common.GetLength(obj.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
 
-                irData.Type = (int)objs.Type;
+                irData.Type = (int)obj.Type;
 
-                irData.Emis = objs.Tempobj.Eess;
+                irData.Emis = obj.Tempobj.Eess;
 
                 listData.Add(irData);
             }
@@ -390,7 +386,7 @@ namespace TelmeRa
                       ReportIRImage ir = new ReportIRImage();
                       ir.Name = "PART_IR";
                       if (IRImage != null) {
-                        ir.IRImg.Source = Common.makeSmallImage(IRImage, (int)IRImage.Width, (int)IRImage.Height);
+                        ir.IRImg.Source = Common.makeSmallImage(IRImage, IRImage.Width, IRImage.Height);
                       }
                       ir.color.Background = irImagBrush;
                       RotateTransform rotateTransform = new RotateTransform(180);
@@ -414,7 +410,7 @@ namespace TelmeRa
                       ReportVisImage vl = new ReportVisImage();
                       vl.Name = "PART_VL";
                       if (VisibleImage != null) {
-                          vl.VisImg.Source = Common.makeSmallImage(VisibleImage, (int)VisibleImage.Width, (int)VisibleImage.Height);
+                          vl.VisImg.Source = Common.makeSmallImage(VisibleImage, VisibleImage.Width, VisibleImage.Height);
                       }
                       vl.Width = coordinate[2].Width;
                       vl.Height = coordinate[2].Height;
@@ -490,7 +486,7 @@ namespace TelmeRa
                       ReportFuseImage fuse = new ReportFuseImage();
                       fuse.Name = "PART_FUSE";
                       if (FuseImage != null) {
-                          fuse.VisImg.Source = Common.makeSmallImage(FuseImage, (int)FuseImage.Width, (int)FuseImage.Height);
+                          fuse.VisImg.Source = Common.makeSmallImage(FuseImage, FuseImage.Width, FuseImage.Height);
                       }
                       fuse.Width = coordinate[6].Width;
                       fuse.Height = coordinate[6].Height;
@@ -772,7 +768,7 @@ namespace TelmeRa
             GradientStopCollection gradientStopCollection = new GradientStopCollection();
             for (int i = 0; i < 256; i++)
             {
-                gradientStopCollection.Add(new GradientStop(colorList[i], ((double)i * 0.0039)));
+                gradientStopCollection.Add(new GradientStop(colorList[i], i * 0.0039));
             }
 
             Brush b = new System.Windows.Media.LinearGradientBrush(gradientStopCollection, 90);
@@ -792,7 +788,7 @@ namespace TelmeRa
                 var irPic = new IRPictureBoxLibrary();
                 irPic.Width = 600;
                 irPic.Height =600;
-                bool isOpen = irPic.OpenImage(ImgPath);
+                irPic.OpenImage(ImgPath);
                 IsFirseInit = false;
 
                 InitIRComponent(irPic);
@@ -813,13 +809,13 @@ namespace TelmeRa
                     if (Common.IrDateStr)
                     {
                         Bitmap tmp = (Bitmap)irPic.GetIRDrawImageHasDate(this.dateStr).Clone();
-                        IRImage = Common.makeSmallBitmap(Common.CutIRImage(tmp, (int)irPic.IrImage.Width, (int)irPic.IrImage.Height), 200, 200);
+                        IRImage = Common.makeSmallBitmap(Common.CutIRImage(tmp, irPic.IrImage.Width, irPic.IrImage.Height), 200, 200);
                         tmp.Dispose();
                     }
                     else
                     {
                         Bitmap tmp = (Bitmap)irPic.GetIRDrawImage().Clone();
-                        IRImage = Common.makeSmallBitmap(Common.CutIRImage(tmp, (int)irPic.IrImage.Width, (int)irPic.IrImage.Height), 200, 200);
+                        IRImage = Common.makeSmallBitmap(Common.CutIRImage(tmp, irPic.IrImage.Width, irPic.IrImage.Height), 200, 200);
                         tmp.Dispose();
                     }
                     
@@ -860,7 +856,7 @@ namespace TelmeRa
                     if (name == "PART_IR")
                     {
                         var iIr = (ReportIRImage)enumerator.Current.Content;
-                        iIr.IRImg.Source = Common.makeSmallImage(IRImage, (int)IRImage.Width, (int)IRImage.Height);
+                        iIr.IRImg.Source = Common.makeSmallImage(IRImage, IRImage.Width, IRImage.Height);
                         iIr.color.Background = irImagBrush;
                         iIr.lblMin.Content = min;
                         iIr.lblMax.Content = max;
@@ -870,7 +866,7 @@ namespace TelmeRa
                         if (VisibleImage != null)
                         {
                             var iVL = (ReportVisImage)enumerator.Current.Content;
-                            iVL.VisImg.Source = Common.makeSmallImage(VisibleImage, (int)VisibleImage.Width, (int)VisibleImage.Height);
+                            iVL.VisImg.Source = Common.makeSmallImage(VisibleImage, VisibleImage.Width, VisibleImage.Height);
                         }
                     }
                     if (name == "PART_FUSE")
@@ -878,7 +874,7 @@ namespace TelmeRa
                         if (FuseImage != null)
                         {
                             var iFuse = (ReportFuseImage)enumerator.Current.Content;
-                            iFuse.VisImg.Source = Common.makeSmallImage(FuseImage, (int)FuseImage.Width, (int)FuseImage.Height);
+                            iFuse.VisImg.Source = Common.makeSmallImage(FuseImage, FuseImage.Width, FuseImage.Height);
                         }
                     }
 
