@@ -195,7 +195,7 @@ namespace TelmeRa
 						irbox.PenLineWidth = 2;
 						irbox.OpenImage(path);
 						irbox.ShowIrObjType = IRObjShowType.RealIR;
-						irbox.ImageShowType = 0;
+						irbox.ImageShowType = (int)ImageType.IR;
 						if (mainWindow.pagelist.PageContentList.ContainsKey(mainWindow.pagelist.lstImgList[i]))
 						{
 							pageRpt = (mainWindow.pagelist.PageContentList[mainWindow.pagelist.lstImgList[i]] as PageRpt2);
@@ -298,18 +298,18 @@ namespace TelmeRa
 			irbox.ShowRectMaxTemp = Common.ShowMaxTemp;
 			irbox.ShowRectMinTemp = Common.ShowMinTemp;
 			int anchorOffset = 14300;
-			irbox.ImageShowType = 0;
+			irbox.ImageShowType = (int)ImageType.IR;
 			irbox.ShowIrObjType = IRObjShowType.RealIR;
 			Bitmap irBitmap = Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height);
 			Bitmap visBitmap = null;
 			if (irbox.VisibleImage != null)
 			{
 				visBitmap = (Bitmap)irbox.VisibleImage.Clone();
-				irbox.ImageShowType = 1;
+				irbox.ImageShowType = (int)ImageType.VISIBLE;
 				irbox.ShowIrObjType = IRObjShowType.RealNocolor;
 				visBitmap = Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height);
 			}
-			irbox.ImageShowType = 2;
+			irbox.ImageShowType = (int)ImageType.SYNTHESIS;
 			irbox.ShowIrObjType = IRObjShowType.RealNocolor;
 			irbox.IrTransparency = 125;
 			irbox.BackColor = global::System.Drawing.Color.White;

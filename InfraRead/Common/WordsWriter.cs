@@ -158,7 +158,7 @@ namespace TelmeRa
                         this.irbox.PenLineWidth = 2;
                         this.irbox.OpenImage(irAbsolutePath);
                         this.irbox.ShowIrObjType = IRObjShowType.EditableObjs;
-                        this.irbox.ImageShowType = 0;
+                        this.irbox.ImageShowType = (int)ImageType.IR;
 
                         if (mainWindow.pagelist.PageContentList.ContainsKey(mainWindow.pagelist.lstImgList[i]) == true)
                         {
@@ -270,19 +270,19 @@ namespace TelmeRa
             irbox.ShowDefaulGlobal = true;
             irbox.ShowRectMaxTemp = Common.ShowMaxTemp;
             irbox.ShowRectMinTemp = Common.ShowMinTemp;
-            irbox.ImageShowType = 0;
+            irbox.ImageShowType = (int)ImageType.IR;
             List<Bitmap> bitmaps = new List<Bitmap>();
             if (showIR)
                 bitmaps.Add(Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height));
             irbox.ShowIrObjType = IRObjShowType.RealNocolor;
             if (showVis && irbox.VisibleImage != null)
             {
-                irbox.ImageShowType = 1;
+                irbox.ImageShowType = (int)ImageType.VISIBLE;
                 bitmaps.Add(Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height));
             }
             if (showFuse)
             {
-                irbox.ImageShowType = 2;
+                irbox.ImageShowType = (int)ImageType.SYNTHESIS;
                 irbox.IrTransparency = 125;
                 irbox.BackColor = System.Drawing.Color.White;
                 bitmaps.Add(Common.CutIRImage((Bitmap)irbox.GetIRDrawImage().Clone(), irbox.IrImage.Width, irbox.IrImage.Height));
@@ -297,7 +297,7 @@ namespace TelmeRa
             {
                 XWPFRun run = paragraph.CreateRun();
                 run.AddPicture(new MemoryStream(ImageToByte(bitmap)), (int)PictureType.PNG, "image.png",
-                    (int)(width * 12700), (int)(width * bitmap.Height / bitmap.Width * 12700));
+                    (int)(width * Units.EMU_PER_POINT), (int)(width * bitmap.Height / bitmap.Width * Units.EMU_PER_POINT));
                 paragraph.CreateRun().SetText(" ");
             }
         }
@@ -307,7 +307,7 @@ namespace TelmeRa
             //封面对象: 页面坐标 (pt), 按左边距缩进
             XWPFParagraph paragraph = m_Docx.CreateParagraph();
             paragraph.IndentationLeft = Math.Max(0, x - 72) * 20;
-            paragraph.CreateRun().AddPicture(new MemoryStream(ImageToByte(bitmap)), (int)PictureType.PNG, "cover.png", w * 12700, h * 12700);
+            paragraph.CreateRun().AddPicture(new MemoryStream(ImageToByte(bitmap)), (int)PictureType.PNG, "cover.png", w * Units.EMU_PER_POINT, h * Units.EMU_PER_POINT);
         }
         /// <summary>
         /// 文本框的信息写入到docx

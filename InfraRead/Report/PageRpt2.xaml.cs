@@ -128,7 +128,7 @@ namespace TelmeRa
             irPic.ShowRectMaxTemp = Common.ShowMaxTemp;//显示最大温度
             irPic.ShowRectMinTemp = Common.ShowMinTemp;//显示最小温度
             irPic.ShowIrObjType = global::IRImageView.IRObjShowType.All;//显示红外对象类型
-            irPic.ImageShowType = 0;//主对象显示图像类型(0红外图像, 1可见光图像,2图像融合)
+            irPic.ImageShowType = (int)ImageType.IR;//主对象显示图像类型(0红外图像, 1可见光图像,2图像融合)
             colorArray = irPic.IRImageLibrary.ColorArray; //获取色带值
             max = Common.GetTemp(irPic.IRImageLibrary.LevelSpanMaxTemp).ToString("F1") + Common.TempUnit;
             min = Common.GetTemp(irPic.IRImageLibrary.LevelSpanMinTemp).ToString("F1") + Common.TempUnit; ;
@@ -804,7 +804,7 @@ namespace TelmeRa
                     irPic.DefaultDrawIRobjColor = ColorTranslator.FromHtml(Common.DefaultObjColor);
                     irPic.TextSize = (float)Common.FontSize;
                     irPic.ShowIrObjType = IRImageView.IRObjShowType.All;//显示红外对象类型
-                    irPic.ImageShowType = 0;//主对象显示图像类型(0红外图像, 1可见光图像,2图像融合)
+                    irPic.ImageShowType = (int)ImageType.IR;//主对象显示图像类型(0红外图像, 1可见光图像,2图像融合)
 
                     if (Common.IrDateStr)
                     {
@@ -825,7 +825,7 @@ namespace TelmeRa
                 if (irPic.VisibleImage != null)
                 {
                     //显示可见光图像
-                    irPic.ImageShowType = 1;
+                    irPic.ImageShowType = (int)ImageType.VISIBLE;
                     irPic.ShowIrObjType=(IRObjShowType.None);
 
                     Bitmap tmp = (Bitmap)irPic.GetIRDrawImage().Clone();
@@ -837,7 +837,7 @@ namespace TelmeRa
                 if (irPic.VisibleImage != null)
                 {
                     //显示融合图像
-                    irPic.ImageShowType = 2;
+                    irPic.ImageShowType = (int)ImageType.SYNTHESIS;
                     irPic.ShowIrObjType = (IRObjShowType.None); 
                     irPic.IrTransparency = 150;
                     irPic.BackColor = System.Drawing.Color.White;
