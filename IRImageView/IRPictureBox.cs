@@ -57,8 +57,8 @@ namespace IRImageView
                 case 0:
                     if (IRtransparencyImage != null)
                     {
-                        using (Bitmap bitmap2 = SetBitmapAlpha(IRtransparencyImage, 255))
-                            canvas.DrawImage(bitmap2, imagerect.X, imagerect.Y, imagerect.Width, imagerect.Height);
+                        using (Bitmap opaqueImage = SetBitmapAlpha(IRtransparencyImage, 255))
+                            canvas.DrawImage(opaqueImage, imagerect.X, imagerect.Y, imagerect.Width, imagerect.Height);
 
                     }
                     if (showDrawObj)
@@ -86,8 +86,8 @@ namespace IRImageView
                         if (IRtransparencyImage != null)
                         {
 
-                            using (Bitmap model = CutImageTransparent(IRtransparencyImage, (int)(IRtransparencyImage.Width * 0.2), (int)(IRtransparencyImage.Height * 0.2), (int)(IRtransparencyImage.Width * 0.6), (int)(IRtransparencyImage.Height * 0.6)))
-                                canvas.DrawImage(model, (int)((imagerect.Width * 0.2) + imagerect.X), (int)((imagerect.Height * 0.2) + imagerect.Y), (int)(imagerect.Width * 0.6), (int)(imagerect.Height * 0.6));
+                            using (Bitmap centerImage = CutImageTransparent(IRtransparencyImage, (int)(IRtransparencyImage.Width * 0.2), (int)(IRtransparencyImage.Height * 0.2), (int)(IRtransparencyImage.Width * 0.6), (int)(IRtransparencyImage.Height * 0.6)))
+                                canvas.DrawImage(centerImage, (int)((imagerect.Width * 0.2) + imagerect.X), (int)((imagerect.Height * 0.2) + imagerect.Y), (int)(imagerect.Width * 0.6), (int)(imagerect.Height * 0.6));
                         }
                     }
                     if (showDrawObj)
@@ -201,13 +201,13 @@ namespace IRImageView
             int offset_y = 0;
             if (irwidth > irhight)
             {
-                float realWidth = temimage.Width / irwidth * irhight;
-                offset_y = (int)((temimage.Height - realWidth) / 2);
+                float drawnHeight = temimage.Width / irwidth * irhight;
+                offset_y = (int)((temimage.Height - drawnHeight) / 2);
             }
             else
             {
-                float realHight = temimage.Height / irhight * irwidth;
-                offset_x = (int)((temimage.Width - realHight) / 2);
+                float drawnWidth = temimage.Height / irhight * irwidth;
+                offset_x = (int)((temimage.Width - drawnWidth) / 2);
             }
             if (IrImage != null)
             {
@@ -215,19 +215,19 @@ namespace IRImageView
                 g.Clear(Color.Transparent);
                 drawAllImage(g,IrImageRect, drawIRimageRect);
 
-                SolidBrush solidBrush1 = new SolidBrush(Color.White);
-                SolidBrush solidBrush2 = new SolidBrush(Color.FromArgb(128, 0, 0, 0));
+                SolidBrush timeTextBrush = new SolidBrush(Color.White);
+                SolidBrush timeBackBrush = new SolidBrush(Color.FromArgb(128, 0, 0, 0));
 
                 SizeF size = g.MeasureString(time, drawFont);
 
-                PointF[] intArray = new PointF[4];
-                intArray[0] = new PointF(temimage.Width - size.Width - offset_x, temimage.Height - size.Height - offset_y);
-                intArray[1] = new PointF(temimage.Width - offset_x, temimage.Height - size.Height - offset_y);
-                intArray[2] = new PointF(temimage.Width - offset_x, temimage.Height - offset_y);
-                intArray[3] = new PointF(temimage.Width - size.Width - offset_x, temimage.Height - offset_y);
-                g.FillPolygon(solidBrush2, intArray);
+                PointF[] timeBackCorners = new PointF[4];
+                timeBackCorners[0] = new PointF(temimage.Width - size.Width - offset_x, temimage.Height - size.Height - offset_y);
+                timeBackCorners[1] = new PointF(temimage.Width - offset_x, temimage.Height - size.Height - offset_y);
+                timeBackCorners[2] = new PointF(temimage.Width - offset_x, temimage.Height - offset_y);
+                timeBackCorners[3] = new PointF(temimage.Width - size.Width - offset_x, temimage.Height - offset_y);
+                g.FillPolygon(timeBackBrush, timeBackCorners);
 
-                g.DrawString(time, drawFont, solidBrush1, temimage.Width - size.Width - offset_x, temimage.Height - size.Height - offset_y);
+                g.DrawString(time, drawFont, timeTextBrush, temimage.Width - size.Width - offset_x, temimage.Height - size.Height - offset_y);
 
             }
             drawIRimageRect = tempdrawIRimageRect;
@@ -408,11 +408,11 @@ namespace IRImageView
             float xpoint = 0;
             float ypoint = 0;
             SizeF size = canvas.MeasureString(show, font);
-            SizeF okSize = canvas.MeasureString(getObjName(obj), font);
+            SizeF nameSize = canvas.MeasureString(getObjName(obj), font);
             switch (obj.IRDirection)
             {
                 case IRDirection.Up_Left:
-                    xpoint = rect.X - okSize.Width;
+                    xpoint = rect.X - nameSize.Width;
                     ypoint = rect.Y - size.Height;
                     break;
                 case IRDirection.Up_Right:
@@ -428,11 +428,11 @@ namespace IRImageView
                     ypoint = rect.Y + rect.Height * 0.5f - size.Height * 0.5f;
                     break;
                 case IRDirection.Down_Left:
-                    xpoint = rect.X - okSize.Width;
+                    xpoint = rect.X - nameSize.Width;
                     ypoint = rect.Y + rect.Height;
                     break;
                 case IRDirection.Down_MiD:
-                    xpoint = rect.X + rect.Width * 0.5f - okSize.Width * 0.5f;
+                    xpoint = rect.X + rect.Width * 0.5f - nameSize.Width * 0.5f;
                     ypoint = rect.Y + rect.Height;
                     break;
                 case IRDirection.Down_Right:
@@ -440,7 +440,7 @@ namespace IRImageView
                     ypoint = rect.Y + rect.Height;
                     break;
                 default:
-                    xpoint = rect.X + rect.Width * 0.5f - okSize.Width * 0.5f;
+                    xpoint = rect.X + rect.Width * 0.5f - nameSize.Width * 0.5f;
                     ypoint = rect.Y - size.Height;
                     break;
             }
@@ -577,29 +577,29 @@ namespace IRImageView
             float pointStartY = leftTop.Y;
             float pointEndX = rightBottom.X;
             float pointEndY = rightBottom.Y;
-            float pointwidth = drawPointSize;
-            float pointlenth = pointwidth;
+            float handleHeight = drawPointSize;
+            float handleWidth = handleHeight;
             if ((selectobj != null && obj.Key == selectobj.Key) || (clickObj != null && obj.Key == clickObj.Key))
             {
                 paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
-                if (Math.Abs(pointStartX - pointEndX) < pointlenth)
+                if (Math.Abs(pointStartX - pointEndX) < handleWidth)
                 {
-                    pointlenth = Math.Abs(pointStartX - pointEndX);
+                    handleWidth = Math.Abs(pointStartX - pointEndX);
                 }
-                if (Math.Abs(pointStartY - pointEndY) < pointwidth)
+                if (Math.Abs(pointStartY - pointEndY) < handleHeight)
                 {
-                    pointwidth = Math.Abs(pointStartY - pointEndY);
+                    handleHeight = Math.Abs(pointStartY - pointEndY);
                 }
-                canvas.DrawRectangle(paint, drawRec(pointStartX, pointStartY, pointEndX, pointEndY, pointlenth, pointwidth));
-                canvas.DrawRectangle(paint, drawRec(pointEndX, pointStartY, pointStartX, pointEndY, pointlenth, pointwidth));
-                canvas.DrawRectangle(paint, drawRec(pointStartX, pointEndY, pointEndX, pointStartY, pointlenth, pointwidth));
-                canvas.DrawRectangle(paint, drawRec(pointEndX, pointEndY, pointStartX, pointStartY, pointlenth, pointwidth));
+                canvas.DrawRectangle(paint, drawRec(pointStartX, pointStartY, pointEndX, pointEndY, handleWidth, handleHeight));
+                canvas.DrawRectangle(paint, drawRec(pointEndX, pointStartY, pointStartX, pointEndY, handleWidth, handleHeight));
+                canvas.DrawRectangle(paint, drawRec(pointStartX, pointEndY, pointEndX, pointStartY, handleWidth, handleHeight));
+                canvas.DrawRectangle(paint, drawRec(pointEndX, pointEndY, pointStartX, pointStartY, handleWidth, handleHeight));
                 float pointXOffset = (pointEndX - pointStartX) / 2;
                 float pointYOffset = (pointEndY - pointStartY) / 2;
-                canvas.DrawRectangle(paint, drawRec(pointStartX + pointlenth / 2, pointStartY + pointYOffset, pointStartX + pointlenth / 2, pointEndY + pointYOffset, pointlenth, pointwidth));//左(上)
-                canvas.DrawRectangle(paint, drawRec(pointStartX + pointXOffset, pointStartY + pointlenth / 2, pointEndX + pointXOffset, pointStartY + pointlenth / 2, pointlenth, pointwidth));//上（右）
-                canvas.DrawRectangle(paint, drawRec(pointEndX + pointlenth / 2, pointStartY + pointYOffset, pointEndX + pointlenth / 2, pointEndY + pointYOffset, pointlenth, pointwidth));//右（上）
-                canvas.DrawRectangle(paint, drawRec(pointStartX + pointXOffset, pointEndY + pointlenth / 2, pointEndX + pointXOffset, pointEndY + pointlenth / 2, pointlenth, pointwidth));//下（右）
+                canvas.DrawRectangle(paint, drawRec(pointStartX + handleWidth / 2, pointStartY + pointYOffset, pointStartX + handleWidth / 2, pointEndY + pointYOffset, handleWidth, handleHeight));//左(上)
+                canvas.DrawRectangle(paint, drawRec(pointStartX + pointXOffset, pointStartY + handleWidth / 2, pointEndX + pointXOffset, pointStartY + handleWidth / 2, handleWidth, handleHeight));//上（右）
+                canvas.DrawRectangle(paint, drawRec(pointEndX + handleWidth / 2, pointStartY + pointYOffset, pointEndX + handleWidth / 2, pointEndY + pointYOffset, handleWidth, handleHeight));//右（上）
+                canvas.DrawRectangle(paint, drawRec(pointStartX + pointXOffset, pointEndY + handleWidth / 2, pointEndX + pointXOffset, pointEndY + handleWidth / 2, handleWidth, handleHeight));//下（右）
             }
             else
             {
@@ -823,7 +823,7 @@ namespace IRImageView
             }
 
         }
-        private Rectangle drawRec(float pointStartX, float pointStartY, float pointEndX, float pointEndY, float pointwidth, float pointlenth)
+        private Rectangle drawRec(float pointStartX, float pointStartY, float pointEndX, float pointEndY, float width, float height)
         {
             Rectangle temrect = new Rectangle();
             if (pointStartX < pointEndX)
@@ -832,32 +832,32 @@ namespace IRImageView
                 {
                     temrect.X = (int)pointStartX;
                     temrect.Y = (int)pointStartY;
-                    temrect.Width = (int)pointwidth;
-                    temrect.Height = (int)pointlenth;
+                    temrect.Width = (int)width;
+                    temrect.Height = (int)height;
                 }
                 else
                 {
                     temrect.X = (int)pointStartX;
-                    temrect.Y = (int)(pointStartY - pointlenth);
-                    temrect.Width = (int)pointwidth;
-                    temrect.Height = (int)pointlenth;
+                    temrect.Y = (int)(pointStartY - height);
+                    temrect.Width = (int)width;
+                    temrect.Height = (int)height;
                 }
             }
             else
             {
                 if (pointStartY < pointEndY)
                 {
-                    temrect.X = (int)(pointStartX - pointwidth);
+                    temrect.X = (int)(pointStartX - width);
                     temrect.Y = (int)pointStartY;
-                    temrect.Width = (int)pointwidth;
-                    temrect.Height = (int)pointlenth;
+                    temrect.Width = (int)width;
+                    temrect.Height = (int)height;
                 }
                 else
                 {
-                    temrect.X = (int)(pointStartX - pointwidth);
-                    temrect.Y = (int)(pointStartY - pointlenth);
-                    temrect.Width = (int)pointwidth;
-                    temrect.Height =(int) pointlenth;
+                    temrect.X = (int)(pointStartX - width);
+                    temrect.Y = (int)(pointStartY - height);
+                    temrect.Width = (int)width;
+                    temrect.Height =(int) height;
                 }
             }
             return temrect;

@@ -675,37 +675,37 @@ namespace IRImageView
 
                         for (int ii = 0; ii < rect.Count; ii++)
                         {
-                            IRMeterLibrary.IRObject.IR_Rect_Struct irlineobject = new IRMeterLibrary.IRObject.IR_Rect_Struct();
+                            IRMeterLibrary.IRObject.IR_Rect_Struct irrectobject = new IRMeterLibrary.IRObject.IR_Rect_Struct();
                             IRImageView.DrawIRObj.IRRectObj myobj = rect[ii];
-                            irlineobject.Lock = (Byte)(myobj.Islock ? 1 : 0);
-                            irlineobject.Top = myobj.Top; irlineobject.Left = myobj.Left;
-                            irlineobject.Right = myobj.Right; irlineobject.Bottom = myobj.Bottom;
-                            irlineobject.MaxTemp = myobj.Tempobj.MaxTemp;
-                            irlineobject.MinTemp = myobj.Tempobj.MinTemp;
-                            irlineobject.AvgTemp = myobj.Tempobj.AvgTemp;
-                            irlineobject.ShowMark = (Byte)(myobj.Tempobj.ShowMark ? 1 : 0);
-                            irlineobject.ShowAvg = (Byte)(myobj.Tempobj.ShowAvgTemp ? 1 : 0);
-                            irlineobject.ShowMax = (Byte)(myobj.Tempobj.ShowMaxTemp ? 1 : 0);
-                            irlineobject.ShowMin = (Byte)(myobj.Tempobj.ShowMinTemp ? 1 : 0);
+                            irrectobject.Lock = (Byte)(myobj.Islock ? 1 : 0);
+                            irrectobject.Top = myobj.Top; irrectobject.Left = myobj.Left;
+                            irrectobject.Right = myobj.Right; irrectobject.Bottom = myobj.Bottom;
+                            irrectobject.MaxTemp = myobj.Tempobj.MaxTemp;
+                            irrectobject.MinTemp = myobj.Tempobj.MinTemp;
+                            irrectobject.AvgTemp = myobj.Tempobj.AvgTemp;
+                            irrectobject.ShowMark = (Byte)(myobj.Tempobj.ShowMark ? 1 : 0);
+                            irrectobject.ShowAvg = (Byte)(myobj.Tempobj.ShowAvgTemp ? 1 : 0);
+                            irrectobject.ShowMax = (Byte)(myobj.Tempobj.ShowMaxTemp ? 1 : 0);
+                            irrectobject.ShowMin = (Byte)(myobj.Tempobj.ShowMinTemp ? 1 : 0);
 
 
-                            irlineobject.R = myobj.R;
-                            irlineobject.G = myobj.G;
-                            irlineobject.B = myobj.B;
-                            irlineobject.Dist = myobj.Tempobj.Dist;
-                            irlineobject.Env = myobj.Tempobj.Env;
-                            irlineobject.humd = myobj.Tempobj.Humid;
-                            irlineobject.Reflec = myobj.Tempobj.Reflec;
+                            irrectobject.R = myobj.R;
+                            irrectobject.G = myobj.G;
+                            irrectobject.B = myobj.B;
+                            irrectobject.Dist = myobj.Tempobj.Dist;
+                            irrectobject.Env = myobj.Tempobj.Env;
+                            irrectobject.humd = myobj.Tempobj.Humid;
+                            irrectobject.Reflec = myobj.Tempobj.Reflec;
 
                             Single eess = myobj.Tempobj.Eess;
                             if (eess < 1) eess = (myobj.Tempobj.Eess + 0.005f) * 100f;
 
-                            irlineobject.Eess = (int)eess;
+                            irrectobject.Eess = (int)eess;
 
-                            irlineobject.Offset = (int)((myobj.Tempobj.Offset + 100f) * 10f);
+                            irrectobject.Offset = (int)((myobj.Tempobj.Offset + 100f) * 10f);
 
-                            irlineobject.ID = (UInt16)myobj.Index;
-                            userData.RectListData.Add(irlineobject);
+                            irrectobject.ID = (UInt16)myobj.Index;
+                            userData.RectListData.Add(irrectobject);
                         }
                     }
                     else
@@ -723,37 +723,37 @@ namespace IRImageView
 
                         for (int ii = 0; ii < PointToPoint.Count; ii++)
                         {
-                            IRMeterLibrary.IRObject.IR_PointToPoint_Struct irlineobject = new IRMeterLibrary.IRObject.IR_PointToPoint_Struct();
+                            IRMeterLibrary.IRObject.IR_PointToPoint_Struct irpointtopointobject = new IRMeterLibrary.IRObject.IR_PointToPoint_Struct();
                             IRImageView.DrawIRObj.IRPointToPointObj myobj = PointToPoint[ii];
-                            irlineobject.Lock = (Byte)(myobj.Islock ? 1 : 0);
-                            irlineobject.StartPointX = myobj.StartX; irlineobject.StartPointY = myobj.StartY;
-                            irlineobject.EndPointX = myobj.EndX; irlineobject.EndPointY = myobj.EndY;
-                            irlineobject.PointATemp = myobj.Tempobj.MaxTemp;
-                            irlineobject.PointBTemp = myobj.Tempobj.MinTemp;
-                            irlineobject.DeltaTemp = myobj.Tempobj.AvgTemp;
-                            irlineobject.ShowMark = (Byte)(myobj.Tempobj.ShowMark ? 1 : 0);
-                            irlineobject.showDelta = (Byte)(myobj.Tempobj.ShowAvgTemp ? 1 : 0);
-                            irlineobject.showPointA = (Byte)(myobj.Tempobj.ShowMaxTemp ? 1 : 0);
-                            irlineobject.showPointB = (Byte)(myobj.Tempobj.ShowMinTemp ? 1 : 0);
+                            irpointtopointobject.Lock = (Byte)(myobj.Islock ? 1 : 0);
+                            irpointtopointobject.StartPointX = myobj.StartX; irpointtopointobject.StartPointY = myobj.StartY;
+                            irpointtopointobject.EndPointX = myobj.EndX; irpointtopointobject.EndPointY = myobj.EndY;
+                            irpointtopointobject.PointATemp = myobj.Tempobj.MaxTemp;
+                            irpointtopointobject.PointBTemp = myobj.Tempobj.MinTemp;
+                            irpointtopointobject.DeltaTemp = myobj.Tempobj.AvgTemp;
+                            irpointtopointobject.ShowMark = (Byte)(myobj.Tempobj.ShowMark ? 1 : 0);
+                            irpointtopointobject.showDelta = (Byte)(myobj.Tempobj.ShowAvgTemp ? 1 : 0);
+                            irpointtopointobject.showPointA = (Byte)(myobj.Tempobj.ShowMaxTemp ? 1 : 0);
+                            irpointtopointobject.showPointB = (Byte)(myobj.Tempobj.ShowMinTemp ? 1 : 0);
 
-                            irlineobject.R = myobj.R;
-                            irlineobject.G = myobj.G;
-                            irlineobject.B = myobj.B;
-                            irlineobject.Dist = myobj.Tempobj.Dist;
-                            irlineobject.Env = myobj.Tempobj.Env;
-                            irlineobject.humd = myobj.Tempobj.Humid;
-                            irlineobject.Reflec = myobj.Tempobj.Reflec;
+                            irpointtopointobject.R = myobj.R;
+                            irpointtopointobject.G = myobj.G;
+                            irpointtopointobject.B = myobj.B;
+                            irpointtopointobject.Dist = myobj.Tempobj.Dist;
+                            irpointtopointobject.Env = myobj.Tempobj.Env;
+                            irpointtopointobject.humd = myobj.Tempobj.Humid;
+                            irpointtopointobject.Reflec = myobj.Tempobj.Reflec;
 
                             Single eess = myobj.Tempobj.Eess;
                             if (eess < 1) eess = myobj.Tempobj.Eess * 100f;
 
-                            irlineobject.Eess = (int)eess;
+                            irpointtopointobject.Eess = (int)eess;
 
-                            irlineobject.Offset = (int)((myobj.Tempobj.Offset + 100f) * 10f);
+                            irpointtopointobject.Offset = (int)((myobj.Tempobj.Offset + 100f) * 10f);
 
 
-                            irlineobject.ID = (UInt16)myobj.Index;
-                            userData.PointToPointListData.Add(irlineobject);
+                            irpointtopointobject.ID = (UInt16)myobj.Index;
+                            userData.PointToPointListData.Add(irpointtopointobject);
                         }
                     }
                     else
@@ -777,9 +777,9 @@ namespace IRImageView
                     userBasic.VisZoom = ZoomVisibleImage;
                     userData.IRBaseData = userBasic;
                     System.Drawing.Bitmap bmp = GetIRDrawImage();
-                    int i = irdata.SaveAs(path, bmp, userData, imageShowType);
-                    updataObj = i != 0;//what failed to save is still to be saved
-                    return i == 0 ? true : false;
+                    int saveResult = irdata.SaveAs(path, bmp, userData, imageShowType);
+                    updataObj = saveResult != 0;//what failed to save is still to be saved
+                    return saveResult == 0 ? true : false;
                 }
                 else
                     return true;

@@ -167,9 +167,9 @@ namespace IRImageView
                 if (IRWidth == 0 && IRHeight == 0) return;
 
                 if (this.CameraStop) return;
-                byte[] AbmpData = null; UVCService.IR_Header_t hader; UVCService.Temp_Tab_t temp;
-                bool isBadTemp = TemporaryLib.GetIRBmp(IRWidth, IRHeight, bytes, out AbmpData, out hader, out temp, UVCService.IRPalette.Normal);
-                if (isBadTemp)
+                byte[] ads = null; UVCService.IR_Header_t hader; UVCService.Temp_Tab_t temp;
+                bool isGoodFrame = TemporaryLib.GetIRBmp(IRWidth, IRHeight, bytes, out ads, out hader, out temp, UVCService.IRPalette.Normal);
+                if (isGoodFrame)
                 {
                     if (hader.Color < 8)
                     {
@@ -177,17 +177,17 @@ namespace IRImageView
                     }
                     this.uSBCamTools.uvcService.UVCImg_para.IR_Header = hader;
                     this.uSBCamTools.uvcService.UVCImg_para.Temp_Tab = temp;
-                    byte[] Inthader = Tools.StructToBytes(hader);
-                    IRMeterLibrary.IR160struct.IR_Header_t IRHader = (IRMeterLibrary.IR160struct.IR_Header_t)Tools.BytesToStruct(Inthader, typeof(IRMeterLibrary.IR160struct.IR_Header_t));
+                    byte[] headerBytes = Tools.StructToBytes(hader);
+                    IRMeterLibrary.IR160struct.IR_Header_t IRHader = (IRMeterLibrary.IR160struct.IR_Header_t)Tools.BytesToStruct(headerBytes, typeof(IRMeterLibrary.IR160struct.IR_Header_t));
                     irdata.IRHeader = IRHader;
-                    byte[] InUVCImg_para = Tools.StructToBytes(this.uSBCamTools.uvcService.UVCImg_para);
-                    IRMeterLibrary.IR160struct.Image_Para_t UVCImg_para = (IRMeterLibrary.IR160struct.Image_Para_t)Tools.BytesToStruct(InUVCImg_para, typeof(IRMeterLibrary.IR160struct.Image_Para_t));
+                    byte[] imageParaBytes = Tools.StructToBytes(this.uSBCamTools.uvcService.UVCImg_para);
+                    IRMeterLibrary.IR160struct.Image_Para_t UVCImg_para = (IRMeterLibrary.IR160struct.Image_Para_t)Tools.BytesToStruct(imageParaBytes, typeof(IRMeterLibrary.IR160struct.Image_Para_t));
                     irdata.SetCalculateSetImageParam(UVCImg_para);
                     if (this.IrRawEvent != null)
                     {
                         this.IrRawEvent();
                     }
-                    irdata.RefreshBitmapForVideo(AbmpData);
+                    irdata.RefreshBitmapForVideo(ads);
                     IsBadFrame = false;
                 }
                 else
@@ -234,8 +234,8 @@ namespace IRImageView
 
             IRVideoPictureBox.IsRecording = false;
             SaveUserDataTest("Test", false);
-            byte[] userData1 = IR_UserData_tools.UserObjToBytes(userData);
-            this.uSBCamTools.uvcService.UVC_Video_AddEnd(recordFileName, frameCount, userData1);
+            byte[] userDataBytes = IR_UserData_tools.UserObjToBytes(userData);
+            this.uSBCamTools.uvcService.UVC_Video_AddEnd(recordFileName, frameCount, userDataBytes);
 
             frameCount = 0;
         }
@@ -378,16 +378,16 @@ namespace IRImageView
                 {
                     userData.RectListData = null;
                 }
-                List<DrawIRObj.IRPointToPointObj> ListPointToPoint1 = ListPointToPoint;
-                if (ListPointToPoint1 != null && ListPointToPoint1.Count > 0)
+                List<DrawIRObj.IRPointToPointObj> listPointToPoint = ListPointToPoint;
+                if (listPointToPoint != null && listPointToPoint.Count > 0)
                 {
                     if (userData.PointToPointListData == null)
                         userData.PointToPointListData = new List<IR_PointToPoint_Struct>();
                     userData.PointToPointListData.Clear();
-                    for (int i = 0; i < ListPointToPoint1.Count; i++)
+                    for (int i = 0; i < listPointToPoint.Count; i++)
                     {
                         IR_PointToPoint_Struct pointTopoint = new IR_PointToPoint_Struct();
-                        DrawIRObj.IRPointToPointObj p2p = ListPointToPoint1[i];
+                        DrawIRObj.IRPointToPointObj p2p = listPointToPoint[i];
                         //保存数据
                         pointTopoint.Lock = (ushort)(p2p.Islock == true ? 1 : 0);
                         pointTopoint.StartPointX = p2p.StartX;
@@ -451,24 +451,24 @@ namespace IRImageView
         #region FS2 Camera Control
         private bool iniDev()
         {
-            bool flag = false;
-            string[] ss = this.uSBCamTools.getDevices();
-            if (ss != null)
+            bool opened = false;
+            string[] deviceNames = this.uSBCamTools.getDevices();
+            if (deviceNames != null)
             {
-                for (int i = 0; i < ss.Length; i++)
+                for (int i = 0; i < deviceNames.Length; i++)
                 {
-                    if (ss[i] == "EVDARIA Camera" || ss[i]=="UVC Camera")
+                    if (deviceNames[i] == "EVDARIA Camera" || deviceNames[i]=="UVC Camera")
                     {
                         log("打开设备");
-                        UVCService.UVC_VERSION_STRUCT uvc_version = this.uSBCamTools.openDevice(i, out flag);
+                        UVCService.UVC_VERSION_STRUCT uvc_version = this.uSBCamTools.openDevice(i, out opened);
                         if (uvc_version.ir_ad_width > 0 && VideoType == VideoTypeEnum.Camera)
                         {
                             IRWidth = uvc_version.ir_ad_width;
                             IRHeight = uvc_version.ir_ad_height;
                             irdata.initVideoInfo();
                             videoaMode = true;
-                            byte[] fileBysData = Tools.StructToBytes(this.uSBCamTools.uvcService.file_para);
-                            irdata.FilePara = (IRMeterLibrary.IR160struct.File_Para_t)Tools.BytesToStruct(fileBysData, typeof(IRMeterLibrary.IR160struct.File_Para_t));
+                            byte[] fileParaBytes = Tools.StructToBytes(this.uSBCamTools.uvcService.file_para);
+                            irdata.FilePara = (IRMeterLibrary.IR160struct.File_Para_t)Tools.BytesToStruct(fileParaBytes, typeof(IRMeterLibrary.IR160struct.File_Para_t));
                             setIRImageSize(irdata.FilePara.IR_Width, irdata.FilePara.IR_Height);
                             irdata.SetLevel_Span((int)this.uSBCamTools.uvcService.UVCImg_para.IR_Header.FPGA_Level, (int)this.uSBCamTools.uvcService.UVCImg_para.IR_Header.FPGA_Span);
                             IRMeterLibrary.IR160struct._IR_Para_Setup par_setp = new IRMeterLibrary.IR160struct._IR_Para_Setup();
@@ -480,15 +480,15 @@ namespace IRImageView
                             par_setp.Offset = this.uSBCamTools.uvcService.UVCImg_para.IR_Header.Offset_Temp / 10f - 100;
                             irdata.SetIrParaSetupAll(par_setp);
                             IRMeterLibrary.IR160struct.Image_Para_t image_para = new IRMeterLibrary.IR160struct.Image_Para_t();
-                            byte[] inUVCImg_bytes = Tools.StructToBytes(this.uSBCamTools.uvcService.UVCImg_para);
-                            image_para = (IRMeterLibrary.IR160struct.Image_Para_t)Tools.BytesToStruct(inUVCImg_bytes, typeof(IRMeterLibrary.IR160struct.Image_Para_t));
+                            byte[] imageParaBytes = Tools.StructToBytes(this.uSBCamTools.uvcService.UVCImg_para);
+                            image_para = (IRMeterLibrary.IR160struct.Image_Para_t)Tools.BytesToStruct(imageParaBytes, typeof(IRMeterLibrary.IR160struct.Image_Para_t));
                             image_para.IR_Header.templibtype = 1;
                             irdata.SetCalculateSetImageParam(image_para);
                             IsDeviceOpen = true;
                             ColorType = 0;
 
-                            byte[] inUVc_byte = Tools.StructToBytes(this.uSBCamTools.uvcService.UVCImg_para.IR_Header);
-                            IRMeterLibrary.IR160struct.IR_Header_t IRHader = (IRMeterLibrary.IR160struct.IR_Header_t)Tools.BytesToStruct(inUVc_byte, typeof(IRMeterLibrary.IR160struct.IR_Header_t));
+                            byte[] headerBytes = Tools.StructToBytes(this.uSBCamTools.uvcService.UVCImg_para.IR_Header);
+                            IRMeterLibrary.IR160struct.IR_Header_t IRHader = (IRMeterLibrary.IR160struct.IR_Header_t)Tools.BytesToStruct(headerBytes, typeof(IRMeterLibrary.IR160struct.IR_Header_t));
                             IRHader.templibtype = 1;
                             irdata.IRHeader = IRHader;
                             irdata.DebugLib = true;
@@ -501,7 +501,7 @@ namespace IRImageView
             {
                 log("未找到设备");
             }
-            return flag;
+            return opened;
         }
 
         private void log(string msg)
@@ -631,8 +631,8 @@ namespace IRImageView
             Ms.Dispose();
             bitmap.Dispose();
             SaveUserDataTest("Test", false);
-            byte[] userData1 = IR_UserData_tools.UserObjToBytes(userData);
-            irdata.SaveVideoBmp(path, jpegs, userData1, fileType);
+            byte[] userDataBytes = IR_UserData_tools.UserObjToBytes(userData);
+            irdata.SaveVideoBmp(path, jpegs, userDataBytes, fileType);
         }
 
         public void  SetImageMode(UVCService.ImageMode mode){

@@ -644,18 +644,18 @@ namespace IRImageView
                                     Invalidate();
                                     break;
                                 case IRObjType.PointToPoint:
-                                    IRPointToPointObj point = new IRPointToPointObj();
-                                    point.R = defaultDrawIRobjColor.R;
-                                    point.G = defaultDrawIRobjColor.G;
-                                    point.B = defaultDrawIRobjColor.B;
-                                    point.setLine(cx, cy, cx, cy);
-                                    selectobj = point;
+                                    IRPointToPointObj pointToPoint = new IRPointToPointObj();
+                                    pointToPoint.R = defaultDrawIRobjColor.R;
+                                    pointToPoint.G = defaultDrawIRobjColor.G;
+                                    pointToPoint.B = defaultDrawIRobjColor.B;
+                                    pointToPoint.setLine(cx, cy, cx, cy);
+                                    selectobj = pointToPoint;
                                     mouthDownX = 0;
                                     mouthDownY = 0;
-                                    clickObj = point;
+                                    clickObj = pointToPoint;
 
                                     updataObj = true;
-                                    AddDrawObj(point);
+                                    AddDrawObj(pointToPoint);
                                     Invalidate();
                                     break;
                             }

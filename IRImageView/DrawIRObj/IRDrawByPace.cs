@@ -340,9 +340,9 @@ public class IrDrawPoint : IRDrawBaseInfo
                     double k = 0;
                     if (endX - startX != 0)
                         k = (double)(endY - startY) / (endX - startX);
-                    float countX = Math.Min(startX, endX);
-                    float countX1 = Math.Max(startX, endX);
-                    for (float j = countX; j <= countX1; j++)
+                    float minX = Math.Min(startX, endX);
+                    float maxX = Math.Max(startX, endX);
+                    for (float j = minX; j <= maxX; j++)
                     {
                         float y = (float)((j - startX) * k + startY);
                         PointF po;
@@ -366,10 +366,10 @@ public class IrDrawPoint : IRDrawBaseInfo
                     double k = 0;
                     if (endY - startY != 0)
                         k = (double)(endX - startX) / (endY - startY);
-                    float countY = Math.Min(startY, endY);
-                    float countY1 = Math.Max(startY, endY);
+                    float minY = Math.Min(startY, endY);
+                    float maxY = Math.Max(startY, endY);
 
-                    for (float j = countY; j <= countY1; j++)
+                    for (float j = minY; j <= maxY; j++)
                     {
                         float x = (float)((j - startY) * k + startX);
 
@@ -397,7 +397,7 @@ public class IrDrawPoint : IRDrawBaseInfo
 
         public override bool isContainsPoint(float x, float y)
         {
-            bool isHy = false;
+            bool isHit = false;
             this.mouthDownStartX = this.startX;
             this.mouthDownStartY = this.startY;
             this.mouthDownEndX = this.endX;
@@ -410,7 +410,7 @@ public class IrDrawPoint : IRDrawBaseInfo
             if (rectLine.Contains(x, y))
             {
                 this._pointRect = PointRect.Point1;
-                isHy = true;
+                isHit = true;
             }
             else
             {
@@ -419,7 +419,7 @@ public class IrDrawPoint : IRDrawBaseInfo
                 if (rectLine.Contains(x, y))
                 {
                     this._pointRect = PointRect.Point2;
-                    isHy = true;
+                    isHit = true;
                 }
                 else
                 {
@@ -435,15 +435,15 @@ public class IrDrawPoint : IRDrawBaseInfo
                         if (rectLine.Contains(x, y))
                         {
                             this._pointRect = PointRect.Move;
-                            isHy = true;
+                            isHit = true;
                             break;
                         }
                     }
-                    if (!isHy)
+                    if (!isHit)
                         this._pointRect = PointRect.None;
                 }
             }
-            return isHy;
+            return isHit;
         }
 
     }
@@ -602,7 +602,7 @@ public class IrDrawPoint : IRDrawBaseInfo
         }
         public override bool isContainsPoint(float x, float y)
         {
-            bool isHy = false;
+            bool isHit = false;
             this.mouthDownx = this.pointX;
             this.mouthDowny = this.pointY;
             if (this.objpath == null)
@@ -613,11 +613,11 @@ public class IrDrawPoint : IRDrawBaseInfo
             if (this.objpath.GetBounds().Contains(x, y))
             {
                 this._pointRect = PointRect.Move;
-                isHy = true;
+                isHit = true;
             }
             else
                 this._pointRect = PointRect.None;
-            return isHy;
+            return isHit;
         }
     }
 } 
