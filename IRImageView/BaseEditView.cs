@@ -20,7 +20,7 @@ namespace IRImageView
         protected TempType tempType;
         protected Bitmap visibleImage;//原图（可见光）
         protected Bitmap iRImage;//红外PICTBOX图
-        protected int imageShowType = 0;//0.合成 1. 可见光 2.红外 3.重叠区
+        protected int imageShowType = (int)ImageType.IR;//0.合成 1. 可见光 2.红外 3.重叠区
         protected float iR_Zoom;//缩放比
         protected float visible_Zoom;//缩放比
         protected int iR_Hor_Offset;//偏移X
@@ -210,7 +210,7 @@ namespace IRImageView
                 }
                 else
                 {
-                    ImageShowType = 0;
+                    ImageShowType = (int)ImageType.IR;
                     rectMaxMinObj.ShowMaxTemp = true;
                     rectMaxMinObj.ShowMinTemp = true;
                     showIrObjType = IRObjShowType.None;
@@ -355,7 +355,7 @@ namespace IRImageView
                 else if (IRUserOffsetx < -iRImageWith)
                     IRUserOffsetx = -iRImageWith;
 
-                if (2 == ImageShowType || 3 == ImageShowType)
+                if ((int)ImageType.SYNTHESIS == ImageShowType || (int)ImageType.PIP == ImageShowType)
                 {
                     getZoomScale(this.Width, this.Height, ref this.IrImageRect);
                     this.Invalidate();
@@ -378,7 +378,7 @@ namespace IRImageView
                     IRUserOffsety = irImageHight;
                 else if (IRUserOffsety < -irImageHight)
                     IRUserOffsety = -irImageHight;
-                if (2 == ImageShowType || 3 == ImageShowType)
+                if ((int)ImageType.SYNTHESIS == ImageShowType || (int)ImageType.PIP == ImageShowType)
                 {
                     getZoomScale(this.Width, this.Height, ref this.IrImageRect);
                     this.Invalidate();
@@ -481,7 +481,7 @@ namespace IRImageView
                     zoomScale = Math.Min(zx, zy);
                     switch (ImageShowType)
                     {
-                        case 0:
+                        case (int)ImageType.IR:
                             IrImageRect.X = 0;
                             IrImageRect.Y = 0;
                             IrImageRect.Width = iw * zoomScale;
@@ -490,7 +490,7 @@ namespace IRImageView
                             IrImageRect.Y = Math.Abs((IrImageRect.Height - h) * 0.5f);
                             PossMerge(IrImageRect, false);
                             break;
-                        case 1:
+                        case (int)ImageType.VISIBLE:
                             {
                                 if (visibleImage != null)
                                 {
@@ -522,8 +522,8 @@ namespace IRImageView
                                 }
                             }
                             break;
-                        case 2:
-                        case 3:
+                        case (int)ImageType.SYNTHESIS:
+                        case (int)ImageType.PIP:
                             {
                                 if (visibleImage != null)
                                 {
@@ -890,7 +890,7 @@ namespace IRImageView
             set
             {
                 imageShowType = value;
-                if ((this.isMerge == false && imageShowType > 1) || videoaMode)
+                if ((this.isMerge == false && imageShowType > (int)ImageType.VISIBLE) || videoaMode)
                     imageShowType = 0;
 
                 getZoomScale(this.Width, this.Height, ref this.IrImageRect);

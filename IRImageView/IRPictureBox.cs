@@ -54,7 +54,7 @@ namespace IRImageView
             this.SizeMode = PictureBoxSizeMode.CenterImage;
             switch (imageShowType)
             {
-                case 0:
+                case (int)ImageType.IR:
                     if (IRtransparencyImage != null)
                     {
                         using (Bitmap opaqueImage = SetBitmapAlpha(IRtransparencyImage, 255))
@@ -67,14 +67,14 @@ namespace IRImageView
                         drawIrObj(canvas, imagerect, drawIRimageRect);
                     }
                     break;
-                case 1:
+                case (int)ImageType.VISIBLE:
                     if (VistransparencyImage != null)
                     {
                         canvas.DrawImage(VistransparencyImage, imagerect.X, imagerect.Y, imagerect.Width, imagerect.Height);
 
                     }
                     break;
-                case 3:
+                case (int)ImageType.PIP:
 
                     if (isMerge)
                     {
@@ -97,7 +97,7 @@ namespace IRImageView
                     }
 
                     break;
-                case 2:
+                case (int)ImageType.SYNTHESIS:
                     if (isMerge)
                     {
                         if (VistransparencyImage != null)
@@ -161,7 +161,7 @@ namespace IRImageView
 
         public Bitmap GetIRDrawImageHasDate(string time)
         {
-            if (imageShowType == 1)
+            if (imageShowType == (int)ImageType.VISIBLE)
             {
                 return visibleImage;
 
@@ -239,7 +239,7 @@ namespace IRImageView
 
         private void drawIrObj(Graphics canvas, RectangleF imagerect ,bool drawIRimageRect)
         {
-            if ((imageShowType != 1) && (IrImage!=null))
+            if ((imageShowType != (int)ImageType.VISIBLE) && (IrImage!=null))
             {
                 //红外图像框选
                 paint.Color = drawIRRecCOlor;

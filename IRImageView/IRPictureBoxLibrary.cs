@@ -95,7 +95,7 @@ namespace IRImageView
                     writeLog(imageShowType.ToString() + "更新图片信息：" + (bmp != null ? bmp.Width + "," + bmp.Height : Boolean.FalseString));
                     this.BeginInvoke(new MethodInvoker(() =>
                     {
-                        if (imageShowType != 1)
+                        if (imageShowType != (int)ImageType.VISIBLE)
                         {
                             ImageShowType = imageShowType;
                         }
@@ -136,7 +136,7 @@ namespace IRImageView
                 selectobj = null;
                 clickObj = null;
                 updataObj = false;
-                imageShowType = 0;
+                imageShowType = (int)ImageType.IR;
                 openUserImageType = 0;
                 openColorType = 0;
                 IRUserOffsetx = 0;
@@ -500,7 +500,7 @@ namespace IRImageView
             {
                 irdata.ColorType = value;
                 ColorToBmp();
-                if (imageShowType > 1)
+                if (imageShowType > (int)ImageType.VISIBLE)
                     getZoomScale(this.Width, this.Height, ref IrImageRect);
                 this.Invalidate();
             }

@@ -311,10 +311,10 @@ namespace IRImageView
             switch (videoDataType)
             {
                 case VideoMode.YUY2:
-                    media.subType = new Guid("32595559-0000-0010-8000-00aa00389b71");
+                    media.subType = MediaSubType.YUY2;
                     break;
                 case VideoMode.MJPG:
-                    media.subType = new Guid("47504a4d-0000-0010-8000-00aa00389b71");
+                    media.subType = MediaSubType.MJPG;
                     break;
             }
 
