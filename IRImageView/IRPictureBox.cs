@@ -714,7 +714,7 @@ namespace IRImageView
         }
         private void DrawAngleText(Graphics canvas, string str, PointF point1, PointF point2)
         {
-            if (point2.Y - point1.Y == 0 && point2.X - point1.X == 0)//a horizontal pair is drawn at angle 0
+            if (point2.Y - point1.Y == 0 && point2.X - point1.X == 0)//the same point twice: no direction to draw along
             {
                 return;
             }
