@@ -1256,8 +1256,7 @@ namespace IRImageView
                     Y2 = YC + rect.Top;
                     break;
             }
-            PointF p = new PointF(X2, Y2);
-            return p;
+            return new PointF(X2, Y2);
         }
 
         /// <summary>
@@ -1304,8 +1303,7 @@ namespace IRImageView
                     y2 = xc * irImageHight / rect.Width;
                     break;
             }
-            PointF p = new PointF(x2, y2);
-            return p;
+            return new PointF(x2, y2);
         }
 
         /// <summary>

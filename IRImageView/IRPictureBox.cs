@@ -93,7 +93,7 @@ namespace IRImageView
                     if (showDrawObj)
                     {
                         showLock = true;
-                        drawIrObj(canvas,new RectangleF(imagerect.X,imagerect.Y,imagerect.Width,imagerect.Height), drawIRimageRect);
+                        drawIrObj(canvas,imagerect, drawIRimageRect);
                     }
 
                     break;
@@ -115,7 +115,7 @@ namespace IRImageView
                     if (showDrawObj)
                     {
                         showLock = true;
-                        drawIrObj(canvas, new RectangleF(imagerect.X, imagerect.Y, imagerect.Width, imagerect.Height), drawIRimageRect);
+                        drawIrObj(canvas, imagerect, drawIRimageRect);
                     }
                     break;
             }
@@ -179,21 +179,21 @@ namespace IRImageView
             temimage = new Bitmap(_imageSize.Width, _imageSize.Height);
             
             this.DrawToBitmap(temimage, _imageSize);
-            float irwidth = IrImage != null ? (float)IrImage.Width : 0;
-            float irhight = IrImage != null ? (float)IrImage.Height : 0;
+            float irwidth = IrImage != null ? IrImage.Width : 0;
+            float irhight = IrImage != null ? IrImage.Height : 0;
             if (IrImage != null)
             {
                 switch (IRRotationAngle)
                 {
                     case IRRotationType.Default:
                     case IRRotationType.Angle_180:
-                        irwidth = (float)IrImage.Width;
-                        irhight = (float)IrImage.Height;
+                        irwidth = IrImage.Width;
+                        irhight = IrImage.Height;
                         break;
                     case IRRotationType.Angle_90:
                     case IRRotationType.Angle_270:
-                        irwidth = (float)IrImage.Height;
-                        irhight = (float)IrImage.Width;
+                        irwidth = IrImage.Height;
+                        irhight = IrImage.Width;
                         break;
                 }
             }
@@ -353,12 +353,12 @@ namespace IRImageView
             bool ischoose = false;
             if ((selectobj != null && obj.Key == selectobj.Key) || (clickObj != null && obj.Key == clickObj.Key))
             {
-                paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
+                paint.Color = Color.FromArgb(obj.R, obj.G, obj.B);
                 ischoose = true;
             }
             else
             {
-                paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
+                paint.Color = Color.FromArgb(obj.R, obj.G, obj.B);
             }
             PointF tempPoint=ConvertCoordinateIR2Control(obj.PointX, obj.PointY);//转换坐标:红外画图坐标转换成控件坐标
             float x = tempPoint.X;
@@ -458,19 +458,15 @@ namespace IRImageView
         /// </summary>
         private void drawIRLine(Graphics canvas, Pen paint, IRLineObj obj, RectangleF imagerect)
         {
-            float startx = obj.StartX;
-            float starty = obj.StartY;
-            float endx = obj.EndX;
-            float endy = obj.EndY;
-            PointF point = ConvertCoordinateIR2Control(startx, starty);//转换坐标:红外画图坐标转换成控件坐标
+            PointF point = ConvertCoordinateIR2Control(obj.StartX, obj.StartY);//转换坐标:红外画图坐标转换成控件坐标
             float pointStartX = point.X;
             float pointStartY = point.Y;
-            PointF point1 = ConvertCoordinateIR2Control(endx, endy);
+            PointF point1 = ConvertCoordinateIR2Control(obj.EndX, obj.EndY);
             float pointEndX = point1.X;
             float pointEndY = point1.Y;
             if ((selectobj != null && obj.Key == selectobj.Key) || (clickObj != null && obj.Key == clickObj.Key))
             {
-                paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
+                paint.Color = Color.FromArgb(obj.R, obj.G, obj.B);
                 GraphicsPath tempClichPath = new GraphicsPath();
                 tempClichPath.AddEllipse(pointStartX - drawClickRec / 2, pointStartY - drawClickRec / 2, drawClickRec, drawClickRec);
                 tempClichPath.AddEllipse(pointEndX - drawClickRec / 2, pointEndY - drawClickRec / 2, drawClickRec, drawClickRec);
@@ -478,7 +474,7 @@ namespace IRImageView
             }
             else
             {
-                paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
+                paint.Color = Color.FromArgb(obj.R, obj.G, obj.B);
             }
             canvas.DrawLine(paint, pointStartX, pointStartY, pointEndX, pointEndY);
             if (showObjName)
@@ -581,7 +577,7 @@ namespace IRImageView
             float handleWidth = handleHeight;
             if ((selectobj != null && obj.Key == selectobj.Key) || (clickObj != null && obj.Key == clickObj.Key))
             {
-                paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
+                paint.Color = Color.FromArgb(obj.R, obj.G, obj.B);
                 if (Math.Abs(pointStartX - pointEndX) < handleWidth)
                 {
                     handleWidth = Math.Abs(pointStartX - pointEndX);
@@ -603,7 +599,7 @@ namespace IRImageView
             }
             else
             {
-                paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
+                paint.Color = Color.FromArgb(obj.R, obj.G, obj.B);
             }
             GraphicsPath path = new GraphicsPath();
             path.AddLine(pointStartX, pointStartY, pointEndX , pointStartY);
@@ -652,19 +648,15 @@ namespace IRImageView
 
         private void drawIRPointToPoint(Graphics canvas, Pen paint, IRPointToPointObj obj, RectangleF imagerect)
         {
-            float startx = obj.StartX;
-            float starty = obj.StartY;
-            float endx = obj.EndX;
-            float endy = obj.EndY;
-            PointF point = ConvertCoordinateIR2Control(startx, starty);//转换坐标:红外画图坐标转换成控件坐标
+            PointF point = ConvertCoordinateIR2Control(obj.StartX, obj.StartY);//转换坐标:红外画图坐标转换成控件坐标
             float pointStartX = point.X;
             float pointStartY = point.Y;
-            PointF point1 = ConvertCoordinateIR2Control(endx, endy);
+            PointF point1 = ConvertCoordinateIR2Control(obj.EndX, obj.EndY);
             float pointEndX = point1.X;
             float pointEndY = point1.Y;
             if ((selectobj != null && obj.Key == selectobj.Key) || (clickObj != null && obj.Key == clickObj.Key))
             {
-                paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
+                paint.Color = Color.FromArgb(obj.R, obj.G, obj.B);
                 GraphicsPath tempClichPath = new GraphicsPath();
                 tempClichPath.AddEllipse(pointStartX - drawClickRec / 2, pointStartY - drawClickRec / 2, drawClickRec, drawClickRec);
                 tempClichPath.AddEllipse(pointEndX - drawClickRec / 2, pointEndY - drawClickRec / 2, drawClickRec, drawClickRec);
@@ -672,7 +664,7 @@ namespace IRImageView
             }
             else
             {
-                paint.Color = Color.FromArgb((int)obj.R, (int)obj.G, (int)obj.B);
+                paint.Color = Color.FromArgb(obj.R, obj.G, obj.B);
             }
             DrawMarkPoint(canvas, point, paint);
             DrawMarkPoint(canvas, point1, paint);

@@ -776,8 +776,7 @@ namespace IRImageView
                     userBasic.IrTransparency = (byte)IrTransparency;
                     userBasic.VisZoom = ZoomVisibleImage;
                     userData.IRBaseData = userBasic;
-                    System.Drawing.Bitmap bmp = GetIRDrawImage();
-                    int saveResult = irdata.SaveAs(path, bmp, userData, imageShowType);
+                    int saveResult = irdata.SaveAs(path, GetIRDrawImage(), userData, imageShowType);
                     updataObj = saveResult != 0;//what failed to save is still to be saved
                     return saveResult == 0 ? true : false;
                 }

@@ -479,9 +479,8 @@ namespace IRImageView
                             par_setp.Reflec = this.uSBCamTools.uvcService.UVCImg_para.IR_Header.Ref_Temp / 10f - 100;
                             par_setp.Offset = this.uSBCamTools.uvcService.UVCImg_para.IR_Header.Offset_Temp / 10f - 100;
                             irdata.SetIrParaSetupAll(par_setp);
-                            IRMeterLibrary.IR160struct.Image_Para_t image_para = new IRMeterLibrary.IR160struct.Image_Para_t();
                             byte[] imageParaBytes = Tools.StructToBytes(this.uSBCamTools.uvcService.UVCImg_para);
-                            image_para = (IRMeterLibrary.IR160struct.Image_Para_t)Tools.BytesToStruct(imageParaBytes, typeof(IRMeterLibrary.IR160struct.Image_Para_t));
+                            IRMeterLibrary.IR160struct.Image_Para_t image_para = (IRMeterLibrary.IR160struct.Image_Para_t)Tools.BytesToStruct(imageParaBytes, typeof(IRMeterLibrary.IR160struct.Image_Para_t));
                             image_para.IR_Header.templibtype = 1;
                             irdata.SetCalculateSetImageParam(image_para);
                             IsDeviceOpen = true;

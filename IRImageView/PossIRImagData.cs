@@ -57,8 +57,7 @@ namespace IRImageView
                 baseAllDrawList.Add(obj);
                 if (obj.Index == 0)
                 {
-                    int index = getDrawIndex(obj.Type);
-                    obj.setName(index);
+                    obj.setName(getDrawIndex(obj.Type));
                 }
             }
 
@@ -305,7 +304,6 @@ namespace IRImageView
         /// <returns></returns>
         private IRDrawBaseObj containsObj(float x, float y)
         {
-            IRDrawBaseObj obj = null;
 
             IRDrawBaseObj lockObj = null;
 
@@ -319,8 +317,7 @@ namespace IRImageView
                     {
                         if (!d.Islock)
                         {
-                            obj = d;
-                            return obj;
+                            return d;
                         }
                         else
                         {
@@ -434,12 +431,8 @@ namespace IRImageView
             {
                 if (imageShowType != (int)ImageType.IR && showDrawObj)
                 {
-                    float cx = 0;
-                    float cy = 0;
                     PointF p = ConvertCoordinateControl2IR(e.X, e.Y);
-                    cx = p.X;
-                    cy = p.Y;
-                    selectobj = containsObj((int)cx, (int)cy);
+                    selectobj = containsObj((int)p.X, (int)p.Y);
                 }
                 PossCursor(selectobj);
                 Invalidate();
@@ -565,7 +558,6 @@ namespace IRImageView
         {
             if (e.Button == MouseButtons.Left)
             {
-                RectangleF barRect = IrImageRect;
                 float cx = 0;
                 float cy = 0;
                 PointF p = ConvertCoordinateControl2IR(e.X, e.Y);
@@ -675,8 +667,8 @@ namespace IRImageView
                             else if (cy > irImageHight) cy = irImageHight;
                             if (selectobj != null)
                             {
-                                float differx = Math.Abs((float)(e.X - TothDownX));
-                                float differy = Math.Abs((float)(e.Y - TothDownY));
+                                float differx = Math.Abs(e.X - TothDownX);
+                                float differy = Math.Abs(e.Y - TothDownY);
 
                                 if (differx > differy && differx > mouthMoveLength)
                                 {

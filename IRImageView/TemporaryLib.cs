@@ -22,10 +22,6 @@ namespace IRImageView
         {
             try
             {
-                int intWidth = 0;
-                int intHeight = 0;
-
-                int iHeaderSize = 0;
 
                 int iImageWidth = irWidth;
                 int iImageHeight = irheight;

@@ -165,8 +165,7 @@ namespace IRImageView.DrawIRObj
 
         private bool hasPoint(float x, float y)
         {
-            bool isSel = graphics.IsVisible(x, y) || graphics.IsOutlineVisible(x, y, pen);
-            return isSel;
+            return graphics.IsVisible(x, y) || graphics.IsOutlineVisible(x, y, pen);
         }
 
         /// <summary>
