@@ -891,7 +891,7 @@ namespace IRImageView
             {
                 imageShowType = value;
                 if ((this.isMerge == false && imageShowType > (int)ImageType.VISIBLE) || videoaMode)
-                    imageShowType = 0;
+                    imageShowType = (int)ImageType.IR;
 
                 getZoomScale(this.Width, this.Height, ref this.IrImageRect);
                 this.Invalidate();
