@@ -18,7 +18,7 @@ namespace TelmeRa
             xmlConfig.EnsureConfig();
             new SQLiteOpenHelper();
             TelmeRa.MainWindow main = new TelmeRa.MainWindow();
-            main.TempDuty = file;
+            main.StartupFile = file;
             MainWindow = main;
             main.Show();
         }

@@ -37,10 +37,10 @@ namespace TelmeRa
     /// </summary>
     public partial class MainWindow : Window
     {
-        bool flag = true;
+        bool isNormalSize = true;
         public static PageMain pageMain;
         public PageTypeEnum IndexPage = PageTypeEnum.File;
-        public string TempDuty = null;
+        public string StartupFile = null;
         Rect rcnormal;
         public PageRptList pagelist;
         private ScanWindow scanWindow = null;
@@ -172,19 +172,19 @@ namespace TelmeRa
 
         private static void IsConnnectedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var x = d as MainWindow;
-            x.IsConnnected = (bool)e.NewValue;
-            if (x.IsConnnected)
+            var window = d as MainWindow;
+            window.IsConnnected = (bool)e.NewValue;
+            if (window.IsConnnected)
             {
-                x.btnScan.Visibility = System.Windows.Visibility.Hidden;
-                x.btnScan2.Visibility = System.Windows.Visibility.Visible;
-                x.btnPhoto.Visibility = System.Windows.Visibility.Visible;
+                window.btnScan.Visibility = System.Windows.Visibility.Hidden;
+                window.btnScan2.Visibility = System.Windows.Visibility.Visible;
+                window.btnPhoto.Visibility = System.Windows.Visibility.Visible;
             }
             else
             {
-                x.btnScan.Visibility = System.Windows.Visibility.Visible;
-                x.btnScan2.Visibility = System.Windows.Visibility.Hidden;
-                x.btnPhoto.Visibility = System.Windows.Visibility.Hidden;
+                window.btnScan.Visibility = System.Windows.Visibility.Visible;
+                window.btnScan2.Visibility = System.Windows.Visibility.Hidden;
+                window.btnPhoto.Visibility = System.Windows.Visibility.Hidden;
             }
         }
 
@@ -269,14 +269,14 @@ namespace TelmeRa
             }
             else
             {
-                string ss = this.FindResource("MsgOpenReport") as string;
-                result = MessageBox.Show(ss, "", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                string message = this.FindResource("MsgOpenReport") as string;
+                result = MessageBox.Show(message, "", MessageBoxButton.YesNo, MessageBoxImage.Question);
             }
             if (result == MessageBoxResult.Yes)
             {
                 btnReport.IsChecked = true;
                 IndexPage = PageTypeEnum.Report;
-                List<string> imgControl = new List<string>();
+                List<string> hirFiles = new List<string>();
                 if (!Directory.Exists(savePath))
                 {
                     Directory.CreateDirectory(savePath);
@@ -286,7 +286,7 @@ namespace TelmeRa
                 DirectoryInfo root = new DirectoryInfo(savePath);
                 foreach (FileInfo file in root.GetFiles("*.Hir"))
                 {
-                    imgControl.Add(file.FullName);
+                    hirFiles.Add(file.FullName);
                 }
                 if (pagelist != null)
                 {
@@ -299,8 +299,8 @@ namespace TelmeRa
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
                 xmlDoc.Load(savePath + "\\cover.xml");
-                XmlNode root1 = xmlDoc.SelectSingleNode("/root");
-                XmlNodeList xnl = root1.ChildNodes;
+                XmlNode rootNode = xmlDoc.SelectSingleNode("/root");
+                XmlNodeList xnl = rootNode.ChildNodes;
                 foreach (XmlNode xn in xnl)
                 {
                     XmlNode currentDesigner = xn.ChildNodes[0];
@@ -470,39 +470,39 @@ namespace TelmeRa
                     {
                         pagelist.pro.Show();
                     }));
-                    foreach (var k in list.Keys)
+                    foreach (var rpControl in list.Keys)
                     {
-                        foreach (string str in imgControl)
+                        foreach (string hirFile in hirFiles)
                         {
-                            if (k.Name == System.IO.Path.GetFileName(str))
+                            if (rpControl.Name == System.IO.Path.GetFileName(hirFile))
                             {
                                 Dispatcher.Invoke(new Action(() =>
                                 {
                                     PageRpt2 page = null;
-                                    if (list[k].controlXY != null)
+                                    if (list[rpControl].controlXY != null)
                                     {
                                         Dictionary<int, Rect> controlXY = new Dictionary<int, Rect>();
-                                        for (int i = 0; i < list[k].controlXY.Length; i++)
+                                        for (int i = 0; i < list[rpControl].controlXY.Length; i++)
                                         {
-                                            controlXY.Add(list[k].controlXY[i].Id, list[k].controlXY[i].coordinate);
+                                            controlXY.Add(list[rpControl].controlXY[i].Id, list[rpControl].controlXY[i].coordinate);
                                         }
-                                        page = new PageRpt2(str, controlXY);
+                                        page = new PageRpt2(hirFile, controlXY);
                                     }
                                     else
                                     {
-                                        page = new PageRpt2(str);
+                                        page = new PageRpt2(hirFile);
                                     }
-                                    page.Comment = k.Comment;
-                                    page.chk_IR.IsChecked = k.IsShowIR;
-                                    page.chk_VL.IsChecked = k.IsShowVL;
-                                    page.chk_Data.IsChecked = k.IsShowData;
-                                    page.chk_Data.IsChecked = k.IsShowData;
-                                    page.chk_Comment.IsChecked = k.IsShowComment;
-                                    page.chk_Fuse.IsChecked = k.IsShowFuse;
+                                    page.Comment = rpControl.Comment;
+                                    page.chk_IR.IsChecked = rpControl.IsShowIR;
+                                    page.chk_VL.IsChecked = rpControl.IsShowVL;
+                                    page.chk_Data.IsChecked = rpControl.IsShowData;
+                                    page.chk_Data.IsChecked = rpControl.IsShowData;
+                                    page.chk_Comment.IsChecked = rpControl.IsShowComment;
+                                    page.chk_Fuse.IsChecked = rpControl.IsShowFuse;
                                     page.Delete += pagelist.pageRpt2_Delete;
                                     ImageControl control2 = new ImageControl();
-                                    control2.FileName = k.Name;
-                                    control2.Path = str;
+                                    control2.FileName = rpControl.Name;
+                                    control2.Path = hirFile;
                                     pagelist.PageContentList.Add(control2, page);
                                     pagelist.lstImgList.Add(control2);
                                     pagelist.Progress(++count, list.Count);
@@ -550,8 +550,8 @@ namespace TelmeRa
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
                 xmlDoc.Load(savePath + "\\cover.xml");
-                XmlNode root1 = xmlDoc.SelectSingleNode("/root");
-                XmlNodeList xnl = root1.ChildNodes;
+                XmlNode rootNode = xmlDoc.SelectSingleNode("/root");
+                XmlNodeList xnl = rootNode.ChildNodes;
                 foreach (XmlNode xn in xnl)
                 {
                     XmlNode currentDesigner = xn.ChildNodes[0];
@@ -724,14 +724,14 @@ namespace TelmeRa
                 var savePath = folder + "\\Temp\\" + appName + "\\";
                 DirectoryInfo dir = new DirectoryInfo(savePath);
                 FileSystemInfo[] fileinfo = dir.GetFileSystemInfos();  //返回目录中所有文件和子目录
-                foreach (FileSystemInfo i in fileinfo)
+                foreach (FileSystemInfo entry in fileinfo)
                 {
                     try
                     {
-                        if (i is FileInfo)            //判断是否文件
-                            i.Delete();
+                        if (entry is FileInfo)            //判断是否文件
+                            entry.Delete();
                         else
-                            (i as DirectoryInfo).Delete(true);
+                            (entry as DirectoryInfo).Delete(true);
                     }
                     catch
                     {
@@ -770,8 +770,8 @@ namespace TelmeRa
                     return;
             }
 
-            xmlConfig x = new xmlConfig();
-            x.WriteConfig("SavePath", Common.SavePath);
+            xmlConfig config = new xmlConfig();
+            config.WriteConfig("SavePath", Common.SavePath);
             
             QuitWindow q = new QuitWindow();
             q.Owner = this;
@@ -869,7 +869,7 @@ namespace TelmeRa
 
         private void btnMax_Click_1(object sender, RoutedEventArgs e)
         {
-            if (flag)
+            if (isNormalSize)
             {
                 rcnormal = new Rect(this.Left, this.Top, this.Width, this.Height);
                 this.Top = 0;
@@ -877,7 +877,7 @@ namespace TelmeRa
                 this.Width = System.Windows.SystemParameters.WorkArea.Width;
                 this.Height = System.Windows.SystemParameters.WorkArea.Height;
                 this.btnMax.SetResourceReference(StyleProperty, "maxButton");
-                flag = false;
+                isNormalSize = false;
             }
             else
             {
@@ -886,7 +886,7 @@ namespace TelmeRa
                 this.Width = rcnormal.Width;
                 this.Height = rcnormal.Height;
                 this.btnMax.SetResourceReference(StyleProperty, "normalButton");
-                flag = true;
+                isNormalSize = true;
             }
         }
 
@@ -992,12 +992,12 @@ namespace TelmeRa
             var result = DbHelperSQLite.ExecuteReader(sql);
             while (result.Read())
             {
-                IRFold ifile = new IRFold();
-                ifile.Name = result["Name"].ToString();
-                ifile.Path = result["Path"].ToString();
-                if (Directory.Exists(ifile.Path))
+                IRFold fold = new IRFold();
+                fold.Name = result["Name"].ToString();
+                fold.Path = result["Path"].ToString();
+                if (Directory.Exists(fold.Path))
                 {
-                    ImageManage.LstFoldList.Add(ifile);
+                    ImageManage.LstFoldList.Add(fold);
                 }
             }
             result.Close();
@@ -1048,9 +1048,9 @@ namespace TelmeRa
                 this.Width = System.Windows.SystemParameters.WorkArea.Width - 40;
             if (Height > System.Windows.SystemParameters.WorkArea.Height)
                 Height = System.Windows.SystemParameters.WorkArea.Height - 40;
-            if (TempDuty != null)
+            if (StartupFile != null)
             {
-                OpenFile(TempDuty);
+                OpenFile(StartupFile);
             }
 
 
@@ -1432,7 +1432,7 @@ namespace TelmeRa
         private void menuHelp_Click(object sender, RoutedEventArgs e)
         {
             string path = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
-            string path2 = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName) + "\\help\\en-US\\help.pdf";
+            string defaultHelpPath = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName) + "\\help\\en-US\\help.pdf";
             var appName = Assembly.GetEntryAssembly().GetName().Name;
             switch (appName)
             {
@@ -1440,16 +1440,16 @@ namespace TelmeRa
                     path += string.Format("\\help\\{0}\\help.pdf", Languages.Type);
                     break;
                 default:
-                    path = path2;
+                    path = defaultHelpPath;
                     break;
             }
             if (File.Exists(path))
             {
                 Process.Start(path);
             }
-            else if (File.Exists(path2))
+            else if (File.Exists(defaultHelpPath))
             {
-                Process.Start(path2);
+                Process.Start(defaultHelpPath);
             }
         }
 

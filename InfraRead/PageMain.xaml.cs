@@ -265,38 +265,38 @@ namespace TelmeRa
             try
             {
                 PhotoList list = new PhotoList(path);
-                var li = list.ToList();
+                var files = list.ToList();
 
                 Base_Irimage_data baseIrData = new Base_Irimage_data();
                 List<ImageFile> fileListCheck = new List<ImageFile>();
                 //jpg转hir 
-                for (var i = 0; i < li.Count; ++i)
+                for (var i = 0; i < files.Count; ++i)
                 {
                     if (token.IsCancellationRequested == false)
                     {
                         try
                         {
-                            var somepath0 = li[i].Path;
-                            var ext = Path.GetExtension(li[i].Path).ToLower();
+                            var somepath0 = files[i].Path;
+                            var ext = Path.GetExtension(files[i].Path).ToLower();
                             switch (ext)
                             {
                                 case ".jpg":
                                     {
-                                        if (File.Exists(li[i].Path))
+                                        if (File.Exists(files[i].Path))
                                         {
                                             //将jpg文件名和hir文件名保持一致
-                                            bool isIR = baseIrData.OpenImage(li[i].Path);
+                                            bool isIR = baseIrData.OpenImage(files[i].Path);
                                             if (isIR)
                                             {
-                                                var dirpath = Path.GetDirectoryName(li[i].Path);
-                                                var FileNameWithoutExtension = Path.GetFileNameWithoutExtension(li[i].Path) + ".Hir";
-                                                dirpath = dirpath + "\\" + FileNameWithoutExtension;
-                                                if (!File.Exists(dirpath))
+                                                var hirPath = Path.GetDirectoryName(files[i].Path);
+                                                var hirName = Path.GetFileNameWithoutExtension(files[i].Path) + ".Hir";
+                                                hirPath = hirPath + "\\" + hirName;
+                                                if (!File.Exists(hirPath))
                                                 {
-                                                    File.Copy(li[i].Path, dirpath);
-                                                    li[i].Path = dirpath;
-                                                    li[i].Uri = new Uri(dirpath);
-                                                    fileListCheck.Add(li[i]);
+                                                    File.Copy(files[i].Path, hirPath);
+                                                    files[i].Path = hirPath;
+                                                    files[i].Uri = new Uri(hirPath);
+                                                    fileListCheck.Add(files[i]);
                                                 }
 
                                             }
@@ -305,17 +305,17 @@ namespace TelmeRa
                                     }
                                 case ".hir":
                                     {
-                                        bool isIR = baseIrData.OpenImage(li[i].Path);
+                                        bool isIR = baseIrData.OpenImage(files[i].Path);
                                         if (isIR)
                                         {
-                                            fileListCheck.Add(li[i]);
+                                            fileListCheck.Add(files[i]);
                                         }
                                         break;
                                     }
                                 case ".vir":
                                 case ".rephir":
                                     {
-                                        fileListCheck.Add(li[i]);
+                                        fileListCheck.Add(files[i]);
                                         break;
                                     }
 
@@ -449,7 +449,7 @@ namespace TelmeRa
 
         }
 
-        private void img1_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void RaiseImageEvent(object sender, MouseButtonEventArgs e)
         {
             if (ImageEvent != null) ImageEvent(sender);
         }
@@ -475,15 +475,15 @@ namespace TelmeRa
                     IRFold fold = new IRFold();
                     fold.Name = Path.GetFileName(path);
                     fold.Path = path;
-                    bool indexof = false;
+                    bool isListed = false;
                     foreach (var folder in ImageManage.LstFoldList)
                     {
                         if (folder.Path == fold.Path)
                         {
-                            indexof = true; break;
+                            isListed = true; break;
                         }
                     }
-                    if (!indexof)
+                    if (!isListed)
                     {
                         ImageManage.LstFoldList.Add(fold);
                         lstFilePath.Items.Add(fold);
@@ -540,10 +540,10 @@ namespace TelmeRa
 
                     if (e.AddedItems.Count > 0)
                     {
-                        var fa = e.AddedItems[0] as IRFold;
-                        Common.CurrentFilePath = fa.Path;
-                        LoadImg(fa.Path);
-                        watcher.Path = fa.Path;
+                        var fold = e.AddedItems[0] as IRFold;
+                        Common.CurrentFilePath = fold.Path;
+                        LoadImg(fold.Path);
+                        watcher.Path = fold.Path;
                         watcher.EnableRaisingEvents = true;
                     }
                     else
@@ -580,11 +580,11 @@ namespace TelmeRa
 
                     if (e.AddedItems.Count > 0)
                     {
-                        var fa = e.AddedItems[0] as IRFold;
-                        Common.CurrentFilePath = fa.Path;
-                        LoadImg(fa.Path);
+                        var fold = e.AddedItems[0] as IRFold;
+                        Common.CurrentFilePath = fold.Path;
+                        LoadImg(fold.Path);
 
-                        watcher.Path = fa.Path;
+                        watcher.Path = fold.Path;
                         watcher.EnableRaisingEvents = true;
                     }
                     else
@@ -643,10 +643,10 @@ namespace TelmeRa
                     parent = VisualTreeHelper.GetParent(parent);
                 }
                 win = parent as MainWindow;
-                D400Window win2 = new D400Window();
-                win2.Owner = win;
-                win2.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                win2.ShowDialog();
+                D400Window d400Window = new D400Window();
+                d400Window.Owner = win;
+                d400Window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                d400Window.ShowDialog();
             }
             else
             {
@@ -660,10 +660,10 @@ namespace TelmeRa
                         parent = VisualTreeHelper.GetParent(parent);
                     }
                     win = parent as MainWindow;
-                    CreatWindow win2 = new CreatWindow();
-                    win2.Owner = win;
-                    win2.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                    isOK = (bool)win2.ShowDialog();
+                    CreatWindow createWindow = new CreatWindow();
+                    createWindow.Owner = win;
+                    createWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    isOK = (bool)createWindow.ShowDialog();
                 }
                 else
                 {
@@ -681,8 +681,8 @@ namespace TelmeRa
                     }
                     else
                     {
-                        var alert1 = this.FindResource("MsgNewReport") as string;
-                        result = MessageBox.Show(alert1, "", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        var message = this.FindResource("MsgNewReport") as string;
+                        result = MessageBox.Show(message, "", MessageBoxButton.YesNo, MessageBoxImage.Question);
                     }
 
                     if (result == MessageBoxResult.Yes)
@@ -718,14 +718,14 @@ namespace TelmeRa
                                 main.pagelist.pro.ShowDialog();
                             }));
 
-                            foreach (var path in imgControl)
+                            foreach (var img in imgControl)
                             {
                                 this.Dispatcher.Invoke(() =>
                                 {
                                     //创建列表
                                     ImageControl image2 = new ImageControl();
-                                    image2.FileName = Path.GetFileName(path.Path);
-                                    image2.Path = path.Path;
+                                    image2.FileName = Path.GetFileName(img.Path);
+                                    image2.Path = img.Path;
                                     main.pagelist.lstImgList.Add(image2);
                                 });
                                 istartnum++;
@@ -755,12 +755,12 @@ namespace TelmeRa
                     {
                         case ".vir":
                             {
-                                img1_MouseDoubleClick(item, null);
+                                RaiseImageEvent(item, null);
                                 break;
                             }
                         case ".hir":
                             {
-                                img1_MouseDoubleClick(item, null);
+                                RaiseImageEvent(item, null);
                                 break;
                             }
                         case ".rephir":
@@ -785,14 +785,14 @@ namespace TelmeRa
         {
             MenuItem menu = sender as MenuItem;
             bool isOk = false;
-            var IRFold = lstFilePath.SelectedItem as IRFold;
+            var fold = lstFilePath.SelectedItem as IRFold;
             switch (menu.Name)
             {
                 case "menuOpenFolder":
                     {
                         try
                         {
-                            System.Diagnostics.Process.Start("explorer.exe", $"/root,\"{IRFold.Path}\"");
+                            System.Diagnostics.Process.Start("explorer.exe", $"/root,\"{fold.Path}\"");
                         }
                         catch (Exception err)
                         {
@@ -803,29 +803,29 @@ namespace TelmeRa
                     }
                 case "menuDelete":
                     {
-                        if (IRFold == null)
+                        if (fold == null)
                         {
                             break;
                         }
                         var sql = string.Format("select * from Path where Path = '{0}' and Type = 0"
-                            , IRFold.Path.Replace("'", "''")
+                            , fold.Path.Replace("'", "''")
                             );
-                        SQLiteDataReader dr1 = DbHelperSQLite.ExecuteReader(sql);
-                        while (dr1.Read())
+                        SQLiteDataReader reader = DbHelperSQLite.ExecuteReader(sql);
+                        while (reader.Read())
                         {
                             isOk = true;
                             break;
                         }
-                        dr1.Close();
+                        reader.Close();
                         if (isOk)
                         {
-                            var ss = string.Format("UPDATE Path SET Type = 1 WHERE Path = '{0}'"
-                                , IRFold.Path.Replace("'", "''"));
-                            DbHelperSQLite.ExecuteSql(ss);
+                            var updateSql = string.Format("UPDATE Path SET Type = 1 WHERE Path = '{0}'"
+                                , fold.Path.Replace("'", "''"));
+                            DbHelperSQLite.ExecuteSql(updateSql);
 
 
                             lstFilePath.Items.Remove(lstFilePath.SelectedItem);
-                            ImageManage.LstFoldList.Remove(IRFold);
+                            ImageManage.LstFoldList.Remove(fold);
                             if (lstFilePath.Items.Count != 0)
                             {
                                 lstFilePath.SelectedIndex = 0;
@@ -902,21 +902,21 @@ namespace TelmeRa
                     parent = VisualTreeHelper.GetParent(parent);
                 }
                 win = parent as MainWindow;
-                DelWindow win2 = new DelWindow();
+                DelWindow delWindow = new DelWindow();
 
-                win2.Owner = win;
-                win2.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                delWindow.Owner = win;
+                delWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
                 if (ImgListView.SelectedItems.Count > 1)
                 {
-                    win2.TipText = ImgListView.SelectedItems.Count.ToString() + " " + this.FindResource("MsgDel3").ToString();
+                    delWindow.TipText = ImgListView.SelectedItems.Count.ToString() + " " + this.FindResource("MsgDel3").ToString();
                 }
                 else
                 {
-                    win2.TipText = Path.GetFileName((ImgListView.SelectedItem as ImageControl).Path) + " " + this.FindResource("MsgDel2").ToString();
+                    delWindow.TipText = Path.GetFileName((ImgListView.SelectedItem as ImageControl).Path) + " " + this.FindResource("MsgDel2").ToString();
                 }
 
-                bool isok = (bool)win2.ShowDialog();
+                bool isok = (bool)delWindow.ShowDialog();
                 if (isok)
                 {
                     foreach (var img in imgControl)
@@ -966,7 +966,7 @@ namespace TelmeRa
                                 break;
                             case ".hir":
                                 {
-                                    img1_MouseDoubleClick(item, null);
+                                    RaiseImageEvent(item, null);
                                     break;
                                 }
                             case ".rephir":
@@ -974,9 +974,9 @@ namespace TelmeRa
                                     //读取解压文件夹创建临时文件夹 guid值 读取数据库
                                     //创建guid
                                     Guid guid = Guid.NewGuid();
-                                    var str = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                                    var name = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
-                                    string tempPath = str + "\\Temp\\" + name + "\\" + guid.ToString();
+                                    var localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                                    var appName = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
+                                    string tempPath = localAppData + "\\Temp\\" + appName + "\\" + guid.ToString();
 
                                     Dictionary<RPControl, RPPageControls> list = null;
                                     MessageBoxResult result;
@@ -988,8 +988,8 @@ namespace TelmeRa
                                     }
                                     else
                                     {
-                                        var alert1 = this.FindResource("MsgOpenReport") as string;
-                                        result = MessageBox.Show(alert1, "", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                                        var message = this.FindResource("MsgOpenReport") as string;
+                                        result = MessageBox.Show(message, "", MessageBoxButton.YesNo, MessageBoxImage.Question);
                                     }
                                     if (result == MessageBoxResult.Yes)
                                     {
@@ -1003,7 +1003,7 @@ namespace TelmeRa
                                         main.btnReport.IsChecked = true;
                                         main.IndexPage = PageTypeEnum.Report;
 
-                                        List<string> imgControl = new List<string>();
+                                        List<string> hirFiles = new List<string>();
 
 
                                         if (!Directory.Exists(tempPath))
@@ -1016,7 +1016,7 @@ namespace TelmeRa
                                         DirectoryInfo dir = new DirectoryInfo(tempPath);
                                         foreach (FileInfo info in dir.GetFiles("*.Hir"))
                                         {
-                                            imgControl.Add(info.FullName);
+                                            hirFiles.Add(info.FullName);
                                         }
 
 
@@ -1028,8 +1028,8 @@ namespace TelmeRa
 
                                         main.pagelist = new PageRptList();
                                         //创建封面
-                                        PageCover page3 = new PageCover();
-                                        page3.designer.Clear();
+                                        PageCover cover = new PageCover();
+                                        cover.designer.Clear();
 
                                         XmlDocument doc = new XmlDocument();
                                         doc.XmlResolver = null;
@@ -1039,35 +1039,35 @@ namespace TelmeRa
                                         foreach (XmlNode node in nodeList)
                                         {
 
-                                            XmlNode node1 = node.ChildNodes[0];
+                                            XmlNode designerNode = node.ChildNodes[0];
                                             //1、读取标签
-                                            switch (node1.Name)
+                                            switch (designerNode.Name)
                                             {
                                                 case "TextBox":
                                                     {
-                                                        var splitTop = node1.Attributes.GetNamedItem("Top").InnerText;
-                                                        var splitLeft = node1.Attributes.GetNamedItem("Left").InnerText;
-                                                        var splitWidth = node1.Attributes.GetNamedItem("Width").InnerText;
-                                                        var splitHeight = node1.Attributes.GetNamedItem("Height").InnerText;
-                                                        var splitFontName = node1.Attributes.GetNamedItem("FontName").InnerText;
-                                                        var splitFontSize = node1.Attributes.GetNamedItem("FontSize").InnerText;
-                                                        var splitFontWeight = node1.Attributes.GetNamedItem("FontWeight").InnerText;
-                                                        var splitFontStyle = node1.Attributes.GetNamedItem("FontStyle").InnerText;
-                                                        var splitAlign = node1.Attributes.GetNamedItem("Align").InnerText;
-                                                        var splitText = node1.Attributes.GetNamedItem("Text").InnerText;
-                                                        var splitTextDecorations = "";
+                                                        var top = designerNode.Attributes.GetNamedItem("Top").InnerText;
+                                                        var left = designerNode.Attributes.GetNamedItem("Left").InnerText;
+                                                        var width = designerNode.Attributes.GetNamedItem("Width").InnerText;
+                                                        var height = designerNode.Attributes.GetNamedItem("Height").InnerText;
+                                                        var fontName = designerNode.Attributes.GetNamedItem("FontName").InnerText;
+                                                        var fontSize = designerNode.Attributes.GetNamedItem("FontSize").InnerText;
+                                                        var fontWeight = designerNode.Attributes.GetNamedItem("FontWeight").InnerText;
+                                                        var fontStyle = designerNode.Attributes.GetNamedItem("FontStyle").InnerText;
+                                                        var align = designerNode.Attributes.GetNamedItem("Align").InnerText;
+                                                        var textValue = designerNode.Attributes.GetNamedItem("Text").InnerText;
+                                                        var textDecorations = "";
                                                         try
                                                         {
-                                                            splitTextDecorations = node1.Attributes.GetNamedItem("TextDecorations").InnerText;
+                                                            textDecorations = designerNode.Attributes.GetNamedItem("TextDecorations").InnerText;
                                                         }
                                                         catch
                                                         {
-                                                            splitTextDecorations = "";
+                                                            textDecorations = "";
                                                         }
 
                                                         TextBox text = new TextBox();
 
-                                                        switch (splitTextDecorations)
+                                                        switch (textDecorations)
                                                         {
                                                             case "Underline":
                                                                 text.TextDecorations = TextDecorations.Underline;
@@ -1076,7 +1076,7 @@ namespace TelmeRa
 
                                                         try
                                                         {
-                                                            text.Width = Convert.ToInt32(splitWidth);
+                                                            text.Width = Convert.ToInt32(width);
                                                         }
                                                         catch
                                                         {
@@ -1084,7 +1084,7 @@ namespace TelmeRa
                                                         }
                                                         try
                                                         {
-                                                            text.Height = Convert.ToInt32(splitHeight);
+                                                            text.Height = Convert.ToInt32(height);
 
                                                         }
                                                         catch
@@ -1093,12 +1093,12 @@ namespace TelmeRa
                                                         }
                                                         text.Style = this.FindResource("ReportTextBoxStyle") as Style;
                                                         text.TextWrapping = TextWrapping.Wrap;
-                                                        text.SetValue(Canvas.TopProperty, Convert.ToDouble(splitTop));
-                                                        text.SetValue(Canvas.LeftProperty, Convert.ToDouble(splitLeft));
+                                                        text.SetValue(Canvas.TopProperty, Convert.ToDouble(top));
+                                                        text.SetValue(Canvas.LeftProperty, Convert.ToDouble(left));
 
-                                                        text.FontFamily = new System.Windows.Media.FontFamily(splitFontName);
-                                                        text.FontSize = Convert.ToDouble(splitFontSize);
-                                                        switch (splitFontWeight)
+                                                        text.FontFamily = new System.Windows.Media.FontFamily(fontName);
+                                                        text.FontSize = Convert.ToDouble(fontSize);
+                                                        switch (fontWeight)
                                                         {
                                                             case "Bold":
                                                                 text.FontWeight = FontWeights.Bold;
@@ -1107,7 +1107,7 @@ namespace TelmeRa
                                                                 text.FontWeight = FontWeights.Normal;
                                                                 break;
                                                         }
-                                                        switch (splitFontStyle)
+                                                        switch (fontStyle)
                                                         {
                                                             case "Italic":
                                                                 text.FontStyle = FontStyles.Italic;
@@ -1116,7 +1116,7 @@ namespace TelmeRa
                                                                 break;
                                                         }
 
-                                                        switch (splitAlign)
+                                                        switch (align)
                                                         {
                                                             case "Center":
                                                                 text.HorizontalContentAlignment = HorizontalAlignment.Center;
@@ -1130,35 +1130,35 @@ namespace TelmeRa
                                                         }
 
 
-                                                        text.PreviewMouseLeftButtonDown += page3.text_PreviewMouseLeftButtonDown;
+                                                        text.PreviewMouseLeftButtonDown += cover.text_PreviewMouseLeftButtonDown;
 
 
-                                                        text.Text = splitText;
-                                                        DesignerComponent com1 = new DesignerComponent(text);
-                                                        com1.CanMove = true;
-                                                        com1.CanHResize = true;
-                                                        com1.CanVResize = true;
-                                                        page3.designer.Add(com1);
+                                                        text.Text = textValue;
+                                                        DesignerComponent component = new DesignerComponent(text);
+                                                        component.CanMove = true;
+                                                        component.CanHResize = true;
+                                                        component.CanVResize = true;
+                                                        cover.designer.Add(component);
 
                                                         break;
                                                     }
                                                 case "Image":
                                                     {
-                                                        var splitTop = node1.Attributes.GetNamedItem("Top").InnerText;
-                                                        var splitLeft = node1.Attributes.GetNamedItem("Left").InnerText;
-                                                        var splitWidth = node1.Attributes.GetNamedItem("Width").InnerText;
-                                                        var splitHeight = node1.Attributes.GetNamedItem("Height").InnerText;
-                                                        var splitImage = node1.InnerText;
+                                                        var top = designerNode.Attributes.GetNamedItem("Top").InnerText;
+                                                        var left = designerNode.Attributes.GetNamedItem("Left").InnerText;
+                                                        var width = designerNode.Attributes.GetNamedItem("Width").InnerText;
+                                                        var height = designerNode.Attributes.GetNamedItem("Height").InnerText;
+                                                        var imageBase64 = designerNode.InnerText;
 
-                                                        var bytes = Convert.FromBase64String(splitImage);
+                                                        var bytes = Convert.FromBase64String(imageBase64);
 
                                                         System.Windows.Controls.Image img = new System.Windows.Controls.Image();
-                                                        BitmapImage bitmap31 = Common.ByteArrayToBitmapImage(bytes);
-                                                        img.Source = bitmap31;
+                                                        BitmapImage bitmap = Common.ByteArrayToBitmapImage(bytes);
+                                                        img.Source = bitmap;
                                                         img.Focusable = true;
                                                         try
                                                         {
-                                                            img.Width = Convert.ToDouble(splitWidth);
+                                                            img.Width = Convert.ToDouble(width);
                                                         }
                                                         catch
                                                         {
@@ -1166,21 +1166,21 @@ namespace TelmeRa
                                                         }
                                                         try
                                                         {
-                                                            img.Height = Convert.ToDouble(splitHeight);
+                                                            img.Height = Convert.ToDouble(height);
                                                         }
                                                         catch
                                                         {
                                                             img.Height = 50;
                                                         }
 
-                                                        img.SetValue(Canvas.TopProperty, Convert.ToDouble(splitTop));
-                                                        img.SetValue(Canvas.LeftProperty, Convert.ToDouble(splitLeft));
-                                                        img.MouseLeftButtonDown += page3.img_MouseLeftButtonDown;
-                                                        DesignerComponent com1 = new DesignerComponent(img);
-                                                        com1.CanMove = true;
-                                                        com1.CanHResize = true;
-                                                        com1.CanVResize = true;
-                                                        page3.designer.Add(com1);
+                                                        img.SetValue(Canvas.TopProperty, Convert.ToDouble(top));
+                                                        img.SetValue(Canvas.LeftProperty, Convert.ToDouble(left));
+                                                        img.MouseLeftButtonDown += cover.img_MouseLeftButtonDown;
+                                                        DesignerComponent component = new DesignerComponent(img);
+                                                        component.CanMove = true;
+                                                        component.CanHResize = true;
+                                                        component.CanVResize = true;
+                                                        cover.designer.Add(component);
                                                         break;
                                                     }
                                                 default:
@@ -1190,11 +1190,11 @@ namespace TelmeRa
                                             }
 
                                         }
-                                        var alert = this.FindResource("lblCover") as string;
-                                        ImageControl image2 = new ImageControl();
-                                        image2.FileName = alert;
-                                        main.pagelist.PageContentList.Add(image2, page3);
-                                        main.pagelist.lstImgList.Add(image2);
+                                        var coverName = this.FindResource("lblCover") as string;
+                                        ImageControl coverItem = new ImageControl();
+                                        coverItem.FileName = coverName;
+                                        main.pagelist.PageContentList.Add(coverItem, cover);
+                                        main.pagelist.lstImgList.Add(coverItem);
                                         main.pagelist.lstFilePath.SelectedIndex = 0;
                                         main.TestPanel.Content = main.pagelist;
                                         try
@@ -1225,46 +1225,46 @@ namespace TelmeRa
                                             {
                                                 main.pagelist.pro.ShowDialog();
                                             }));
-                                            foreach (var path in list.Keys)
+                                            foreach (var rpControl in list.Keys)
                                             {
-                                                foreach (var old in imgControl)
+                                                foreach (var hirFile in hirFiles)
                                                 {
-                                                    if (path.Name == Path.GetFileName(old))
+                                                    if (rpControl.Name == Path.GetFileName(hirFile))
                                                     {
                                                         this.Dispatcher.Invoke(() =>
                                                         {
 
                                                             PageRpt2 page2 = null;
 
-                                                            if (list[path].controlXY != null)
+                                                            if (list[rpControl].controlXY != null)
                                                             {
-                                                                var qql = list[path];
-                                                                Dictionary<int, Rect> tmp = new Dictionary<int, Rect>();
-                                                                for (int i = 0; i < list[path].controlXY.Length; i++)
+                                                                var pageControls = list[rpControl];
+                                                                Dictionary<int, Rect> controlXY = new Dictionary<int, Rect>();
+                                                                for (int i = 0; i < list[rpControl].controlXY.Length; i++)
                                                                 {
-                                                                    tmp.Add(qql.controlXY[i].Id, qql.controlXY[i].coordinate);
+                                                                    controlXY.Add(pageControls.controlXY[i].Id, pageControls.controlXY[i].coordinate);
                                                                 }
-                                                                page2 = new PageRpt2(old, tmp);
+                                                                page2 = new PageRpt2(hirFile, controlXY);
                                                             }
                                                             else
                                                             {
-                                                                page2 = new PageRpt2(old);
+                                                                page2 = new PageRpt2(hirFile);
                                                             }
 
-                                                            page2.Comment = path.Comment;
+                                                            page2.Comment = rpControl.Comment;
 
-                                                            page2.chk_IR.IsChecked = path.IsShowIR;
-                                                            page2.chk_VL.IsChecked = path.IsShowVL;
-                                                            page2.chk_Data.IsChecked = path.IsShowData;
-                                                            page2.chk_Data.IsChecked = path.IsShowData;
-                                                            page2.chk_Comment.IsChecked = path.IsShowComment;
+                                                            page2.chk_IR.IsChecked = rpControl.IsShowIR;
+                                                            page2.chk_VL.IsChecked = rpControl.IsShowVL;
+                                                            page2.chk_Data.IsChecked = rpControl.IsShowData;
+                                                            page2.chk_Data.IsChecked = rpControl.IsShowData;
+                                                            page2.chk_Comment.IsChecked = rpControl.IsShowComment;
 
-                                                            page2.chk_Fuse.IsChecked = path.IsShowFuse;
+                                                            page2.chk_Fuse.IsChecked = rpControl.IsShowFuse;
                                                             page2.Delete += main.pagelist.pageRpt2_Delete;
                                                             //创建列表
                                                             ImageControl image2 = new ImageControl();
-                                                            image2.FileName = path.Name;
-                                                            image2.Path = old;
+                                                            image2.FileName = rpControl.Name;
+                                                            image2.Path = hirFile;
                                                             main.pagelist.PageContentList.Add(image2, page2);
                                                             main.pagelist.lstImgList.Add(image2);
 
@@ -1313,14 +1313,14 @@ namespace TelmeRa
             {
                 if (LoadImgTask == null)
                 {
-                    var IRFold = lstFilePath.SelectedItem as IRFold;
+                    var fold = lstFilePath.SelectedItem as IRFold;
                     tokenSource = new CancellationTokenSource();
                     token = tokenSource.Token;
 
                     LoadImgTask = Task.Factory.StartNew(() =>
                     {
-                        Common.CurrentFilePath = IRFold.Path;
-                        LoadImg(IRFold.Path);
+                        Common.CurrentFilePath = fold.Path;
+                        LoadImg(fold.Path);
                     }, token);
                 }
                 else
@@ -1330,11 +1330,11 @@ namespace TelmeRa
                     tokenSource = new CancellationTokenSource();
                     token = tokenSource.Token;
 
-                    var IRFold = lstFilePath.SelectedItem as IRFold;
+                    var fold = lstFilePath.SelectedItem as IRFold;
                     LoadImgTask = LoadImgTask.ContinueWith(t =>//after the cancelled load has returned
                     {
-                        Common.CurrentFilePath = IRFold.Path;
-                        LoadImg(IRFold.Path);
+                        Common.CurrentFilePath = fold.Path;
+                        LoadImg(fold.Path);
                     }, token, TaskContinuationOptions.LazyCancellation, TaskScheduler.Default);
 
                 }
