@@ -987,7 +987,7 @@ namespace TelmeRa
 
 
             //最近使用，从数据库加载
-            SQLiteOpenHelper sc = new SQLiteOpenHelper();
+            new SQLiteOpenHelper();
             string sql = "select * from Path where Type = 0";
             var result = DbHelperSQLite.ExecuteReader(sql);
             while (result.Read())
@@ -1003,23 +1003,22 @@ namespace TelmeRa
             result.Close();
             //绑定程序配置，从配置文件中加载
             xmlConfig xc = new xmlConfig();
-            Common.BorderColor = xc.ReadConfig("BorderColor").ToString();
-            Common.SelectColor = xc.ReadConfig("SelectColor").ToString();
-            Common.UnSelColor = xc.ReadConfig("UnSelColor").ToString();
-            Common.MaxTempColor = xc.ReadConfig("MaxTempColor").ToString();
-            Common.MinTempColor = xc.ReadConfig("MinTempColor").ToString();
+            Common.BorderColor = xc.ReadConfig("BorderColor");
+            Common.SelectColor = xc.ReadConfig("SelectColor");
+            Common.UnSelColor = xc.ReadConfig("UnSelColor");
+            Common.MaxTempColor = xc.ReadConfig("MaxTempColor");
+            Common.MinTempColor = xc.ReadConfig("MinTempColor");
             Common.ShowTemp = Convert.ToBoolean(xc.ReadConfig("ShowTemp"));
-            Common.ShowMaxTemp = Convert.ToBoolean(xc.ReadConfig("ShowMaxTemp").ToString());
-            Common.ShowMinTemp = Convert.ToBoolean(xc.ReadConfig("ShowMinTemp").ToString());
-            Common.LengthUnit = xc.ReadConfig("LengthUnit").ToString();
-            Common.TempUnit = xc.ReadConfig("TempUnit").ToString();
-            Common.DefaultObjColor = xc.ReadConfig("DefaultObjColor").ToString();
-            string brushwidht = xc.ReadConfig("BrushWidth").ToString();
-            Common.BrushWidth = int.Parse(xc.ReadConfig("BrushWidth").ToString());
-            Common.FontSize = int.Parse(xc.ReadConfig("FontSize").ToString());
-            Common.SavePath = xc.ReadConfig("SavePath").ToString();
-            Common.VideoSavePath = xc.ReadConfig("VideoSavePath").ToString();
-            Common.IrDateStr = Convert.ToBoolean(xc.ReadConfig("IrDateStr").ToString());
+            Common.ShowMaxTemp = Convert.ToBoolean(xc.ReadConfig("ShowMaxTemp"));
+            Common.ShowMinTemp = Convert.ToBoolean(xc.ReadConfig("ShowMinTemp"));
+            Common.LengthUnit = xc.ReadConfig("LengthUnit");
+            Common.TempUnit = xc.ReadConfig("TempUnit");
+            Common.DefaultObjColor = xc.ReadConfig("DefaultObjColor");
+            Common.BrushWidth = int.Parse(xc.ReadConfig("BrushWidth"));
+            Common.FontSize = int.Parse(xc.ReadConfig("FontSize"));
+            Common.SavePath = xc.ReadConfig("SavePath");
+            Common.VideoSavePath = xc.ReadConfig("VideoSavePath");
+            Common.IrDateStr = Convert.ToBoolean(xc.ReadConfig("IrDateStr"));
             Languages.Type = xc.ReadConfig("Language");
             Languages.UpdateLangEvent += Languages_UpdateLangEvent;
             Languages.UpdateCulture(Languages.Type);
@@ -1588,7 +1587,7 @@ namespace TelmeRa
         {
             if (scanWindow.device != null)
             {
-                var s = await scanWindow.device.WriteBufferAsync(Talk.CMD.GetMeterCMD(Talk.CMD.CMDType.CAMERAVALUE)); 
+                await scanWindow.device.WriteBufferAsync(Talk.CMD.GetMeterCMD(Talk.CMD.CMDType.CAMERAVALUE)); 
             }
         }
 

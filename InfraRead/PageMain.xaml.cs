@@ -112,9 +112,8 @@ namespace TelmeRa
                                         {
                                             image.Ico = Common.makeSmallImage(e.FullPath, 100, 100);
                                         }
-                                        catch (Exception ex)
+                                        catch (Exception)
                                         {
-                                            var aa = ex.Message;
                                             image.Ico = new BitmapImage(new Uri("Resource\\Photo.png", UriKind.Relative));
                                         }
                                         break;
@@ -225,9 +224,8 @@ namespace TelmeRa
                                     {
                                         old.Ico = Common.makeSmallImage(editPath, 200, 200);
                                     }
-                                    catch (Exception ex)
+                                    catch (Exception)
                                     {
-                                        var aa = ex.Message;
                                         old.Ico = new BitmapImage(new Uri("Resource\\Photo.png", UriKind.Relative));
                                     }
                                 }
@@ -276,7 +274,6 @@ namespace TelmeRa
                     {
                         try
                         {
-                            var somepath0 = files[i].Path;
                             var ext = Path.GetExtension(files[i].Path).ToLower();
                             switch (ext)
                             {
@@ -366,9 +363,8 @@ namespace TelmeRa
                                         {
                                             image.Ico = Common.makeSmallImage(fileListCheck[count - 1].Path, 100, 100);
                                         }
-                                        catch (Exception ex)
+                                        catch (Exception)
                                         {
-                                            var aa = ex.Message;
                                             image.Ico = new BitmapImage(new Uri("Resource\\Photo.png", UriKind.Relative));
                                         }
 
@@ -490,7 +486,7 @@ namespace TelmeRa
                         lstFilePath.SelectedItem = fold;
                         var addSql = string.Format("insert into Path (Name,Path,Type) values (\"{0}\",\"{1}\",{2})"
                             , fold.Name.Replace("\"", "\"\"")
-                            , (fold.Path = path).Replace("\"", "\"\"")
+                            , fold.Path.Replace("\"", "\"\"")
                             , 0
                             );
                         DbHelperSQLite.ExecuteSql(addSql);
@@ -561,7 +557,6 @@ namespace TelmeRa
             {
                 tokenSource.Cancel();
 
-                DateTime nowTime = DateTime.Now;
 
 
 
@@ -636,13 +631,12 @@ namespace TelmeRa
             if (imgControl.Count > 400)
             {
                 //向window传递参数 表示这是一个新的窗体
-                MainWindow win = this.Parent as MainWindow;
                 var parent = VisualTreeHelper.GetParent(this);
                 while (!(parent is MainWindow) && parent != null)
                 {
                     parent = VisualTreeHelper.GetParent(parent);
                 }
-                win = parent as MainWindow;
+                MainWindow win = parent as MainWindow;
                 D400Window d400Window = new D400Window();
                 d400Window.Owner = win;
                 d400Window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -653,13 +647,12 @@ namespace TelmeRa
                 if (isReport)
                 {
                     //向window传递参数 表示这是一个新的窗体
-                    MainWindow win = this.Parent as MainWindow;
                     var parent = VisualTreeHelper.GetParent(this);
                     while (!(parent is MainWindow) && parent != null)
                     {
                         parent = VisualTreeHelper.GetParent(parent);
                     }
-                    win = parent as MainWindow;
+                    MainWindow win = parent as MainWindow;
                     CreatWindow createWindow = new CreatWindow();
                     createWindow.Owner = win;
                     createWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -687,13 +680,12 @@ namespace TelmeRa
 
                     if (result == MessageBoxResult.Yes)
                     {
-                        MainWindow main = this.Parent as MainWindow;
                         var parent = VisualTreeHelper.GetParent(this);
                         while (!(parent is MainWindow) && parent != null)
                         {
                             parent = VisualTreeHelper.GetParent(parent);
                         }
-                        main = parent as MainWindow;
+                        MainWindow main = parent as MainWindow;
                         if (main.pagelist != null)
                         {
                             main.pagelist.Dispose();
@@ -749,7 +741,7 @@ namespace TelmeRa
                 ListView list = sender as ListView;
                 if (list.SelectedItem != null)
                 {
-                    var item = list.SelectedItem as Object;
+                    var item = list.SelectedItem;
                     string ext = Path.GetExtension((item as ImageControl).FileName).ToLower();
                     switch (ext)
                     {
@@ -895,13 +887,12 @@ namespace TelmeRa
                     imgControl.Add(item as ImageControl);
                 }
                 //向window传递参数 表示这是一个新的窗体
-                MainWindow win = this.Parent as MainWindow;
                 var parent = VisualTreeHelper.GetParent(this);
                 while (!(parent is MainWindow) && parent != null)
                 {
                     parent = VisualTreeHelper.GetParent(parent);
                 }
-                win = parent as MainWindow;
+                MainWindow win = parent as MainWindow;
                 DelWindow delWindow = new DelWindow();
 
                 delWindow.Owner = win;
@@ -922,7 +913,6 @@ namespace TelmeRa
                     foreach (var img in imgControl)
                     {
                         var path = img.Path;
-                        var extension = Path.GetExtension(path);
                         var jpg = Path.GetDirectoryName(path) + "\\" + Path.GetFileNameWithoutExtension(path) + ".jpg";
                         if (File.Exists(jpg))
                         {
@@ -954,7 +944,7 @@ namespace TelmeRa
         {
             MenuItem menu = sender as MenuItem;
             IRFold fold = lstFilePath.SelectedItem as IRFold;
-            var item = ImgListView.SelectedItem as Object;
+            var item = ImgListView.SelectedItem;
             switch (menu.Name)
             {
                 case "menuOpen":
@@ -993,13 +983,12 @@ namespace TelmeRa
                                     }
                                     if (result == MessageBoxResult.Yes)
                                     {
-                                        MainWindow main = null;
                                         var parent = VisualTreeHelper.GetParent(this);
                                         while (!(parent is MainWindow) && parent != null)
                                         {
                                             parent = VisualTreeHelper.GetParent(parent);
                                         }
-                                        main = parent as MainWindow;
+                                        MainWindow main = parent as MainWindow;
                                         main.btnReport.IsChecked = true;
                                         main.IndexPage = PageTypeEnum.Report;
 
@@ -1326,7 +1315,6 @@ namespace TelmeRa
                 else
                 {
                     tokenSource.Cancel();
-                    DateTime nowTime = DateTime.Now;
                     tokenSource = new CancellationTokenSource();
                     token = tokenSource.Token;
 
