@@ -496,7 +496,6 @@ namespace TelmeRa
                                     page.chk_IR.IsChecked = rpControl.IsShowIR;
                                     page.chk_VL.IsChecked = rpControl.IsShowVL;
                                     page.chk_Data.IsChecked = rpControl.IsShowData;
-                                    page.chk_Data.IsChecked = rpControl.IsShowData;
                                     page.chk_Comment.IsChecked = rpControl.IsShowComment;
                                     page.chk_Fuse.IsChecked = rpControl.IsShowFuse;
                                     page.Delete += pagelist.pageRpt2_Delete;

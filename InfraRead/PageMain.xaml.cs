@@ -1245,7 +1245,6 @@ namespace TelmeRa
                                                             page2.chk_IR.IsChecked = rpControl.IsShowIR;
                                                             page2.chk_VL.IsChecked = rpControl.IsShowVL;
                                                             page2.chk_Data.IsChecked = rpControl.IsShowData;
-                                                            page2.chk_Data.IsChecked = rpControl.IsShowData;
                                                             page2.chk_Comment.IsChecked = rpControl.IsShowComment;
 
                                                             page2.chk_Fuse.IsChecked = rpControl.IsShowFuse;
