@@ -51,7 +51,7 @@ using ColorTranslator = System.Drawing.ColorTranslator;
 namespace TelmeRa
 {
     /// <summary>
-    /// Page1.xaml 的交互逻辑
+    /// PageImg.xaml 的交互逻辑
     /// </summary>
     public partial class PageImg : System.Windows.Controls.Page
     {
@@ -412,30 +412,30 @@ namespace TelmeRa
                 pro.Owner = MainwindowRef;
                 pro.ShowInTaskbar = false;
                 pro.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                string GetFilePath = sf.FileName;
+                string filePath = sf.FileName;
 
                 IrImageLibrary irImage = irPic.IRImageLibrary;
-                int x = irImage.IrImage.Width;
-                int y = irImage.IrImage.Height;
+                int width = irImage.IrImage.Width;
+                int height = irImage.IrImage.Height;
                 Task.Factory.StartNew(() =>
                 {
                     DataTable dt = new DataTable("");
 
                     //添加列
-                    for (int i = 0; i < x; i++)
+                    for (int i = 0; i < width; i++)
                     {
                         dt.Columns.Add(new System.Data.DataColumn());
                     }
 
-                    for (int i = 0; i < y; i++)
+                    for (int i = 0; i < height; i++)
                     {
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            pro.testPro.Value = ((double)i * 100) / (double)y;
+                            pro.testPro.Value = ((double)i * 100) / (double)height;
                         }));
                         //创建行
                         DataRow dr = dt.NewRow();
-                        for (int j = 0; j < x; j++)
+                        for (int j = 0; j < width; j++)
                         {
                             float temp = irImage.getPointTemp(j, i);
                             dr[j] = Common.GetTemp(temp).ToString("F1") + Common.TempUnit;
@@ -446,13 +446,13 @@ namespace TelmeRa
                     switch (sf.FilterIndex)
                     {
                         case 1:
-                            NPOIHelper.ExportDTtoExcel(dt, null, GetFilePath, false);
+                            NPOIHelper.ExportDTtoExcel(dt, null, filePath, false);
                             break;
                         case 2:
-                            CsvHelper.dt2csv(dt, GetFilePath, false);
+                            CsvHelper.dt2csv(dt, filePath, false);
                             break;
                         case 3:
-                            TxtHelper.dt2txt(dt, GetFilePath, false);
+                            TxtHelper.dt2txt(dt, filePath, false);
                             break;
                     }
 
@@ -920,12 +920,12 @@ namespace TelmeRa
             {
                 ObservableCollection<ListViewData> data = (ObservableCollection<ListViewData>)listView1.ItemsSource;
 
-                foreach (var list in data)
+                foreach (var row in data)
                 {
-                    if (list.Index == BaseObj.Key)
+                    if (row.Index == BaseObj.Key)
                     {
-                        findData = list;
-                        listView1.SelectedItem = list;
+                        findData = row;
+                        listView1.SelectedItem = row;
                         break;
                     }
                 }
@@ -1043,72 +1043,72 @@ namespace TelmeRa
 
         private void btn_All_Click_1(object sender, RoutedEventArgs e)
         {
-            IRPictureBoxLibrary irPicBoxPara = irPic;
+            IRPictureBoxLibrary picBox = irPic;
             List<IRObjShowType> lists = new List<IRObjShowType>();
             lists.Add(IRObjShowType.ALL);
 
-            if (irPicBoxPara.ShowIrObjType == IRObjShowType.ALL)
+            if (picBox.ShowIrObjType == IRObjShowType.ALL)
             {
-                irPicBoxPara.ShowIrObjType = IRObjShowType.NONE;
+                picBox.ShowIrObjType = IRObjShowType.NONE;
             }
-            else if (irPicBoxPara.ShowIrObjType == IRObjShowType.NONE)
+            else if (picBox.ShowIrObjType == IRObjShowType.NONE)
             {
-                irPicBoxPara.ShowIrObjType = IRObjShowType.ALL;
+                picBox.ShowIrObjType = IRObjShowType.ALL;
             }
-            else irPicBoxPara.ShowIrObjType = IRObjShowType.ALL;
+            else picBox.ShowIrObjType = IRObjShowType.ALL;
             btn_Select.IsChecked = true;
             IsSaved = false;
         }
 
         private void btn_Point_Click_1(object sender, RoutedEventArgs e)
         {
-            IRPictureBoxLibrary irPicBoxPara = irPic;
-            if (irPicBoxPara.ShowIrObjType != IRObjShowType.ALL && irPicBoxPara.ShowIrObjType != IRObjShowType.POINT)// 判断是否为全部显示  显示全部或者正在线显示
+            IRPictureBoxLibrary picBox = irPic;
+            if (picBox.ShowIrObjType != IRObjShowType.ALL && picBox.ShowIrObjType != IRObjShowType.POINT)// 判断是否为全部显示  显示全部或者正在线显示
             {
-                irPicBoxPara.ShowIrObjType = IRObjShowType.POINT;
+                picBox.ShowIrObjType = IRObjShowType.POINT;
             }
-            irPicBoxPara.DrawMode = IRObjType.POINT;
+            picBox.DrawMode = IRObjType.POINT;
             IsSaved = false;
         }
 
         private void btn_Line_Click_1(object sender, RoutedEventArgs e)
         {
-            IRPictureBoxLibrary irPicBoxPara = irPic;
-            if (irPicBoxPara.ShowIrObjType != IRObjShowType.ALL && irPicBoxPara.ShowIrObjType != IRObjShowType.LINE)// 判断是否为全部显示  显示全部或者正在线显示
+            IRPictureBoxLibrary picBox = irPic;
+            if (picBox.ShowIrObjType != IRObjShowType.ALL && picBox.ShowIrObjType != IRObjShowType.LINE)// 判断是否为全部显示  显示全部或者正在线显示
             {
-                irPicBoxPara.ShowIrObjType = IRObjShowType.LINE;
+                picBox.ShowIrObjType = IRObjShowType.LINE;
             }
-            irPicBoxPara.DrawMode = IRObjType.LINE;
+            picBox.DrawMode = IRObjType.LINE;
             IsSaved = false;
         }
 
         private void btn_Diff_Click_1(object sender, RoutedEventArgs e)
         {
-            IRPictureBoxLibrary irPicBoxPara = irPic;
-            if (irPicBoxPara.ShowIrObjType != IRObjShowType.ALL && irPicBoxPara.ShowIrObjType != IRObjShowType.POINTTOPOINT)// 判断是否为全部显示  显示全部或者正在线显示
+            IRPictureBoxLibrary picBox = irPic;
+            if (picBox.ShowIrObjType != IRObjShowType.ALL && picBox.ShowIrObjType != IRObjShowType.POINTTOPOINT)// 判断是否为全部显示  显示全部或者正在线显示
             {
-                irPicBoxPara.ShowIrObjType = IRObjShowType.POINTTOPOINT;
+                picBox.ShowIrObjType = IRObjShowType.POINTTOPOINT;
             }
-            irPicBoxPara.DrawMode = IRObjType.POINTTOPOINT;
+            picBox.DrawMode = IRObjType.POINTTOPOINT;
             IsSaved = false;
         }
 
         private void btn_Rect_Click_1(object sender, RoutedEventArgs e)
         {
-            IRPictureBoxLibrary irPicBoxPara = irPic;
+            IRPictureBoxLibrary picBox = irPic;
 
-            if (irPicBoxPara.ShowIrObjType != IRObjShowType.ALL && irPicBoxPara.ShowIrObjType != IRObjShowType.RECT)// 判断是否为全部显示  显示全部或者正在框显示
+            if (picBox.ShowIrObjType != IRObjShowType.ALL && picBox.ShowIrObjType != IRObjShowType.RECT)// 判断是否为全部显示  显示全部或者正在框显示
             {
-                irPicBoxPara.ShowIrObjType = IRObjShowType.RECT;
+                picBox.ShowIrObjType = IRObjShowType.RECT;
             }
-            irPicBoxPara.DrawMode = IRObjType.RECT;
+            picBox.DrawMode = IRObjType.RECT;
             IsSaved = false;
         }
 
         private void btn_Select_Click_1(object sender, RoutedEventArgs e)
         {
-            var irPicBoxPara = (IRPictureBoxLibrary)wifIR.Child;
-            irPicBoxPara.DrawMode = IRObjType.NONE;
+            var picBox = (IRPictureBoxLibrary)wifIR.Child;
+            picBox.DrawMode = IRObjType.NONE;
         }
 
         private void btn_Voice_Click_1(object sender, RoutedEventArgs e)
@@ -1155,9 +1155,9 @@ namespace TelmeRa
             var result = MessageBox1.Show(content, message).Value;
             if (result == true)
             {
-                var irPicBoxPara = (IRPictureBoxLibrary)wifIR.Child;
-                irPicBoxPara.ClearAllObj();
-                irPicBoxPara.Refresh();
+                var picBox = (IRPictureBoxLibrary)wifIR.Child;
+                picBox.ClearAllObj();
+                picBox.Refresh();
                 listView1.ItemsSource = null;
             }
             IsSaved = false;
@@ -1331,11 +1331,11 @@ namespace TelmeRa
          
             float max = maxTemp;
             float min = minTemp;
-            float avg = (max - min) / 5;
+            float tempStep = (max - min) / 5;
 
-            int tmp = DataList.Max();
-            int tmp2 = DataList.Min();
-            int avg2 = (tmp - tmp2) / 5;
+            int maxAD = DataList.Max();
+            int minAD = DataList.Min();
+            int adStep = (maxAD - minAD) / 5;
             int c0 = 0;
             int c1 = 0;
             int c2 = 0;
@@ -1343,19 +1343,19 @@ namespace TelmeRa
             int c4 = 0;
             foreach (ushort value in DataList)
             {
-                if (tmp2 <= value && value < tmp2 + avg2)
+                if (minAD <= value && value < minAD + adStep)
                 {
                     c0++;
                 }
-                else if (tmp2 + avg2 <= value && value < tmp2 + avg2 * 2)
+                else if (minAD + adStep <= value && value < minAD + adStep * 2)
                 {
                     c1++;
                 }
-                else if (tmp2 + avg2 * 2 <= value && value < tmp2 + avg2 * 3)
+                else if (minAD + adStep * 2 <= value && value < minAD + adStep * 3)
                 {
                     c2++;
                 }
-                else if (tmp2 + avg2 * 3 <= value && value < tmp2 + avg2 * 4)
+                else if (minAD + adStep * 3 <= value && value < minAD + adStep * 4)
                 {
                     c3++;
                 }
@@ -1366,9 +1366,9 @@ namespace TelmeRa
             }
 
             list0.Add(min, c0);
-            list1.Add(min + avg, c1);
-            list2.Add(min + avg * 2, c2);
-            list3.Add(min + avg * 3, c3);
+            list1.Add(min + tempStep, c1);
+            list2.Add(min + tempStep * 2, c2);
+            list3.Add(min + tempStep * 3, c3);
             list4.Add(max, c4);
             //setting
 
@@ -1427,7 +1427,7 @@ namespace TelmeRa
             for (int i = 0; i < 5; i++)
             {
                 textObj[i] = new TextObj();
-                textObj[i].Text = Common.GetTemp(min + avg * i).ToString("0.0");
+                textObj[i].Text = Common.GetTemp(min + tempStep * i).ToString("0.0");
                 textObj[i].FontSpec.Size = 24;
                 textObj[i].FontSpec.Border.IsVisible = false;
                 textObj[i].FontSpec.Fill = new Fill(System.Drawing.Color.FromArgb(0, 225, 225, 225));
@@ -1621,7 +1621,7 @@ namespace TelmeRa
                     case IRObjType.RECT:
                         {
                             zedPanel.Visibility = Visibility.Visible;
-                            int[,] color = wfIR.IRImageLibrary.ColorArray;
+                            int[,] colorArray = wfIR.IRImageLibrary.ColorArray;
                             IRRectObj rectobj = (IRRectObj)BaseObj;
                             List<PointF> dataPoint = rectobj.getAllPoint();
                             //获取像素点然后获取温度
@@ -1631,7 +1631,7 @@ namespace TelmeRa
                                 dataTemp.Add(wfIR.IRImageLibrary.PointToAD(Convert.ToInt32(p.X), Convert.ToInt32(p.Y)));
                             }
 
-                            RectGraph(zedGraphControl, dataTemp, rectobj.Tempobj.MaxTemp, rectobj.Tempobj.MinTemp, color, rectobj.Index);
+                            RectGraph(zedGraphControl, dataTemp, rectobj.Tempobj.MaxTemp, rectobj.Tempobj.MinTemp, colorArray, rectobj.Index);
                         }
                         break;
                     default:
