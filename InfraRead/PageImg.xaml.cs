@@ -30,7 +30,6 @@ using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 using NPOI.SS.Util;
 using NPOI.HPSF;
-using NPOI.HSSF.UserModel;
 using NPOI.POIFS.FileSystem;
 
 using System.Diagnostics;
@@ -116,10 +115,9 @@ namespace TelmeRa
                 irPic.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(IrPic_MouseDoubleClick);
                 colorView1.setIRLibrary(irPic);
             #endregion
-                bool flag = irPic.OpenImage(Path);
+                irPic.OpenImage(Path);
 
                 #region 读取存储参数
-                Back_IRPara = new IR160struct._IR_Para_Setup();
                 Back_IRPara = irPic.IRImageLibrary.IrParaSetupAll();//param 储存
                 irPic.setIrImageParameter(Back_IRPara);
 
@@ -335,8 +333,7 @@ namespace TelmeRa
             irPic.ShowRectMaxTemp = Common.ShowMaxTemp;
             irPic.ShowRectMinTemp = Common.ShowMinTemp;
 
-            IR160struct._IR_Para_Setup param = new IR160struct._IR_Para_Setup();
-            param = irPic.IRImageLibrary.IrParaSetupAll();
+            IR160struct._IR_Para_Setup param = irPic.IRImageLibrary.IrParaSetupAll();
             UpdataListViewDataAll();
 
             TextNumEmiss.Num = param.Emiss;
@@ -663,13 +660,10 @@ namespace TelmeRa
         //截图Page类中的某一个控件并拷贝到剪切板
         public void GetControlImg(FrameworkElement frameworkElement)
         {
-            FrameworkElement source = frameworkElement;//要截图的控件
             int width = (int)frameworkElement.ActualWidth;//控件的宽度
             int height = (int)frameworkElement.ActualHeight;//控件的高度
             RenderTargetBitmap targetBitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
-            targetBitmap.Render(source);
-            BitmapEncoder encoder = new PngBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(targetBitmap));
+            targetBitmap.Render(frameworkElement);
             System.Windows.Clipboard.SetImage(targetBitmap);
             
         }
@@ -747,9 +741,7 @@ namespace TelmeRa
 
         void TextNumEmiss_numChange()
         {
-            _IR_Para_Setup param = new _IR_Para_Setup();
-
-            param = Back_IRPara;
+            _IR_Para_Setup param = Back_IRPara;
             param.Dist = Common.GetLength(float.Parse((TextNum5.Num + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
             param.Humid = TextNum4.Num / 100;
             param.Env = Common.SetTemp(TextNum2.Num);
@@ -843,30 +835,6 @@ namespace TelmeRa
             ListViewData listdata = new ListViewData();
             listdata.IrDrawObj = BaseObj;
             setListViewItem(ref listdata);
-            #region new
-            int dataPointCount = irPic.ListPoint.Count;
-            int dataLineCount = irPic.ListLine.Count;
-            int dataRectCount = irPic.ListRect.Count;
-            int dataDiffCount = irPic.ListPointToPoint.Count;
-            int controlCount = 0;
-            switch (BaseObj.Type)
-            {
-                case IRObjType.POINT:
-                    controlCount = dataPointCount;
-                    break;
-                case IRObjType.LINE:
-                    controlCount = dataPointCount + dataLineCount;
-                    break;
-                case IRObjType.RECT:
-                    controlCount = dataPointCount + dataLineCount + dataRectCount;
-                    break;
-                case IRObjType.POINTTOPOINT:
-                    controlCount = dataPointCount + dataLineCount + dataRectCount + dataDiffCount;
-                    break;
-            }
-
-            controlCount--;
-            #endregion
             data.Add(listdata);
 
             if (irPic.ClickObj != null)
@@ -1044,8 +1012,6 @@ namespace TelmeRa
         private void btn_All_Click_1(object sender, RoutedEventArgs e)
         {
             IRPictureBoxLibrary picBox = irPic;
-            List<IRObjShowType> lists = new List<IRObjShowType>();
-            lists.Add(IRObjShowType.ALL);
 
             if (picBox.ShowIrObjType == IRObjShowType.ALL)
             {
@@ -1320,18 +1286,15 @@ namespace TelmeRa
             PointPairList list4 = new PointPairList();
 
 
-            int[,] color = colorArray;
             List<System.Drawing.Color> colors = new List<System.Drawing.Color>();
-            for (int i = 0; i < color.GetLength(0); i++)
+            for (int i = 0; i < colorArray.GetLength(0); i++)
             {
-                colors.Add(System.Drawing.Color.FromArgb(color[i, 0], color[i, 1], color[i, 2]));
+                colors.Add(System.Drawing.Color.FromArgb(colorArray[i, 0], colorArray[i, 1], colorArray[i, 2]));
             }
 
 
          
-            float max = maxTemp;
-            float min = minTemp;
-            float tempStep = (max - min) / 5;
+            float tempStep = (maxTemp - minTemp) / 5;
 
             int maxAD = DataList.Max();
             int minAD = DataList.Min();
@@ -1365,11 +1328,11 @@ namespace TelmeRa
                 }
             }
 
-            list0.Add(min, c0);
-            list1.Add(min + tempStep, c1);
-            list2.Add(min + tempStep * 2, c2);
-            list3.Add(min + tempStep * 3, c3);
-            list4.Add(max, c4);
+            list0.Add(minTemp, c0);
+            list1.Add(minTemp + tempStep, c1);
+            list2.Add(minTemp + tempStep * 2, c2);
+            list3.Add(minTemp + tempStep * 3, c3);
+            list4.Add(maxTemp, c4);
             //setting
 
             System.Drawing.Color titleColor = System.Drawing.Color.FromArgb(173, 175, 178);
@@ -1427,7 +1390,7 @@ namespace TelmeRa
             for (int i = 0; i < 5; i++)
             {
                 textObj[i] = new TextObj();
-                textObj[i].Text = Common.GetTemp(min + tempStep * i).ToString("0.0");
+                textObj[i].Text = Common.GetTemp(minTemp + tempStep * i).ToString("0.0");
                 textObj[i].FontSpec.Size = 24;
                 textObj[i].FontSpec.Border.IsVisible = false;
                 textObj[i].FontSpec.Fill = new Fill(System.Drawing.Color.FromArgb(0, 225, 225, 225));
@@ -1981,7 +1944,6 @@ namespace TelmeRa
                             {
                                 DrawIRObj.IRPointObj irObj = BaseObj as DrawIRObj.IRPointObj;
 
-                                var emi = data.Emis;
                                 var offset = irObj.Tempobj.Offset;
                                 var refl = Common.SetTemp(data.RefTemp);
                                 var distance = Common.GetLength(float.Parse((data.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
@@ -1999,7 +1961,6 @@ namespace TelmeRa
                             {
                                 DrawIRObj.IRLineObj irObj = BaseObj as DrawIRObj.IRLineObj;
 
-                                var emi = data.Emis;
                                 var offset = irObj.Tempobj.Offset;
                                 var refl = Common.SetTemp(data.RefTemp);
                                 var distance = Common.GetLength(float.Parse((data.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
@@ -2016,7 +1977,6 @@ namespace TelmeRa
                             {
                                 DrawIRObj.IRRectObj irObj = BaseObj as DrawIRObj.IRRectObj;
 
-                                var emi = data.Emis;
                                 var offset = irObj.Tempobj.Offset;
                                 var refl = Common.SetTemp(data.RefTemp);
                                 var distance = Common.GetLength(float.Parse((data.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m"); 
@@ -2033,7 +1993,6 @@ namespace TelmeRa
                             {
                                 DrawIRObj.IRPointToPointObj irObj = BaseObj as DrawIRObj.IRPointToPointObj;
 
-                                var emi = data.Emis;
                                 var offset = irObj.Tempobj.Offset;
                                 var refl = Common.SetTemp(data.RefTemp);
                                 var distance = Common.GetLength(float.Parse((data.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
@@ -2059,8 +2018,7 @@ namespace TelmeRa
         {
             try
             {
-                ListViewData mpData = (ListViewData)((LsvTextNum)sender).DataContext;
-                listView1.SelectedItem = mpData;
+                listView1.SelectedItem = (ListViewData)((LsvTextNum)sender).DataContext;
             }
             catch
             {
@@ -2079,7 +2037,6 @@ namespace TelmeRa
                 if (data != null)
                 {
 
-                    var emi = data.Emis;
                     var offset = BaseObj.Tempobj.Offset;
                     var refl = Common.SetTemp(data.RefTemp);
                     var distance = Common.GetLength(float.Parse((data.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
@@ -2333,7 +2290,6 @@ namespace TelmeRa
             }
 
             System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
-            sw.Start();
             float minRange = 0;
             float maxRange = 0;
             float range = 0;
@@ -2393,7 +2349,6 @@ namespace TelmeRa
         {
             Point pos = e.GetPosition(color);
             PopupColor1.IsOpen = true;
-            Rect targetRect = PopupRange.PlacementRectangle;
             PopupColor1.PlacementRectangle = new Rect(0, pos.Y - 25, 100, 100);
             double currentTemp = lblMin.Num + (lblMax.Num - lblMin.Num) * (pos.Y / color.ActualHeight);
             lblColor1.Content = $"{currentTemp.ToString("F1")} {lblMin.Unit}";
@@ -2418,7 +2373,6 @@ namespace TelmeRa
             int mode = (int)sender; //0:min  1:max
             Point pos = Mouse.GetPosition(rangeSlider);
             PopupRange.IsOpen = true;
-            Rect targetRect = PopupRange.PlacementRectangle;
             PopupRange.PlacementRectangle = new Rect(pos.X, 0, 100, 100);
 
             float minRange = 0;
@@ -2476,8 +2430,7 @@ namespace TelmeRa
                         win = new DirectionWindow(oldIndex1, oldR1, oldG1, oldB1);
                         win.Owner = MainwindowRef;
                         win.DirectionChange += Win_DirectionChange;
-                        var ret = win.ShowDialog();
-                        if (ret == true)
+                        if (win.ShowDialog() == true)
                         {
                             BaseObj.IRDirection = (IRDirection)win.resultIndex;
                             BaseObj.R = win.objR;
