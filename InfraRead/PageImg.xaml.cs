@@ -2237,7 +2237,7 @@ namespace TelmeRa
 
         private void rangeSlider_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            RangeMode = (RangeMode == 0) ? 1 : 0;
+            RangeMode = (RangeMode == (int)IRMeterLibrary.IRObject.IR_Range_Mode.Auto) ? (int)IRMeterLibrary.IRObject.IR_Range_Mode.Full : (int)IRMeterLibrary.IRObject.IR_Range_Mode.Auto;
             if (irPic.userData != null)
             {
                 IRMeterLibrary.IRObject.IR_UserBasic_Struct userBasic = irPic.userData.IRBaseData;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using IRImageView;
 
 namespace TelmeRa
 {
@@ -19,31 +20,31 @@ namespace TelmeRa
             this.InitializeComponent();
             switch (index)
             {
-                case 0:
+                case (int)IRDirection.Mid_Right:
                     this.btn_Mid_Right.IsChecked = true;
                     break;
-                case 1:
+                case (int)IRDirection.Up_Left:
                     this.btn_Up_Left.IsChecked = true;
                     break;
-                case 2:
+                case (int)IRDirection.Up_Mid:
                     this.btn_Up_Mid.IsChecked = true;
                     break;
-                case 3:
+                case (int)IRDirection.Up_Right:
                     this.btn_Up_Right.IsChecked = true;
                     break;
-                case 4:
+                case (int)IRDirection.Mid_Left:
                     this.btn_Mid_Left.IsChecked = true;
                     break;
-                case 5:
+                case (int)IRDirection.Mid_Mid:
                     this.btn_Mid_Mid.IsChecked = true;
                     break;
-                case 6:
+                case (int)IRDirection.Down_Left:
                     this.btn_Down_Left.IsChecked = true;
                     break;
-                case 7:
+                case (int)IRDirection.Down_MiD:
                     this.btn_Down_Mid.IsChecked = true;
                     break;
-                case 8:
+                case (int)IRDirection.Down_Right:
                     this.btn_Down_Right.IsChecked = true;
                     break;
                 default:
@@ -65,15 +66,15 @@ namespace TelmeRa
 
         private void Yes_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            if (this.btn_Mid_Right.IsChecked == true) this.resultIndex = 0;
-            if (this.btn_Up_Left.IsChecked == true) this.resultIndex = 1;
-            if (this.btn_Up_Mid.IsChecked == true) this.resultIndex = 2;
-            if (this.btn_Up_Right.IsChecked == true) this.resultIndex = 3;
-            if (this.btn_Mid_Left.IsChecked == true) this.resultIndex = 4;
-            if (this.btn_Mid_Mid.IsChecked == true) this.resultIndex = 5;
-            if (this.btn_Down_Left.IsChecked == true) this.resultIndex = 6;
-            if (this.btn_Down_Mid.IsChecked == true) this.resultIndex = 7;
-            if (this.btn_Down_Right.IsChecked == true) this.resultIndex = 8;
+            if (this.btn_Mid_Right.IsChecked == true) this.resultIndex = (int)IRDirection.Mid_Right;
+            if (this.btn_Up_Left.IsChecked == true) this.resultIndex = (int)IRDirection.Up_Left;
+            if (this.btn_Up_Mid.IsChecked == true) this.resultIndex = (int)IRDirection.Up_Mid;
+            if (this.btn_Up_Right.IsChecked == true) this.resultIndex = (int)IRDirection.Up_Right;
+            if (this.btn_Mid_Left.IsChecked == true) this.resultIndex = (int)IRDirection.Mid_Left;
+            if (this.btn_Mid_Mid.IsChecked == true) this.resultIndex = (int)IRDirection.Mid_Mid;
+            if (this.btn_Down_Left.IsChecked == true) this.resultIndex = (int)IRDirection.Down_Left;
+            if (this.btn_Down_Mid.IsChecked == true) this.resultIndex = (int)IRDirection.Down_MiD;
+            if (this.btn_Down_Right.IsChecked == true) this.resultIndex = (int)IRDirection.Down_Right;
             objR = ColorPicker1.SelectedColor.R;
             objG = ColorPicker1.SelectedColor.G;
             objB = ColorPicker1.SelectedColor.B;
@@ -87,15 +88,15 @@ namespace TelmeRa
 
         private void btn_DirectionChange(object sender, RoutedEventArgs e)
         {
-            if (this.btn_Mid_Right.IsChecked == true) this.resultIndex = 0;
-            if (this.btn_Up_Left.IsChecked == true) this.resultIndex = 1;
-            if (this.btn_Up_Mid.IsChecked == true) this.resultIndex = 2;
-            if (this.btn_Up_Right.IsChecked == true) this.resultIndex = 3;
-            if (this.btn_Mid_Left.IsChecked == true) this.resultIndex = 4;
-            if (this.btn_Mid_Mid.IsChecked == true) this.resultIndex = 5;
-            if (this.btn_Down_Left.IsChecked == true) this.resultIndex = 6;
-            if (this.btn_Down_Mid.IsChecked == true) this.resultIndex = 7;
-            if (this.btn_Down_Right.IsChecked == true) this.resultIndex = 8;
+            if (this.btn_Mid_Right.IsChecked == true) this.resultIndex = (int)IRDirection.Mid_Right;
+            if (this.btn_Up_Left.IsChecked == true) this.resultIndex = (int)IRDirection.Up_Left;
+            if (this.btn_Up_Mid.IsChecked == true) this.resultIndex = (int)IRDirection.Up_Mid;
+            if (this.btn_Up_Right.IsChecked == true) this.resultIndex = (int)IRDirection.Up_Right;
+            if (this.btn_Mid_Left.IsChecked == true) this.resultIndex = (int)IRDirection.Mid_Left;
+            if (this.btn_Mid_Mid.IsChecked == true) this.resultIndex = (int)IRDirection.Mid_Mid;
+            if (this.btn_Down_Left.IsChecked == true) this.resultIndex = (int)IRDirection.Down_Left;
+            if (this.btn_Down_Mid.IsChecked == true) this.resultIndex = (int)IRDirection.Down_MiD;
+            if (this.btn_Down_Right.IsChecked == true) this.resultIndex = (int)IRDirection.Down_Right;
             if (this.DirectionChange != null)
             {
                 this.DirectionChange(sender, e);
