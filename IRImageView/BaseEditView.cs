@@ -650,6 +650,8 @@ namespace IRImageView
 
             if (this.Width > 0 && this.Height > 0)
             {
+                if (IRtransparencyImage != null)
+                    IRtransparencyImage.Dispose();
                 IRtransparencyImage = new Bitmap(iRImage);
             }
         }
@@ -938,6 +940,7 @@ namespace IRImageView
         {
             set
             {
+                drawFont.Dispose();
                 drawFont = new Font("Arial", value);
                 this.Invalidate();
                 Console.WriteLine("--:TextSize");

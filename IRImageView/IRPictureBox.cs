@@ -150,6 +150,7 @@ namespace IRImageView
                     Graphics g = Graphics.FromImage(temimage);
                     g.Clear(Color.Transparent);
                     drawAllImage(g,IrImageRect, drawIRimageRect);
+                    g.Dispose();
                 }
             
             drawIRimageRect = tempdrawIRimageRect;
@@ -228,6 +229,9 @@ namespace IRImageView
                 g.FillPolygon(timeBackBrush, timeBackCorners);
 
                 g.DrawString(time, drawFont, timeTextBrush, temimage.Width - size.Width - offset_x, temimage.Height - size.Height - offset_y);
+                timeTextBrush.Dispose();
+                timeBackBrush.Dispose();
+                g.Dispose();
 
             }
             drawIRimageRect = tempdrawIRimageRect;
@@ -471,6 +475,7 @@ namespace IRImageView
                 tempClichPath.AddEllipse(pointStartX - drawClickRec / 2, pointStartY - drawClickRec / 2, drawClickRec, drawClickRec);
                 tempClichPath.AddEllipse(pointEndX - drawClickRec / 2, pointEndY - drawClickRec / 2, drawClickRec, drawClickRec);
                 canvas.DrawPath(paint, tempClichPath);
+                tempClichPath.Dispose();
             }
             else
             {
@@ -610,6 +615,7 @@ namespace IRImageView
             if (showObjName)
                 drawName(canvas, paint, obj, new PointF(pointStartX, pointStartY));
             canvas.DrawPath(paint, path);
+            path.Dispose();
             if (obj.Tempobj.ShowMark)
             {
                 if (obj.Tempobj.ShowMaxTemp)
@@ -661,6 +667,7 @@ namespace IRImageView
                 tempClichPath.AddEllipse(pointStartX - drawClickRec / 2, pointStartY - drawClickRec / 2, drawClickRec, drawClickRec);
                 tempClichPath.AddEllipse(pointEndX - drawClickRec / 2, pointEndY - drawClickRec / 2, drawClickRec, drawClickRec);
                 canvas.DrawPath(paint, tempClichPath);
+                tempClichPath.Dispose();
             }
             else
             {

@@ -187,6 +187,7 @@ namespace IRImageView
                                 p.PointX = m.PointX;
                                 p.PointY = m.PointY;
                                 p.Tempobj.AvgTemp = m.Temp;
+                                p.Tempobj.ShowAvgTemp = (m.ShowPoint == 1 ? true : false);
                                 p.Tempobj.Dist = m.Dist;
 
                                 float eess = m.Eess;

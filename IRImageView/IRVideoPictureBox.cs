@@ -201,7 +201,7 @@ namespace IRImageView
             }
             else if (VideoType == VideoTypeEnum.CameraMJPG)
             {
-                if (bytes.Length > 0)
+                if (bytes.Length > 0 && !this.CameraStop)
                 {
                     MemoryStream ms = new MemoryStream(bytes);
                     Bitmap bitmap;
@@ -522,6 +522,7 @@ namespace IRImageView
                     irdata.PlayMode = VideoPlayMode.PLAY;
                     break;
                 case VideoTypeEnum.Camera:
+                case VideoTypeEnum.CameraMJPG:
                     this.CameraStop = false;
                     break;
             }
@@ -537,6 +538,7 @@ namespace IRImageView
                     irdata.PlayMode = VideoPlayMode.PAUSE;
                     break;
                 case VideoTypeEnum.Camera:
+                case VideoTypeEnum.CameraMJPG:
                     this.CameraStop = true;
                     break;
             }

@@ -59,9 +59,13 @@ namespace IRImageView
                 {
                     obj.setName(getDrawIndex(obj.Type));
                 }
+                onDrawOver(obj);
             }
-
-            onDrawOver(obj);
+            else
+            {
+                if (clickObj == obj) clickObj = null;
+                if (selectobj == obj) selectobj = null;
+            }
         }
 
         /// <summary>
@@ -123,6 +127,8 @@ namespace IRImageView
                 {
                     updataObj = true;
                     baseAllDrawList.RemoveAt(i);
+                    if (clickObj == obj) clickObj = null;
+                    if (selectobj == obj) selectobj = null;
                     i--;
                 }
             }
@@ -905,7 +911,7 @@ namespace IRImageView
                         break;
                     case IRObjType.Line:
                         IRLineObj lo = (IRLineObj)clickObj;
-                        if ((lo.StartX + x > 0 && lo.EndX + x > 0 && lo.StartY + y > 0 && lo.EndY + y > 0)
+                        if ((lo.StartX + x >= 0 && lo.EndX + x >= 0 && lo.StartY + y >= 0 && lo.EndY + y >= 0)
                             && (lo.StartX + x <= iRImageWith && lo.EndX + x < iRImageWith && lo.EndY + y <= irImageHight && lo.StartY + y <= irImageHight))
                         {
                             lo.StartX = lo.StartX + x;
@@ -917,7 +923,7 @@ namespace IRImageView
                     case IRObjType.Rect:
                         IRRectObj ro = (IRRectObj)clickObj;
 
-                        if ((ro.Left + x > 0 && ro.Right + x > 0 && ro.Top + y > 0 && ro.Bottom + y > 0)
+                        if ((ro.Left + x >= 0 && ro.Right + x >= 0 && ro.Top + y >= 0 && ro.Bottom + y >= 0)
                             && (ro.Left + x <= iRImageWith && ro.Right + x < iRImageWith && ro.Top + y <= irImageHight && ro.Bottom + y <= irImageHight))
                         {
 
@@ -929,7 +935,7 @@ namespace IRImageView
                         break;
                     case IRObjType.PointToPoint:
                         IRPointToPointObj ppo = (IRPointToPointObj)clickObj;
-                        if ((ppo.StartX + x > 0 && ppo.EndX + x > 0 && ppo.StartY + y > 0 && ppo.EndY + y > 0)
+                        if ((ppo.StartX + x >= 0 && ppo.EndX + x >= 0 && ppo.StartY + y >= 0 && ppo.EndY + y >= 0)
                             && (ppo.StartX + x <= iRImageWith && ppo.EndX + x < iRImageWith && ppo.EndY + y <= irImageHight && ppo.StartY + y <= irImageHight))
                         {
                             ppo.StartX += x;

@@ -77,14 +77,16 @@ namespace IRImageView
 
                     IRVideoPictureBox.frameCount++;
                     Console.Write(string.Format("---------Recording:index:{0},time:{1}", IRVideoPictureBox.frameCount, itime.ToString("F1")));
-                    FileStream fs = new FileStream(IRVideoPictureBox.recordFileName, FileMode.Append);
-                    byte[] bHeader = Tools.StructToBytes(irHeader);
+                    using (FileStream fs = new FileStream(IRVideoPictureBox.recordFileName, FileMode.Append))
+                    {
+                        byte[] bHeader = Tools.StructToBytes(irHeader);
 
-                    fs.Write(srcdata, 0, srcdata.Length);
-                    fs.Write(bHeader, 0, bHeader.Length);
-                    fs.Write(tempTabData, 0, tempTabData.Length);
-                    fs.Flush();
-                    fs.Close();
+                        fs.Write(srcdata, 0, srcdata.Length);
+                        fs.Write(bHeader, 0, bHeader.Length);
+                        fs.Write(tempTabData, 0, tempTabData.Length);
+                        fs.Flush();
+                        fs.Close();
+                    }
                 }
                 #endregion
                 ads = srcdata;

@@ -151,6 +151,8 @@ namespace IRImageView
 
                 IPin outputPin = DsFindPin.ByDirection(sourceFilter, PinDirection.Output, 0);
                 List<VideoInfoHeader> resolutions = GetResolutionsAvailable(outputPin);
+                if (Marshal.IsComObject(outputPin))
+                    Marshal.ReleaseComObject(outputPin);
                 VideoInfoHeader selected = resolutions[0];
                 foreach (VideoInfoHeader item in resolutions)
                 {
@@ -296,7 +298,7 @@ namespace IRImageView
 
             if (iFrameRate > 0)
             {
-                current.AvgTimePerFrame = 10000000 / iFrameRate;
+                header.AvgTimePerFrame = 10000000 / iFrameRate;
             }
             if (iWidth > 0)
             {

@@ -404,6 +404,8 @@ public class IrDrawPoint : IRDrawBaseInfo
             this.mouthDownEndY = this.endY;
 
             float rs = this.recsize / 2;
+            rectLine.Width = recsize;
+            rectLine.Height = recsize;
 
             this.rectLine.X = this.startX - rs;
             this.rectLine.Y = this.startY - rs;
@@ -425,8 +427,6 @@ public class IrDrawPoint : IRDrawBaseInfo
                 {
                     if (allpoint == null)
                         getAllPoint();
-                    rectLine.Width = recsize;
-                    rectLine.Height = recsize;
                     for (int i = 0; i < allpoint.Count; i++)
                     {
                         rectLine.X = allpoint[i].X - rs;

@@ -183,6 +183,7 @@ namespace IRImageView.DrawIRObj
             for (int i = 0; i < this.userAddPoint.Count; i++)
             {
                 MyPoint point = this.userAddPoint[i];
+                tempPath.Reset();
                 tempPath.AddEllipse(point.X, point.Y, recsize, recsize);
 
                 bool isSel = tempPath.IsVisible(x, y) || tempPath.IsOutlineVisible(x, y, pen);
@@ -194,6 +195,7 @@ namespace IRImageView.DrawIRObj
                     break;
                 }
             }
+            tempPath.Dispose();
             if (userSelectIndex == -99)
             {
                 bool isSel = graphics.IsVisible(x, y) || graphics.IsOutlineVisible(x, y, pen);
