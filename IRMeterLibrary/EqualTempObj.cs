@@ -138,6 +138,9 @@ namespace IRMeterLibrary
             tempObj.mode = this.mode;
             tempObj.temp1 = this.temp1;
             tempObj.temp2 = this.temp2;
+            tempObj.temp1AD = this.temp1AD;
+            tempObj.temp2AD = this.temp2AD;
+            tempObj.Index = this.Index;
             return tempObj;
         }
     }

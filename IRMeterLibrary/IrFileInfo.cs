@@ -125,7 +125,7 @@ namespace IRMeterLibrary
                 writer.Seek(index, SeekOrigin.Begin);
                 writer.Write(bytes, 0, bytes.Length);
             }
-            length = files.Length;
+            length = new FileInfo(path).Length;
         }
 
         public long FileLength

@@ -510,6 +510,8 @@ namespace IRMeterLibrary
                     IrOpenEvent(fileHandle, filename);
                 }
             }
+            else if (irFileInfo != null)
+                irFileInfo.CloseFile();
             return trans_suc;
         }
 
@@ -860,7 +862,7 @@ namespace IRMeterLibrary
 
         public void SetLevel_Span(float minTemp, float maxTemp)
         {
-            if (minTemp == 0 || maxTemp == 0)
+            if (minTemp == 0 && maxTemp == 0)
             {
                 DefaultLevel_Span();
             }
@@ -1607,6 +1609,7 @@ namespace IRMeterLibrary
                 PointF maxpoint = new PointF();
                 PointF minpoint = new PointF();
                 long adSum = 0;
+                int adCount = 0;
                 if (tempobj == null)
                     tempobj = new IRMeterLibrary.IRObject.IrRectDataObj();
                 tempobj.Clear();
@@ -1636,12 +1639,13 @@ namespace IRMeterLibrary
                             minpoint = item;
                         }
                         adSum += ad;
+                        adCount++;
                     }
                 }
 
 
 
-                int avgAD = (int)(adSum * 1.0 / pointList.Length);
+                int avgAD = (int)(adSum * 1.0 / Math.Max(adCount, 1));
                 if (fileHandle != 0 || videoMode)
                 {
                     float max = getSpotTemp_para(maxAD, emiss, dist, offset, env, humid, reflec);
@@ -1944,9 +1948,9 @@ namespace IRMeterLibrary
                             usetType.pointer = (int)(irFileInfo.FileLength - 4);
                             userTypeIndex = Marshal.SizeOf(headdata.GetType()) + headdata.TypeNum * Marshal.SizeOf(usetType.GetType());
                         }
-                        usetType.length = userBytes.Length;
+                        usetType.length = (userBytes == null ? 0 : userBytes.Length);
                         irFileInfo.WriteFile(userTypeIndex, StructToBytes(usetType));
-                        irFileInfo.WriteFile(usetType.pointer, userBytes);
+                        irFileInfo.WriteFile(usetType.pointer, (userBytes == null ? new byte[0] : userBytes));
 
                     }
                     else
@@ -2053,34 +2057,36 @@ namespace IRMeterLibrary
         private void saveBmp(string path, byte[] idbytes, byte[] jpg, byte[] user, IRCustomerType userType)
         {
             headdata.TypeNum = 2;
-            FileStream stream = File.Create(path);
-            stream.Write(jpg, 0, jpg.Length);//可见光数据
-            byte[] headData = StructToBytes(headdata);//文件头数据
-            stream.Write(headData, 0, headData.Length);
-            byte[] imageHeadData = StructToBytes(iVideoHeader.image_Para_T);//图像头数据
+            using (FileStream stream = File.Create(path))
+            {
+                stream.Write(jpg, 0, jpg.Length);//可见光数据
+                byte[] headData = StructToBytes(headdata);//文件头数据
+                stream.Write(headData, 0, headData.Length);
+                byte[] imageHeadData = StructToBytes(iVideoHeader.image_Para_T);//图像头数据
 
-            //写第一个数据分块数据信息
-            IR160struct.Type_Data_t[] dataTypes = new IR160struct.Type_Data_t[16];
-            dataTypes[0] = new IR160struct.Type_Data_t();
-            dataTypes[0].type = (UInt32)(userType == IRCustomerType.Tallafen ? IR160struct.DataType.IR_DAT_NORMAL_EX : IR160struct.DataType.IR_DAT_NORMAL);
-            dataTypes[0].pointer = jpg.Length + headData.Length + dataTypes.Length * Marshal.SizeOf(typeof(IR160struct.Type_Data_t));
-            dataTypes[0].length = imageHeadData.Length + idbytes.Length;
-            //将自定义数据写入文件
-            dataTypes[1] = new IR160struct.Type_Data_t();
-            dataTypes[1].type = (UInt32)(userType == IRCustomerType.Tallafen ? IR160struct.DataType.TYPE_DEFINE_EX : IR160struct.DataType.TYPE_DEFINE);
-            dataTypes[1].pointer = dataTypes[0].pointer + dataTypes[0].length;
-            dataTypes[1].length = user.Length;
+                //写第一个数据分块数据信息
+                IR160struct.Type_Data_t[] dataTypes = new IR160struct.Type_Data_t[16];
+                dataTypes[0] = new IR160struct.Type_Data_t();
+                dataTypes[0].type = (UInt32)(userType == IRCustomerType.Tallafen ? IR160struct.DataType.IR_DAT_NORMAL_EX : IR160struct.DataType.IR_DAT_NORMAL);
+                dataTypes[0].pointer = jpg.Length + headData.Length + dataTypes.Length * Marshal.SizeOf(typeof(IR160struct.Type_Data_t));
+                dataTypes[0].length = imageHeadData.Length + idbytes.Length;
+                //将自定义数据写入文件
+                dataTypes[1] = new IR160struct.Type_Data_t();
+                dataTypes[1].type = (UInt32)(userType == IRCustomerType.Tallafen ? IR160struct.DataType.TYPE_DEFINE_EX : IR160struct.DataType.TYPE_DEFINE);
+                dataTypes[1].pointer = dataTypes[0].pointer + dataTypes[0].length;
+                dataTypes[1].length = user.Length;
 
-            byte[] dataTypeBytes = StructToBytes(dataTypes);
-            stream.Write(dataTypeBytes, 0, dataTypeBytes.Length);
-            stream.Write(imageHeadData, 0, imageHeadData.Length);
-            stream.Write(idbytes, 0, idbytes.Length);
-            stream.Write(user, 0, user.Length);
-            byte[] lenBytes = BitConverter.GetBytes(jpg.Length);
-            stream.Write(lenBytes, 0, lenBytes.Length);
-            stream.Flush();
-            stream.Close();
-            stream.Dispose();
+                byte[] dataTypeBytes = StructToBytes(dataTypes);
+                stream.Write(dataTypeBytes, 0, dataTypeBytes.Length);
+                stream.Write(imageHeadData, 0, imageHeadData.Length);
+                stream.Write(idbytes, 0, idbytes.Length);
+                stream.Write(user, 0, user.Length);
+                byte[] lenBytes = BitConverter.GetBytes(jpg.Length);
+                stream.Write(lenBytes, 0, lenBytes.Length);
+                stream.Flush();
+                stream.Close();
+                stream.Dispose();
+            }
         }
         public int CloseImage()
         {
@@ -2121,7 +2127,7 @@ namespace IRMeterLibrary
         {
             MemoryStream ms = new MemoryStream();
             bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-            byte[] bmpBytes = ms.GetBuffer();
+            byte[] bmpBytes = ms.ToArray();
             ms.Close();
             return bmpBytes;
         }
