@@ -935,7 +935,7 @@ namespace TelmeRa
                     CboIndex.Items.Clear();
                     foreach (IRImageFile file in ImageManage.FileList)
                     {
-                        if (System.IO.Path.GetExtension(image.Path).ToLower() == ".hir")
+                        if (System.IO.Path.GetExtension(file.Path).ToLower() == ".hir")
                         {
                             string cboStr = System.IO.Path.GetFileName(file.Path);
                             CboIndex.Items.Add(cboStr);
@@ -1406,6 +1406,7 @@ namespace TelmeRa
             var cm = this.FindResource("cmButton") as ContextMenu;
             cm.PlacementTarget = sender as RadioButton;
             cm.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
+            cm.Closed -= cm_Closed;
             cm.Closed += cm_Closed;
             cm.IsOpen = true;
         }
@@ -1489,29 +1490,31 @@ namespace TelmeRa
         {
             List<RPControl> list = new List<RPControl>();
             //读取数据流
-            FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
+            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             //打开二进制文件
-            BinaryReader br = new BinaryReader(fs, Encoding.Unicode);
-            //获取文件的总大小
-            int maxlen = (int)br.BaseStream.Length;
-            while (maxlen > 0)
+            using (BinaryReader br = new BinaryReader(fs, Encoding.Unicode))
             {
-                RPControl val = new RPControl();
-                byte[] info = br.ReadBytes(Marshal.SizeOf(val));
-                maxlen -= info.Length;
-                val = (RPControl)ByteToStruct(info, typeof(RPControl));
-                list.Add(val);
-
-                info = br.ReadBytes(val.Length);
-                maxlen -= info.Length;
-                string target = savePath + "\\" + val.Name;
-                if (IsInsideFolder(savePath, target))
+                //获取文件的总大小
+                int maxlen = (int)br.BaseStream.Length;
+                while (maxlen > 0)
                 {
-                    SaveImg(info, target);
+                    RPControl val = new RPControl();
+                    byte[] info = br.ReadBytes(Marshal.SizeOf(val));
+                    maxlen -= info.Length;
+                    val = (RPControl)ByteToStruct(info, typeof(RPControl));
+                    list.Add(val);
+
+                    info = br.ReadBytes(val.Length);
+                    maxlen -= info.Length;
+                    string target = savePath + "\\" + val.Name;
+                    if (IsInsideFolder(savePath, target))
+                    {
+                        SaveImg(info, target);
+                    }
                 }
+                fs.Close();
+                br.Close();
             }
-            fs.Close();
-            br.Close();
             return list;
         }
 

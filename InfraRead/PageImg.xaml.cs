@@ -349,9 +349,15 @@ namespace TelmeRa
             lbl2.Content = irPic.IRImageLibrary.FilePara.Serial_Num.Replace(Convert.ToChar(0xF8F5), ' ').TrimEnd(new char[] { '\0' });//序列号            
             lbl3.Content = irPic.IRImageLibrary.FilePara.IR_Width + "*" + irPic.IRImageLibrary.FilePara.IR_Height;
 
-            DateTime newDate = DateTime.ParseExact(irPic.IRImageLibrary.FilePara.Save_Time, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
-
-            lbl5.Content = newDate.ToString().Trim();
+            try
+            {
+                DateTime newDate = DateTime.ParseExact(irPic.IRImageLibrary.FilePara.Save_Time, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+                lbl5.Content = newDate.ToString().Trim();
+            }
+            catch
+            {
+                lbl5.Content = "---";
+            }
 
             try
             {
@@ -526,6 +532,8 @@ namespace TelmeRa
 
                     g.Dispose();
                     System.Windows.Forms.Clipboard.SetImage(cropImage);
+                    cropImage.Dispose();
+                    bm.Dispose();
                 }
                 else
                 {
@@ -546,6 +554,8 @@ namespace TelmeRa
                     g.Dispose();
 
                     System.Windows.Forms.Clipboard.SetImage(cropImage);
+                    cropImage.Dispose();
+                    bm.Dispose();
                 }
                 #endregion
             }
@@ -625,7 +635,9 @@ namespace TelmeRa
                            new System.Drawing.Rectangle(0, (irPic.Height - captureHeight) / 2, captureWidth, captureHeight), GraphicsUnit.Pixel);
 
                         g.Dispose();
-                        cropImage.Save(sd.FileName);
+                        cropImage.Save(sd.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        cropImage.Dispose();
+                        bm.Dispose();
                     }
                     else
                     {
@@ -645,7 +657,9 @@ namespace TelmeRa
 
                         g.Dispose();
 
-                        cropImage.Save(sd.FileName);
+                        cropImage.Save(sd.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        cropImage.Dispose();
+                        bm.Dispose();
                     }
                     #endregion
                 }

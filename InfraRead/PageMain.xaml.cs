@@ -244,6 +244,8 @@ namespace TelmeRa
                             {
                                 old.Path = reEArgs.FullPath;
                                 old.FileName = Path.GetFileName(reEArgs.FullPath);
+                                var oldIR = ImageManage.FileList.FirstOrDefault(o => o.Path == editPath);
+                                if (oldIR != null) oldIR.Path = reEArgs.FullPath;
                             }
 
                         });
@@ -342,8 +344,8 @@ namespace TelmeRa
                 this.Dispatcher.Invoke(() =>
                 {
                     ImgList.Clear();
+                    ImageManage.FileList.Clear();
                 });
-                ImageManage.FileList.Clear();
 
                 //从list.Count count值减小的方式 反向创建
                 var count = fileListCheck.Count;
@@ -508,7 +510,7 @@ namespace TelmeRa
             System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
             if (Common.LastTimeFilePath != null) dialog.SelectedPath = Common.LastTimeFilePath;
 
-            dialog.ShowDialog();
+            if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK) return "";
             if (dialog.SelectedPath != null) Common.LastTimeFilePath = dialog.SelectedPath;
 
 

@@ -317,35 +317,37 @@ namespace TelmeRa
         public static Dictionary<RPControl, RPPageControls> ReadImg(string path, string savePath)
         {
             Dictionary<RPControl, RPPageControls> list = new Dictionary<RPControl, RPPageControls>();
-            FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
-            BinaryReader br = new BinaryReader(fs, Encoding.Unicode);
-            long maxlen = br.BaseStream.Length;
-            while (maxlen > 0)
+            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+            using (BinaryReader br = new BinaryReader(fs, Encoding.Unicode))
             {
-                byte[] info = br.ReadBytes(Marshal.SizeOf(typeof(RPControl)));
-                maxlen -= info.Length;
-                if (info.Length < Marshal.SizeOf(typeof(RPControl)))
+                long maxlen = br.BaseStream.Length;
+                while (maxlen > 0)
                 {
-                    break;
-                }
-                RPControl head = (RPControl)IRImageView.Tools.BytesToStruct(info, typeof(RPControl));
-                RPPageControls page = new RPPageControls();
-                if (head.ControlCount > 0 && head.Controls != null)
-                {
-                    page.controlXY = head.Controls.Take(Math.Min(head.ControlCount, head.Controls.Length)).ToArray();
-                }
-                list[head] = page;
+                    byte[] info = br.ReadBytes(Marshal.SizeOf(typeof(RPControl)));
+                    maxlen -= info.Length;
+                    if (info.Length < Marshal.SizeOf(typeof(RPControl)))
+                    {
+                        break;
+                    }
+                    RPControl head = (RPControl)IRImageView.Tools.BytesToStruct(info, typeof(RPControl));
+                    RPPageControls page = new RPPageControls();
+                    if (head.ControlCount > 0 && head.Controls != null)
+                    {
+                        page.controlXY = head.Controls.Take(Math.Min(head.ControlCount, head.Controls.Length)).ToArray();
+                    }
+                    list[head] = page;
 
-                info = br.ReadBytes(head.Length);
-                maxlen -= info.Length;
-                string target = Path.Combine(savePath, head.Name);
-                if (IsInsideFolder(savePath, target))
-                {
-                    File.WriteAllBytes(target, info);
+                    info = br.ReadBytes(head.Length);
+                    maxlen -= info.Length;
+                    string target = Path.Combine(savePath, head.Name);
+                    if (IsInsideFolder(savePath, target))
+                    {
+                        File.WriteAllBytes(target, info);
+                    }
                 }
+                br.Close();
+                fs.Close();
             }
-            br.Close();
-            fs.Close();
             return list;
         }
 

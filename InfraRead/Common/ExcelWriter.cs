@@ -90,9 +90,10 @@ namespace TelmeRa
 
 		public void CreatExcel(MainWindow mainWindow, string SavePath)
 		{
+			FileStream fileStream = null;
 			try
 			{
-				FileStream fileStream = new FileStream(SavePath, FileMode.Create);
+				fileStream = new FileStream(SavePath, FileMode.Create);
 				workbook = new XSSFWorkbook();
 				POIXMLProperties properties = (workbook as XSSFWorkbook).GetProperties();
 				properties.CoreProperties.Creator = "";
@@ -271,6 +272,10 @@ namespace TelmeRa
 			}
 			catch (Exception ex)
 			{
+				if (fileStream != null)
+					fileStream.Close();
+				if (irbox != null)
+					mainWindow.Dispatcher.Invoke(delegate { irbox.CloseImage(); });
 				if (progressDelegate != null)
 				{
 					progressDelegate(mainWindow.pagelist.lstImgList.Count, mainWindow.pagelist.lstImgList.Count);
@@ -334,7 +339,7 @@ namespace TelmeRa
 			if (showIR)
 			{
 				byte[] data = ImageToByte(irBitmap);
-				int irPictureIndex = workbook.AddPicture(data, PictureType.JPEG);
+				int irPictureIndex = workbook.AddPicture(data, PictureType.PNG);
 				IDrawing iDrawing = sheet.CreateDrawingPatriarch();
 				IClientAnchor iClientAnchor = iDrawing.CreateAnchor(9 * anchorOffset, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
 				iClientAnchor.AnchorType = AnchorType.MoveDontResize;
@@ -353,7 +358,7 @@ namespace TelmeRa
 				int visPictureIndex = 0;
 				if (visData != null)
 				{
-					visPictureIndex = workbook.AddPicture(visData, PictureType.JPEG);
+					visPictureIndex = workbook.AddPicture(visData, PictureType.PNG);
 					IDrawing iDrawing2 = sheet.CreateDrawingPatriarch();
 					IClientAnchor iClientAnchor2 = iDrawing2.CreateAnchor(0, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
 					iClientAnchor2.AnchorType = AnchorType.MoveAndResize;
@@ -369,7 +374,7 @@ namespace TelmeRa
 				int fusePictureIndex = 0;
 				if (fuseData != null)
 				{
-					fusePictureIndex = workbook.AddPicture(fuseData, PictureType.JPEG);
+					fusePictureIndex = workbook.AddPicture(fuseData, PictureType.PNG);
 					IDrawing iDrawing3 = sheet.CreateDrawingPatriarch();
 					IClientAnchor iClientAnchor3 = iDrawing3.CreateAnchor(0, 9 * anchorOffset, 0, 0, column, RowCount, column + 5, RowCount + 1);
 					iClientAnchor3.AnchorType = AnchorType.MoveAndResize;
@@ -781,7 +786,8 @@ namespace TelmeRa
 			Bitmap image = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
 			MemoryStream memoryStream = new MemoryStream();
 			image.Save(memoryStream, global::System.Drawing.Imaging.ImageFormat.Png);
-			return memoryStream.GetBuffer();
+			image.Dispose();
+			return memoryStream.ToArray();
 		}
 	}
 }

@@ -69,9 +69,10 @@ namespace TelmeRa
         #region function
         public void CreatWord(MainWindow mainWindow, string SavePath)
         {
+            System.IO.FileStream fs = null;
             try
             {
-                System.IO.FileStream fs = new System.IO.FileStream(SavePath, System.IO.FileMode.Create);
+                fs = new System.IO.FileStream(SavePath, System.IO.FileMode.Create);
                 //创建新word
                 m_Docx = new XWPFDocument();
                 //创建新页面
@@ -245,6 +246,10 @@ namespace TelmeRa
             }
             catch (Exception err)
             {
+                if (fs != null)
+                    fs.Close();
+                if (irbox != null)
+                    mainWindow.Dispatcher.Invoke(new Action(() => irbox.CloseImage()));
                 if (progressDelegate != null)
                 {
                     progressDelegate(mainWindow.pagelist.lstImgList.Count, mainWindow.pagelist.lstImgList.Count);
@@ -426,7 +431,8 @@ namespace TelmeRa
             Bitmap btp = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
             MemoryStream ms = new MemoryStream();
             btp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-            return ms.GetBuffer();
+            btp.Dispose();
+            return ms.ToArray();
         }
         #endregion
     }

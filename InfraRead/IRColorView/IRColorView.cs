@@ -291,6 +291,12 @@ namespace IRColorView
                 irLib.UpataEqualTemp(dragIndex, eobj.Enable, temp1, temp2, eobj.Color, eobj.Mode);
         }
 
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
+            dragIndex = -1;
+        }
+
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);

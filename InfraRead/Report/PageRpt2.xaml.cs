@@ -290,9 +290,9 @@ namespace TelmeRa
 
                 irData.Name = "D" + obj.Index.ToString();
                 irData.Index = obj.Key;
-                irData.AvgTemp = obj.Tempobj.AvgTemp.ToString("0.0") + "°C";
-                irData.MaxTemp = obj.Tempobj.MaxTemp.ToString("0.0") + "°C";
-                irData.MinTemp = obj.Tempobj.MinTemp.ToString("0.0") + "°C";
+                irData.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                irData.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                irData.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
 
                 irData.RefTemp = Common.GetTemp(obj.Tempobj.Reflec);
                 irData.RefTempUnit = Common.TempUnit;
@@ -717,8 +717,7 @@ namespace TelmeRa
                             break;
                         }
                       }
-                      if (this.FuseImage != null) 
-                        DynamicLayout();
+                      DynamicLayout();
                       break;
             }
         }
