@@ -293,9 +293,6 @@ namespace IRImageView
             hr = videoStreamConfig.GetFormat(out media);
             DsError.ThrowExceptionForHR(hr);
 
-            VideoInfoHeader current = new VideoInfoHeader();
-            Marshal.PtrToStructure(media.formatPtr, current);
-
             if (iFrameRate > 0)
             {
                 header.AvgTimePerFrame = 10000000 / iFrameRate;

@@ -124,8 +124,8 @@ namespace IRMeterLibrary
             {
                 writer.Seek(index, SeekOrigin.Begin);
                 writer.Write(bytes, 0, bytes.Length);
+                length = writer.Length;
             }
-            length = new FileInfo(path).Length;
         }
 
         public long FileLength

@@ -345,8 +345,6 @@ namespace TelmeRa
                         File.WriteAllBytes(target, info);
                     }
                 }
-                br.Close();
-                fs.Close();
             }
             return list;
         }
